@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 
 public class AlertPopUpController : MonoBehaviour {
     public static AlertPopUpController instance;

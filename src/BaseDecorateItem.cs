@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using Spine.Unity;
-using Spine.Unity.Modules;
 
 public class BaseDecorateItem : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using DG.Tweening;
 using Level1;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening.Plugins.Options;
 
 public class MadicineController : BasePopUp {
     public Transform          ToolContainer;

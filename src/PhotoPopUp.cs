@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.iOS;
 using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,8 +4,6 @@ using System.Collections;
 using Bone2D;
 using DG.Tweening;
 using System;
-using SimpleFrame;
-using Utilities;
 
 namespace Level1
 {

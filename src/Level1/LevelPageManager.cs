@@ -1,7 +1,5 @@
 using UnityEngine;
-using SimpleFrame;
 using System.Reflection;
-using EasyMobile;
 using UnityEngine.SceneManagement;
 
 namespace Level1

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Bone2D;
 using DG.Tweening;
-using TriLib;
 using UnityEngine;
 using UnityEngine.UI;
 

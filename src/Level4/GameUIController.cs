@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using Level3;
-using Bone2DAnimation;
 
 
 namespace Level4
