@@ -90,6 +90,10 @@ namespace UnityEngine
         static readonly List<(Object obj, float time)> s_Destroys = new List<(Object, float)>();
         static readonly List<InvokeCall> s_Invokes = new List<InvokeCall>();
         class InvokeCall { public MonoBehaviour owner; public string name; public float time, repeat; }
+        static readonly List<(float time, Action action)> s_Later = new List<(float, Action)>();
+
+        /// <summary>Runs an outside service's answer later on the clock, as native callbacks arrive.</summary>
+        internal static void CallLater(float delay, Action action) => s_Later.Add((Time.time + delay, action));
 
         /// <summary>Hooks that other stand-ins (tweens, physics, scenes) run each frame.</summary>
         internal static event Action s_OnUpdate, s_OnEndOfFrame, s_OnReset;
@@ -142,7 +146,7 @@ namespace UnityEngine
         {
             foreach (var go in GameObject.s_All.ToArray()) if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_IsAsset) Lifecycle.DestroyNow(go);
             GameObject.s_All.Clear();
-            s_PendingStart.Clear(); s_Coroutines.Clear(); s_Destroys.Clear(); s_Invokes.Clear();
+            s_PendingStart.Clear(); s_Coroutines.Clear(); s_Destroys.Clear(); s_Invokes.Clear(); s_Later.Clear();
             Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0;
             Time.frameCount = 0; Time.timeScale = 1; s_LevelLoadTime = 0;
             quitRequested = false;
@@ -288,6 +292,12 @@ namespace UnityEngine
 
         static void RunInvokes()
         {
+            foreach (var later in s_Later.Where(l => l.time <= Time.time + 1e-5f).ToList())
+            {
+                s_Later.Remove(later);
+                try { later.action(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             foreach (var call in s_Invokes.Where(i => i.time <= Time.time + 1e-5f).ToList())
             {
                 if (!s_Invokes.Contains(call)) continue;

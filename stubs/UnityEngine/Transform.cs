@@ -126,7 +126,21 @@ namespace UnityEngine
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
         public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
+        /// <summary>The size, stretched with the parent's between the anchors; a root canvas fills the screen.</summary>
+        public Rect rect
+        {
+            get
+            {
+                Vector2 size;
+                if (m_Parent == null && gameObject.GetComponent<Canvas>() != null) size = new Vector2(Screen.width, Screen.height);
+                else
+                {
+                    var parentSize = m_Parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
+                    size = sizeDelta + Vector2.Scale(anchorMax - anchorMin, parentSize);
+                }
+                return new Rect(-size.x * pivot.x, -size.y * pivot.y, size.x, size.y);
+            }
+        }
         public Vector2 offsetMin
         {
             get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);

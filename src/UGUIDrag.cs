@@ -1,0 +1,182 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using DG.Tweening;
+
+/// <summary>
+/// Drags a uGUI tool with the pointer. While dragging it tells its own object, through
+/// onHoverMethodName, which colliders lie under the trigger point, and through
+/// onHoverOutMethodName when none do any more. On release the tool tweens back home, and
+/// OnTweenOverAction is raised when it arrives.
+/// </summary>
+public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+{
+    /// <summary>
+    /// The object that moves; this one when not set.
+    /// </summary>
+    public Transform dragTarget;
+
+    /// <summary>
+    /// The point that touches the targets; the drag target when not set.
+    /// </summary>
+    public Transform triggerPos;
+
+    public float triggerRadius = 0.2f;
+
+    public bool canDrag = true;
+
+    public float backDuration = 0.3f;
+
+    public bool sendHoverEvent;
+    public string onHoverMethodName;
+    public string onHoverOutMethodName;
+
+    /// <summary>
+    /// Asked when a drag begins; the drag starts only when every handler says yes.
+    /// </summary>
+    public event Func<PointerEventData, bool> DragValidCheckEvent;
+
+    public Action<UGUIDrag, PointerEventData> OnBeginDragAction;
+    public Action<UGUIDrag, PointerEventData> OnDragAction;
+    public Action<UGUIDrag, PointerEventData> OnEndDragAction;
+
+    /// <summary>
+    /// Raised each time the tool has tweened back home.
+    /// </summary>
+    public event Action<UGUIDrag> OnTweenOverAction;
+
+    Vector3 m_homePosition;
+    Vector3 m_offset;
+    bool m_dragging;
+    bool m_hovering;
+
+    public bool isDragging
+    {
+        get { return m_dragging; }
+    }
+
+    void Awake()
+    {
+        if (dragTarget == null)
+        {
+            dragTarget = transform;
+        }
+        if (triggerPos == null)
+        {
+            triggerPos = dragTarget;
+        }
+        m_homePosition = dragTarget.localPosition;
+    }
+
+    Vector3 PointerWorld(PointerEventData eventData)
+    {
+        Vector3 world = Camera.main != null ? Camera.main.ScreenToWorldPoint(eventData.position) : (Vector3)eventData.position;
+        world.z = dragTarget.position.z;
+        return world;
+    }
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        if (!canDrag || m_dragging)
+        {
+            return;
+        }
+        if (DragValidCheckEvent != null)
+        {
+            foreach (Func<PointerEventData, bool> check in DragValidCheckEvent.GetInvocationList())
+            {
+                if (!check(eventData))
+                {
+                    return;
+                }
+            }
+        }
+        m_dragging = true;
+        dragTarget.DOKill();
+        m_offset = dragTarget.position - PointerWorld(eventData);
+        if (OnBeginDragAction != null)
+        {
+            OnBeginDragAction(this, eventData);
+        }
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        if (!m_dragging || !canDrag)
+        {
+            return;
+        }
+        dragTarget.position = PointerWorld(eventData) + m_offset;
+        if (OnDragAction != null)
+        {
+            OnDragAction(this, eventData);
+        }
+        if (sendHoverEvent)
+        {
+            CheckHover();
+        }
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        if (!m_dragging)
+        {
+            return;
+        }
+        m_dragging = false;
+        HoverOut();
+        if (OnEndDragAction != null)
+        {
+            OnEndDragAction(this, eventData);
+        }
+        if (canDrag)
+        {
+            BackPosition();
+        }
+    }
+
+    void CheckHover()
+    {
+        Collider2D[] hovered = Physics2D.OverlapCircleAll(triggerPos.position, triggerRadius);
+        if (hovered.Length > 0)
+        {
+            m_hovering = true;
+            if (!string.IsNullOrEmpty(onHoverMethodName))
+            {
+                SendMessage(onHoverMethodName, hovered, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+        else
+        {
+            HoverOut();
+        }
+    }
+
+    void HoverOut()
+    {
+        if (m_hovering)
+        {
+            m_hovering = false;
+            if (sendHoverEvent && !string.IsNullOrEmpty(onHoverOutMethodName))
+            {
+                SendMessage(onHoverOutMethodName, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Tweens the tool back to where it started.
+    /// </summary>
+    public void BackPosition()
+    {
+        m_dragging = false;
+        dragTarget.DOKill();
+        dragTarget.DOLocalMove(m_homePosition, backDuration).OnComplete(() =>
+        {
+            if (OnTweenOverAction != null)
+            {
+                OnTweenOverAction(this);
+            }
+        });
+    }
+}
