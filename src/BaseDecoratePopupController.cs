@@ -307,7 +307,7 @@ public class BaseDecoratePopupController : BasePopUp
     {
         // The index comes from sibling order, so pen buttons must be laid out in the same order as
         // penColors. There are 15 colours, and any extra button would index past the array.
-        int index = go.GetIndexInParent();
+        int index = DisplayGameObjects.GetIndexInParent(go);
         ChangePenColor(index);
     }
 
@@ -326,7 +326,7 @@ public class BaseDecoratePopupController : BasePopUp
     {
         // The sibling index is used directly as the BGSlot display index, so button order must
         // follow the slot's display order.
-        int index = go.GetIndexInParent();
+        int index = DisplayGameObjects.GetIndexInParent(go);
         ChangeBgColor(index);
     }
 
@@ -352,7 +352,7 @@ public class BaseDecoratePopupController : BasePopUp
 
     public void ChangePattern(GameObject go)
     {
-        int index = go.GetIndexInParent();
+        int index = DisplayGameObjects.GetIndexInParent(go);
 
         ChangePattern(index);
     }
@@ -360,7 +360,7 @@ public class BaseDecoratePopupController : BasePopUp
     public void AddSticker(GameObject go)
     {
         ChangeCloseButton();
-        int index = go.GetIndexInParent();
+        int index = DisplayGameObjects.GetIndexInParent(go);
         StickerSlot.displayIndex = index;
         GamePageManager.gamePageInstance.PlayRandomSound();
     }

@@ -163,6 +163,18 @@ public abstract class BaseTool : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Lets the tool be used, or shakes it when touched, through its completion check.
+    /// </summary>
+    public void SetTouchEnable(bool enable)
+    {
+        UIToolCompleteCheck check = GetComponent<UIToolCompleteCheck>();
+        if (check != null)
+        {
+            check.SetTouchEnable(enable);
+        }
+    }
+
     protected virtual void OnDragToolBegin(UGUIDrag drag, PointerEventData eventData)
     {
         currentTool = this;

@@ -89,7 +89,7 @@ public class CupPopup : BasePopUp
                         });
                     });
             });
-        }, delay: 0.2f);
+        }, duration: 0.2f);
     }
 
     void ShowHandClickTip(Vector3 pos)

@@ -169,7 +169,6 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     /// </summary>
     public void BackPosition()
     {
-        m_dragging = false;
         dragTarget.DOKill();
         dragTarget.DOLocalMove(m_homePosition, backDuration).OnComplete(() =>
         {

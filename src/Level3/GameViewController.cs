@@ -183,7 +183,7 @@ namespace Level3
                         SetToolDone("MadicineTool", true);
                     });
                 });
-            }, delay: 0.2f);
+            }, duration: 0.2f);
         }
 
 
@@ -360,7 +360,7 @@ namespace Level3
                         }));
                     });
                 }
-            }, delay: 0.2f, offset: new Vector3(0, 0.54f, 0));
+            }, duration: 0.2f, offset: new Vector3(0, 0.54f, 0));
         }
 
         void MoveTipTool()

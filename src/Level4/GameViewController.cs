@@ -319,7 +319,7 @@ namespace Level4
             couldTouch = true;
             // The icon's sibling index picks the colour, so icons must keep the order of
             // PaintColors and stay within its 15 entries.
-            int index = go.GetIndexInParent();
+            int index = DisplayGameObjects.GetIndexInParent(go);
             curPaintColor = LevelPageManager.Instance.gameViewController.PaintColors[index];
         }
 

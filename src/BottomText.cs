@@ -1,0 +1,28 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The caption bar at the bottom of the screen: it shows a line of text for some seconds, from the
+/// right or the left side.
+/// </summary>
+public class BottomText : MonoBehaviour
+{
+    public Text text;
+
+    public void ShowText(string content, float seconds, bool dirRight)
+    {
+        StopAllCoroutines();
+        gameObject.SetActive(true);
+        text.text = content;
+        text.alignment = dirRight ? TextAnchor.MiddleRight : TextAnchor.MiddleLeft;
+        StartCoroutine(Hide(seconds));
+    }
+
+    IEnumerator Hide(float seconds)
+    {
+        yield return new WaitForSeconds(seconds);
+        text.text = string.Empty;
+        gameObject.SetActive(false);
+    }
+}
