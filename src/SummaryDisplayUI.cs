@@ -57,7 +57,7 @@ public class SummaryDisplayUI : MonoBehaviour {
 
 
 	public void Show(){
-		StartCoroutine (StartDisplay ());
+		StartCoroutine ("StartDisplay");
 	}
 
 	IEnumerator StartDisplay(){
@@ -71,7 +71,7 @@ public class SummaryDisplayUI : MonoBehaviour {
 		yield return _BGImage.rectTransform.DOScale (Vector3.one, 1.2f).WaitForCompletion ();
 		// Captions start about 2.7 s after Show (0.5 + 0.5 + 0.5 + 1.2). The skip button follows
 		// 0.5 s later.
-		StartCoroutine( StartText ());
+		StartCoroutine ("StartText");
 		yield return new WaitForSeconds (0.5f);
 		_btnSkip.rectTransform.DOScale (Vector3.one, 1f).SetEase (Ease.OutBack);
 
@@ -97,7 +97,7 @@ public class SummaryDisplayUI : MonoBehaviour {
 	public void ShowText(){
 
 		_nextBgImage.DOFade (0, 0.5f);
-		StartCoroutine( StartText ());
+		StartCoroutine ("StartText");
 
 	}
 

@@ -54,7 +54,7 @@ public class SummaryDisplayUI1 : MonoBehaviour {
 
 
 	public void Show(){
-		StartCoroutine (StartDisplay ());
+		StartCoroutine ("StartDisplay");
 	}
 
 	IEnumerator StartDisplay(){
@@ -68,7 +68,7 @@ public class SummaryDisplayUI1 : MonoBehaviour {
 		_textMask.gameObject.SetActive (true);
 		yield return _textBGImage.rectTransform.DOScale (Vector3.one, 1.2f).WaitForCompletion ();
 		// Captions start about 2.7 s after Show, and the skip button pops in 0.5 s later.
-		StartCoroutine( StartText ());
+		StartCoroutine ("StartText");
 		yield return new WaitForSeconds (0.5f);
 		_btnSkip.rectTransform.DOScale (Vector3.one, 1f).SetEase (Ease.OutBack);
 
@@ -93,7 +93,7 @@ public class SummaryDisplayUI1 : MonoBehaviour {
 	public void ShowText(){
 
 		_nextBgImage.DOFade (0, 0.5f);
-		StartCoroutine( StartText ());
+		StartCoroutine ("StartText");
 
 	}
 

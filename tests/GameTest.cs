@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -11,6 +12,12 @@ public abstract class GameTest
         PlayerPrefs.DeleteAll();
         PlayerPrefs.Reload();
         UnlockManager.currentLv = 1;
+        UnlockManager.full_version = "full_version";
+        UnlockManager.all_content = "all_content";
+        UnlockManager.all_level = "all_level";
+        UnlockManager.no_ads = "no_ads";
         Loading.current = null;
+        PluginManager.netAvailable = true;
+        typeof(PluginManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 }

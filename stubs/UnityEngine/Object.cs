@@ -136,6 +136,7 @@ namespace UnityEngine
                 if (type == typeof(RectTransform)) return m_Transform;
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.InitSerialized(c);
             Attach(c);
             Lifecycle.Refresh(this);
             return c;

@@ -217,6 +217,7 @@ namespace UnityEngine
                 else
                 {
                     copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                    InitSerialized(copy);
                     go.Attach(copy);
                     if (c is Behaviour b) ((Behaviour)copy).enabled = b.enabled;
                 }
@@ -232,6 +233,22 @@ namespace UnityEngine
         }
 
         static bool IsEngine(Type t) => t.Assembly == typeof(Cloner).Assembly;
+
+        /// <summary>As Unity's serializer does, a script's serialized fields are never null: strings are
+        /// empty, arrays and lists empty, events and serializable classes new.</summary>
+        internal static void InitSerialized(Component c)
+        {
+            if (IsEngine(c.GetType())) return;
+            foreach (var f in Fields(c.GetType()))
+            {
+                if (f.IsInitOnly || f.GetValue(c) != null) continue;
+                var t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(c, "");
+                else if (t.IsArray && Serializable(t)) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+                else if (typeof(Object).IsAssignableFrom(t) || t.IsValueType || !Serializable(t)) continue;
+                else if (t.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(t));
+            }
+        }
 
         static IEnumerable<FieldInfo> Fields(Type type)
         {
