@@ -529,10 +529,11 @@ public class AdsManager : MonoBehaviour
                 Func<bool> showAdmobInterintial = () => {
                     if (_interstitials.Count > 0)
                     {
-                        // Unlike ShowInterstitialWithLoading, this path never removes the shown ad
-                        // from _interstitials, so the same entry stays first in the list.
+                        // As in ShowInterstitialWithLoading, the shown ad is dropped from the ready
+                        // list and a replacement is loaded.
                         InterstitialAd interstitial = _interstitials[0];
                         interstitial.Show();
+                        _interstitials.Remove(interstitial);
 
                         PreloadAdmobInterintialAds();
                         return true;

@@ -19,5 +19,6 @@ public abstract class GameTest
         Loading.current = null;
         PluginManager.netAvailable = true;
         typeof(PluginManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ((System.Collections.IDictionary)typeof(Messenger).GetField("m_events", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 }
