@@ -262,7 +262,7 @@ namespace DG.Tweening
         }
         public void DOPlay() => tween?.Play();
         public void DOPause() => tween?.Pause();
-        public void DORestart() => tween?.Restart();
+        public void DORestart() => TweenExtensions.Restart(tween);
         public void DOKill() { tween?.Kill(); tween = null; }
     }
 

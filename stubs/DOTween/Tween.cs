@@ -41,22 +41,18 @@ namespace DG.Tweening
         internal abstract void Apply(float eased, float linear);
 
         internal float Total => m_Loops < 0 ? float.PositiveInfinity : m_Duration * m_Loops;
-        public bool IsActive() => !m_Killed;
-        public bool IsPlaying() => !m_Killed && m_Playing && !m_Complete;
-        public bool IsComplete() => m_Complete;
         public float Duration(bool includeLoops = true) => includeLoops ? Total : m_Duration;
         public float Elapsed(bool includeLoops = true) => Math.Max(0, m_Elapsed - m_Delay);
 
-        public void Kill(bool complete = false)
+        internal void KillTween(bool complete)
         {
             if (m_Killed) return;
             if (complete && !m_Complete) Goto(Total, true);
             m_Killed = true;
             m_OnKill?.Invoke();
         }
-        public void Complete() { if (!m_Killed && m_Loops >= 0) Goto(Total, true); }
-        public void Restart() { m_Elapsed = 0; m_Complete = false; m_Playing = true; if (m_Started) Apply(0, 0); }
-        public void Rewind() { m_Elapsed = 0; m_Complete = false; m_Playing = false; if (m_Started) Apply(0, 0); }
+        internal void Restart() { m_Elapsed = 0; m_Complete = false; m_Playing = true; if (m_Started) Apply(0, 0); }
+        internal void Rewind() { m_Elapsed = 0; m_Complete = false; m_Playing = false; if (m_Started) Apply(0, 0); }
 
         /// <summary>Advances the tween's own clock (its delay included).</summary>
         internal void Update(float dt)
@@ -88,7 +84,7 @@ namespace DG.Tweening
             {
                 m_Complete = true;
                 if (callbacks) m_OnComplete?.Invoke();
-                if (m_AutoKill && m_Parent == null) Kill();
+                if (m_AutoKill && m_Parent == null) KillTween(false);
             }
         }
 
@@ -107,6 +103,18 @@ namespace DG.Tweening
     }
 
     public abstract class Tweener : Tween { }
+
+    /// <summary>The control calls, which, as in DOTween, do nothing on a null tween.</summary>
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false) => t?.KillTween(complete);
+        public static void Complete(this Tween t) { if (t != null && !t.m_Killed && t.m_Loops >= 0) t.Goto(t.Total, true); }
+        public static void Restart(this Tween t) => t?.Restart();
+        public static void Rewind(this Tween t) => t?.Rewind();
+        public static bool IsActive(this Tween t) => t != null && !t.m_Killed;
+        public static bool IsPlaying(this Tween t) => t != null && !t.m_Killed && t.m_Playing && !t.m_Complete;
+        public static bool IsComplete(this Tween t) => t != null && t.m_Complete;
+    }
 
     /// <summary>A tween of one value between its start and end, through a getter and a setter.</summary>
     public class TweenerCore<T> : Tweener
@@ -132,7 +140,7 @@ namespace DG.Tweening
         internal override void Apply(float eased, float linear)
         {
             try { m_Setter(m_Lerp(m_Start, m_End, eased)); }
-            catch (NullReferenceException) { Kill(); }
+            catch (NullReferenceException) { KillTween(false); }
         }
     }
 

@@ -1,0 +1,206 @@
+using System.Linq;
+using Bone2D;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using L1 = Level1;
+using L5 = Level5;
+
+public class FrameTests : GameTest
+{
+    /// <summary>Level 1's frame with its five tools; the scissors cut the one rope, one arrow waits in the hero.</summary>
+    static LevelKit<L1.LevelPageManager, L1.GameViewController, L1.GameUIController> Level1Frame(out Transform rope)
+    {
+        var kit = new LevelKit<L1.LevelPageManager, L1.GameViewController, L1.GameUIController>();
+        rope = World.Child(kit.container, "Rope").transform;
+        rope.position = new Vector3(2, 1, 0);
+        World.Child<SpriteRenderer>(rope, "shadow");
+        World.Child<Rigidbody2D>(rope, "1");
+        World.Child<Rigidbody2D>(rope, "2");
+        var knot = kit.Target("Knot", new Vector3(2, 1, 0), rope);
+        kit.Tool("BasketTool", true);
+        var scissors = kit.Tool("ScissorlTool", false, knot);
+        World.Child<Armature>(scissors.transform, "Blades");
+        kit.Tool("ArrowTool", true);
+        kit.Tool("MedicineTool", true);
+        kit.Tool("WaterTool", true);
+        var arrow = World.Child(kit.view.mainArmature.transform, "Arrow1", typeof(CapsuleCollider2D), typeof(SpriteDrag));
+        arrow.GetComponent<CapsuleCollider2D>().enabled = false;
+        World.Child(arrow.transform, "Arrow").SetActive(false);
+        kit.view.startStory = World.Child<L1.LevelStartStory>(kit.gameView.transform, "StartStory");
+        kit.view.finishStory = World.Child<L1.LevelFinishStory>(kit.gameView.transform, "FinishStory");
+        kit.view.finishStory.mainSkAnimation = World.Child<SkeletonAnimation>(kit.gameView.transform, "Hero");
+        kit.view.useToolInOrder = true;
+        kit.Activate();
+        return kit;
+    }
+
+    [Fact]
+    public void FirstBarSlidesInAndItsToolsSendTheirClickToTheViewAndTheHandHintsShowAndHide()
+    {
+        var kit = Level1Frame(out _);
+        Assert.Equal(5, kit.ui.tools.Length);
+        Assert.Equal(new[] { "BasketTool", "ScissorlTool", "ArrowTool", "MedicineTool", "WaterTool" }, kit.view.allToolsDic.Keys);
+        Assert.Equal(5, kit.view.checkTools.Count);
+
+        kit.ui.StartCoroutine(kit.ui.ShowUI(0));
+        PlayerLoop.Run(3);
+        Assert.Equal(90, kit.ui.firstBar.anchoredPosition.x, 2);
+        Assert.Equal(-60, kit.ui.btnStore.anchoredPosition.y, 2);
+        Assert.Equal(290, kit.ui.btnToolBook.anchoredPosition.x, 2);
+        Assert.False(InputUtil.CheckMouseOnUI());
+
+        var arrowTool = kit.view.allToolsDic["ArrowTool"];
+        arrowTool.GetComponent<UGUIDrag>().OnBeginDrag(new PointerEventData(EventSystem.current));
+        var arrow = kit.view.mainArmature.transform.Find("Arrow1");
+        Assert.True(arrow.GetComponent<CapsuleCollider2D>().enabled);
+        Assert.True(arrow.Find("Arrow").gameObject.activeSelf);
+        Assert.False(arrowTool.drager.isDragging);
+
+        kit.ui.ShowHandTip(Vector3.zero, new Vector3(3, 0, 0));
+        PlayerLoop.Run(0.5f);
+        Assert.True(kit.ui.handTip.gameObject.activeSelf);
+        Assert.True(kit.ui.handTip.position.x > 0);
+        kit.ui.HideHandTip();
+        Assert.False(kit.ui.handTip.gameObject.activeSelf);
+        kit.ui.ShowHandClickTip(new Vector3(1, 1, 0));
+        Assert.True(kit.ui.handClickTip.gameObject.activeSelf);
+        kit.ui.HideHandClickTip();
+        Assert.False(kit.ui.handClickTip.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ToolStepRunsItsHandlerThenEveryCheckedToolDoneEndsTheLevel()
+    {
+        var kit = Level1Frame(out var rope);
+        var view = kit.view;
+        var heard = World.Events("event_hide_progress_indicator");
+        view.ContainerFinish(true);
+        PlayerLoop.Run(0.5f);
+        Assert.True(kit.ui.ToolBookDic[view.allToolsDic["BasketTool"].gameObject]);
+        Assert.True(view.allToolsDic["ScissorlTool"].GetComponent<UIToolCompleteCheck>().touchEnable);
+
+        var scissors = (CollisionTriggerTool)view.allToolsDic["ScissorlTool"];
+        var home = scissors.transform.position;
+        kit.Drag(scissors, rope.position, release: false);
+        Assert.False(rope.Find("Knot/Arrow").gameObject.activeSelf);
+        PlayerLoop.Run(0.3f);
+        Assert.Equal(rope.position, scissors.transform.position);
+        Assert.Equal("work", scissors.GetComponentInChildren<Armature>().currentAnimation);
+        scissors.drager.OnEndDrag(new PointerEventData(EventSystem.current));
+        PlayerLoop.Run(1.5f);
+        Assert.Equal(home, scissors.transform.position);
+        Assert.True(rope.Find("1").GetComponent<Rigidbody2D>().simulated);
+        Assert.True(rope.Find("Knot") == null);
+        Assert.Equal(0, scissors.targetColliderCount);
+        Assert.True(kit.ui.ToolBookDic[scissors.gameObject]);
+        var arrowCheck = view.allToolsDic["ArrowTool"].GetComponent<UIToolCompleteCheck>();
+        Assert.True(arrowCheck.touchEnable && arrowCheck.CouldUse);
+        Assert.False(BaseGameViewController.AllToolDone);
+
+        foreach (var name in new[] { "MedicineTool", "WaterTool" })
+            view.checkTools.Remove(view.allToolsDic[name].GetComponent<UIToolCompleteCheck>());
+        view.OnArrowDrop(view.mainArmature.transform.Find("Arrow1").gameObject);
+        PlayerLoop.Run(1);
+        Assert.True(BaseGameViewController.AllToolDone);
+        Assert.False(arrowCheck.touchEnable);
+        Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MapPage", 6));
+        Assert.Equal(2, UnlockManager.instance.GetUnlockMapLevel());
+        Assert.Equal(2, UnlockManager.currentLv);
+    }
+
+    [Fact]
+    public void SecondBarOpensItsChoicesSendsTheChoiceAndTheConfirmation()
+    {
+        var kit = new LevelKit<L5.LevelPageManager, L5.GameViewController, L5.GameUIController>();
+        World.Child(kit.container, "bottleGroup");
+        var table = World.Child<Slot>(kit.container, "TableCloth");
+        kit.view.tableTouch = World.Child<SpriteTouch>(table.transform, "Touch");
+        kit.view.TableStyle = World.Child<Slot>(kit.container, "TableStyle");
+        for (int i = 0; i < 3; i++) World.Child(kit.view.TableStyle.transform, "Style" + i);
+        kit.Tool("TableTool", false);
+        kit.Tool("FireTool", true);
+        var group = kit.Choices("TableIcons", 3);
+        kit.Activate();
+        Assert.False(group.gameObject.activeSelf);
+
+        kit.ui.ShowSecondBar(0);
+        PlayerLoop.Run(2.5f);
+        Assert.True(group.gameObject.activeSelf);
+        Assert.Same(kit.ui.m_SecondContent, group.transform.parent);
+        Assert.Equal(90, kit.ui.secondBar.anchoredPosition.x, 2);
+        Assert.False(kit.ui.firstBar.gameObject.activeSelf);
+
+        group.transform.GetChild(2).GetComponent<Toggle>().OnPointerClick(new PointerEventData(EventSystem.current));
+        Assert.Equal(2, kit.view.TableStyle.displayIndex);
+        Assert.Equal(-1, table.displayIndex);
+
+        kit.ui.secondBar.Find("CloseBtn").GetComponent<UITouchScale>().OnPointerClick(new PointerEventData(EventSystem.current));
+        PlayerLoop.Run(2);
+        Assert.False(kit.ui.secondBar.gameObject.activeSelf);
+        Assert.True(kit.ui.firstBar.gameObject.activeSelf);
+        Assert.True(kit.ui.ToolBookDic[kit.view.allToolsDic["TableTool"].gameObject]);
+    }
+
+    [Fact]
+    public void ToolBookShowsATickForEachToolDone()
+    {
+        var kit = Level1Frame(out _);
+        var book = World.Prefab("ToolBookPopup", typeof(RectTransform), typeof(ToolBookController)).GetComponent<ToolBookController>();
+        book.container = World.Child<RectTransform>(book.transform, "Container");
+        for (int i = 0; i < 5; i++)
+        {
+            var item = World.Child<ToolBookItem>(book.container, "Item" + i);
+            item.ToolIcon = World.Image(item.transform, "Icon");
+            item.Hook = World.Image(item.transform, "Hook");
+            item.Hook.gameObject.SetActive(false);
+        }
+        kit.view.ContainerFinish(true);
+        PlayerLoop.Run(0.5f);
+
+        kit.ui.ShowBookPopup();
+        Assert.False(kit.ui.couldShowBook);
+        PlayerLoop.Run(1.5f);
+        var opened = Object.FindObjectOfType<ToolBookController>();
+        var items = opened.GetComponentsInChildren<ToolBookItem>(true);
+        Assert.Same(kit.ui.BookIcons[0], items[0].ToolIcon.sprite);
+        Assert.Equal(new[] { true, false, false, false, false }, items.Select(i => i.Hook.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void CompletionCheckShakesWhenLockedClicksAsAClickToolAndRecordsCompletion()
+    {
+        World.Canvas();
+        var go = World.Child(null, "Tool", typeof(Image), typeof(UGUIDrag));
+        var check = go.AddComponent<UIToolCompleteCheck>();
+        int clicks = 0;
+        check.OnClickToolClick.AddListener(() => clicks++);
+        PlayerLoop.Step();
+        var drag = go.GetComponent<UGUIDrag>();
+        var rect = go.GetComponent<RectTransform>();
+
+        check.SetTouchEnable(false);
+        drag.OnBeginDrag(new PointerEventData(EventSystem.current));
+        Assert.False(drag.isDragging);
+        PlayerLoop.Run(0.2f);
+        Assert.NotEqual(Vector2.zero, rect.anchoredPosition);
+        PlayerLoop.Run(0.5f);
+        Assert.Equal(Vector2.zero, rect.anchoredPosition);
+
+        check.SetTouchEnable(true);
+        check.clickTool = true;
+        drag.OnBeginDrag(new PointerEventData(EventSystem.current));
+        Assert.Equal(1, clicks);
+        Assert.False(drag.isDragging);
+        check.clickTool = false;
+        drag.OnBeginDrag(new PointerEventData(EventSystem.current));
+        Assert.True(drag.isDragging);
+
+        Assert.False(check.Complete || check.CouldUse);
+        check.SetComplete();
+        Assert.True(check.Complete && check.CouldUse);
+    }
+}
