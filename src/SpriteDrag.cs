@@ -3,10 +3,10 @@ using UnityEngine;
 using DG.Tweening;
 
 /// <summary>
-/// Drags a world-space sprite that has a collider. While dragging it tells its own object, through
-/// onHoverMethodName, which colliders lie under the trigger point, and through onHoverOutMethodName
-/// when none do any more; on release it sends onDropMethodName with the colliders under it, then
-/// tweens back home unless the drag was paused.
+/// Drags a world-space sprite that has a collider. While dragging it tells its own object each
+/// frame, through onHoverMethodName, which colliders lie under the trigger point, or through
+/// onHoverOutMethodName that none do; on release it sends onDropMethodName with the colliders
+/// under it, then tweens back home unless the drag was paused.
 /// </summary>
 public class SpriteDrag : MonoBehaviour
 {
@@ -40,7 +40,6 @@ public class SpriteDrag : MonoBehaviour
     Vector3 m_offset;
     bool m_dragging;
     bool m_paused;
-    bool m_hovering;
 
     void Start()
     {
@@ -95,12 +94,11 @@ public class SpriteDrag : MonoBehaviour
             Collider2D[] hovered = Overlapped();
             if (hovered.Length > 0)
             {
-                m_hovering = true;
                 SendMessage(onHoverMethodName, hovered, SendMessageOptions.DontRequireReceiver);
             }
             else
             {
-                HoverOut();
+                SendMessage(onHoverOutMethodName, SendMessageOptions.DontRequireReceiver);
             }
         }
     }
@@ -112,7 +110,6 @@ public class SpriteDrag : MonoBehaviour
             return;
         }
         m_dragging = false;
-        HoverOut();
         SendMessage(onDropMethodName, Overlapped(), SendMessageOptions.DontRequireReceiver);
         if (OnEndDragAction != null)
         {
@@ -132,18 +129,6 @@ public class SpriteDrag : MonoBehaviour
         return Array.FindAll(Physics2D.OverlapPointAll(Trigger.position), c => !c.transform.IsChildOf(dragTarget) && !c.transform.IsChildOf(transform));
     }
 
-    void HoverOut()
-    {
-        if (m_hovering)
-        {
-            m_hovering = false;
-            if (sendHoverEvent)
-            {
-                SendMessage(onHoverOutMethodName, SendMessageOptions.DontRequireReceiver);
-            }
-        }
-    }
-
     /// <summary>
     /// Stops following the pointer and leaves the sprite where it is, with no return.
     /// </summary>
@@ -151,7 +136,6 @@ public class SpriteDrag : MonoBehaviour
     {
         m_dragging = false;
         m_paused = true;
-        m_hovering = false;
         dragTarget.DOKill();
     }
 
@@ -163,7 +147,6 @@ public class SpriteDrag : MonoBehaviour
         if (m_dragging)
         {
             m_dragging = false;
-            HoverOut();
             if (OnEndDragAction != null)
             {
                 OnEndDragAction(this);

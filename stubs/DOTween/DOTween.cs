@@ -27,7 +27,8 @@ namespace DG.Tweening
             {
                 if (t.m_Killed) { s_Tweens.Remove(t); continue; }
                 if (t.target is UnityEngine.Object o && o == null) { t.m_Killed = true; s_Tweens.Remove(t); continue; }
-                t.Update(t.m_Unscaled ? Time.unscaledDeltaTime : Time.deltaTime);
+                try { t.Update(t.m_Unscaled ? Time.unscaledDeltaTime : Time.deltaTime); }
+                catch (Exception e) { Debug.LogException(e); t.m_Killed = true; }
             }
         }
 

@@ -70,7 +70,7 @@ namespace DG.Tweening
             {
                 m_Started = true;
                 Startup();
-                if (callbacks) m_OnStart?.Invoke();
+                if (callbacks) Safe(m_OnStart);
             }
             bool done = t >= Total;
             float d = Math.Max(m_Duration, 1e-6f);
@@ -79,16 +79,23 @@ namespace DG.Tweening
             if (m_Duration <= 0) local = 1;
             if (m_LoopType == LoopType.Yoyo && loop % 2 == 1) local = 1 - local;
             Apply(EaseCurve.Evaluate(m_Ease, local), local);
-            if (callbacks) m_OnUpdate?.Invoke();
+            if (callbacks) Safe(m_OnUpdate);
             if (done && !m_Complete)
             {
                 m_Complete = true;
-                if (callbacks) m_OnComplete?.Invoke();
+                if (callbacks) Safe(m_OnComplete);
                 if (m_AutoKill && m_Parent == null) KillTween(false);
             }
         }
 
         internal void ResetForLoop() { m_Complete = false; }
+
+        /// <summary>As DOTween's safe mode does, a failing callback is logged and the tween goes on.</summary>
+        internal static void Safe(TweenCallback callback)
+        {
+            try { callback?.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
 
         /// <summary>Waits until the tween completes or is killed.</summary>
         public YieldInstruction WaitForCompletion() => new WaitForTween(this);
@@ -194,7 +201,7 @@ namespace DG.Tweening
                 var (at, tween, cb) = m_Items[i];
                 float lt = t - at;
                 if (lt < 0) continue;
-                if (cb != null) { if (m_Fired.Add(i)) cb(); continue; }
+                if (cb != null) { if (m_Fired.Add(i)) Safe(cb); continue; }
                 if (tween.m_Killed) continue;
                 lt -= tween.m_Delay;
                 if (lt < 0) continue;

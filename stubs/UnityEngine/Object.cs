@@ -184,7 +184,7 @@ namespace UnityEngine
             bool received = false;
             foreach (var c in m_Components.OfType<MonoBehaviour>().ToArray())
             {
-                var m = Lifecycle.FindMethod(c.GetType(), methodName);
+                var m = Lifecycle.FindMethod(c.GetType(), methodName, value);
                 if (m == null || c.m_Destroyed) continue;
                 received = true;
                 Lifecycle.Call(c, m, value);
@@ -292,14 +292,28 @@ namespace UnityEngine
         internal static MethodInfo FindMethod(Type type, string name)
         {
             if (s_Methods.TryGetValue((type, name), out var m)) return m;
-            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethodDefinition)
-                    .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
-                if (m != null) break;
-            }
+            m = Candidates(type, name).OrderBy(x => x.GetParameters().Length).FirstOrDefault();
             return s_Methods[(type, name)] = m;
+        }
+
+        /// <summary>The method of that name that takes the value, else one that takes nothing, as SendMessage picks.</summary>
+        internal static MethodInfo FindMethod(Type type, string name, object value)
+        {
+            if (value == null) return FindMethod(type, name);
+            var all = Candidates(type, name).ToList();
+            return all.FirstOrDefault(x => x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(value))
+                ?? all.FirstOrDefault(x => x.GetParameters().Length == 0);
+        }
+
+        static IEnumerable<MethodInfo> Candidates(Type type, string name)
+        {
+            var found = new List<MethodInfo>();
+            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition
+                        && !found.Any(f => f.GetParameters().Select(p => p.ParameterType).SequenceEqual(m.GetParameters().Select(p => p.ParameterType))))
+                        found.Add(m);
+            return found;
         }
 
         internal static object Call(Component target, MethodInfo m, object arg = null)
