@@ -69,12 +69,11 @@ public class FoamGroupTool : BaseTool
     }
 
     /// <summary>
-    /// Checks for FoamTool but casts to FoamGroupTool, so for a FoamTool the cast is null and the
-    /// sprite is left as it is.
+    /// Resets the current tool when it is a FoamGroupTool and puts its default icon back.
     /// </summary>
     public static void DisableCurrentFoamTool()
     {
-        if (BaseTool.currentTool != null && BaseTool.currentTool is FoamTool)
+        if (BaseTool.currentTool != null && BaseTool.currentTool is FoamGroupTool)
         {
             BaseTool.currentTool.ResetAnim();
 
@@ -116,7 +115,7 @@ public class FoamGroupTool : BaseTool
                 RemoveFoarmAnim(foamAddContainer.GetChild(i));
             }
 
-            if (BaseTool.currentTool != null && BaseTool.currentTool is FoamTool)
+            if (BaseTool.currentTool != null && BaseTool.currentTool is FoamGroupTool)
             {
                 BaseTool.currentTool = null;
             }

@@ -215,8 +215,8 @@ public class FoamTool : BaseTool
                 && Vector2.Distance(mouseFoamPos, foamPos) < radius)
             {
                 // Random.Range(0,100) gives 0 to 99; with removeRate 80 it succeeds when the value
-                // is above 20, 79 in 100. Foam that survives can be caught on a later frame.
-                bool remove = Random.Range(0, 100) > 100 - removeRate;
+                // is 20 or more, 80 in 100. Foam that survives can be caught on a later frame.
+                bool remove = Random.Range(0, 100) >= 100 - removeRate;
                 if (remove)
                 {
                     RemoveFoarmAnim(foamsDictionary[key]);

@@ -18,6 +18,8 @@ public abstract class GameTest
         UnlockManager.no_ads = "no_ads";
         Loading.current = null;
         PluginManager.netAvailable = true;
+        Screen.width = 1334;
+        Screen.height = 750;
         typeof(PluginManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         ((System.Collections.IDictionary)typeof(Messenger).GetField("m_events", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
