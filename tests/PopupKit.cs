@@ -1,0 +1,69 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>Builds the pieces that the mini-task popup prefabs hold: drag tools and their targets.</summary>
+public static class PopupKit
+{
+    static Sprite s_Sprite;
+    public static Sprite AnySprite => s_Sprite != null ? s_Sprite : s_Sprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
+
+    /// <summary>A popup prefab root with its container, placed at its Resources path.</summary>
+    public static T Popup<T>(string path) where T : BasePopUp
+    {
+        var popup = World.Prefab(path, typeof(RectTransform), typeof(T)).GetComponent<T>();
+        popup.container = World.Child<RectTransform>(popup.transform, "Container");
+        return popup;
+    }
+
+    /// <summary>A target collider at a point, under a parent that carries the given component.</summary>
+    public static Transform Target(Transform parent, string name, Vector3 position, System.Type holder = null)
+    {
+        var slot = holder != null ? World.Child(parent, name, holder) : World.Child(parent, name, typeof(RectTransform));
+        slot.transform.localPosition = position;
+        var target = World.Child(slot.transform, "Target", typeof(BoxCollider2D));
+        World.Child(target.transform, "Arrow");
+        return target.transform;
+    }
+
+    /// <summary>A drag tool at a point, hovering over the given targets.</summary>
+    public static CollisionTriggerTool Tool(Transform parent, string name, Vector3 position, params Transform[] targets)
+    {
+        var go = World.Child(parent, name, typeof(RectTransform), typeof(Image), typeof(UGUIDrag));
+        go.transform.localPosition = position;
+        go.GetComponent<Image>().sprite = AnySprite;
+        var tool = go.AddComponent<CollisionTriggerTool>();
+        tool.colliders = System.Array.ConvertAll(targets, t => t.GetComponent<Collider2D>());
+        return tool;
+    }
+
+    /// <summary>Wires each drag tool under the popup (whose name starts so) to its handler, as the prefab's inspector events do.</summary>
+    public static void Wire(Component popup, System.Action<CollisionTriggerTool> handler, string namePrefix = "")
+    {
+        foreach (var tool in popup.GetComponentsInChildren<CollisionTriggerTool>(true))
+        {
+            if (!tool.name.StartsWith(namePrefix)) continue;
+            var t = tool;
+            t.onHoverCollisionsEvt.AddListener(() => handler(t));
+        }
+    }
+
+    /// <summary>Drags a tool onto a world point in frames, holding it there for the given extra frames.</summary>
+    public static void Drag(Component tool, Vector3 to, int hold = 0, bool release = true)
+    {
+        var drag = tool.GetComponent<UGUIDrag>();
+        var from = tool.transform.position;
+        PointerData At(Vector3 w) => new PointerData(w);
+        drag.OnBeginDrag(At(from));
+        for (int i = 1; i <= 5 + hold; i++)
+        {
+            drag.OnDrag(At(Vector3.Lerp(from, to, Mathf.Min(1, i / 5f)) + new Vector3(0, (i % 2) * 0.01f, 0)));
+            PlayerLoop.Step();
+        }
+        if (release) drag.OnEndDrag(At(to));
+    }
+
+    class PointerData : UnityEngine.EventSystems.PointerEventData
+    {
+        public PointerData(Vector3 world) : base(UnityEngine.EventSystems.EventSystem.current) { position = Camera.main.WorldToScreenPoint(world); }
+    }
+}
