@@ -30,26 +30,7 @@ public class Level1Tests : GameTest
         for (int i = 0; i < 5; i++)
             PopupKit.Tool(container.container, "Item" + i, new Vector3(-3, i - 2, 0), PopupKit.Target(container.container, "Slot" + i, new Vector3(3, i - 2, 0), typeof(Image)));
 
-        var medicine = PopupKit.Popup<MadicineController>("MadicinePopup");
-        var c = medicine.container;
-        medicine.Mask = World.Child(c, "Mask");
-        medicine.Basket = World.Child(c, "Basket").transform;
-        medicine.handUITip = World.Child<RectTransform>(c, "Hand");
-        medicine.doneParticle = World.Child<ParticleSystem>(c, "Done");
-        medicine.madicineParticle = World.Child<ParticleSystem>(c, "Dust");
-        medicine.UsedMadicine = World.Child(c, "Used").transform;
-        medicine.madicines = new Image[3];
-        for (int i = 0; i < 3; i++)
-        {
-            World.Image(medicine.UsedMadicine, "Used" + i);
-            medicine.madicines[i] = World.Image(c, "Herb" + i);
-            PopupKit.Tool(c, "Herb" + i, new Vector3(-3, i, 0), PopupKit.Target(c, "Spot" + i, new Vector3(3, i, 0), typeof(Image)));
-        }
-        var mortar = PopupKit.Target(c, "Mortar", new Vector3(0, -2, 0), typeof(Image));
-        mortar.parent.GetComponent<Image>().color = Color.clear;
-        var pestle = PopupKit.Tool(c, "Pestle", new Vector3(-3, -2, 0), mortar);
-        medicine.PestleTool = pestle.gameObject.AddComponent<UIToolCompleteCheck>();
-        medicine.PestleTool.touchEnable = false;
+        PopupKit.Medicine<MadicineController>("MadicinePopup");
 
         var water = PopupKit.Popup<WaterController>("WaterPopup");
         water.handUITip = World.Child<RectTransform>(water.container, "Hand");
@@ -156,17 +137,7 @@ public class Level1Tests : GameTest
         Click(medicineTool);
         PlayerLoop.Run(2.5f);
         var medicine = Object.FindObjectOfType<MadicineController>();
-        PopupKit.Wire(medicine, medicine.OnMadicineHover, "Herb");
-        PopupKit.Wire(medicine, medicine.OnPestleHover, "Pestle");
-        foreach (var herb in medicine.GetComponentsInChildren<CollisionTriggerTool>().Where(t => t.name != "Pestle"))
-        {
-            PopupKit.Drag(herb, herb.colliders[0].transform.position, release: false);
-            PlayerLoop.Run(1.2f);
-        }
-        Assert.True(medicine.PestleTool.touchEnable);
-        var pestle = medicine.PestleTool.GetComponent<CollisionTriggerTool>();
-        PopupKit.Drag(pestle, pestle.colliders[0].transform.position, hold: 205, release: false);
-        PlayerLoop.Run(3);
+        PopupKit.GrindMedicine(medicine, medicine.OnMadicineHover, medicine.OnPestleHover);
         Assert.True(medicine == null);
         Assert.False(medicineTool.GetComponent<UIToolCompleteCheck>().clickTool);
         PlayerLoop.Run(0.5f);

@@ -62,6 +62,51 @@ public static class PopupKit
         if (release) drag.OnEndDrag(At(to));
     }
 
+    /// <summary>Sets a public field by name, for the popups whose prefabs hold the same fields on different classes.</summary>
+    public static void Set(object target, string field, object value) => target.GetType().GetField(field).SetValue(target, value);
+
+    /// <summary>The medicine popup: three herbs into the basket, then the pestle over the mortar.</summary>
+    public static void Medicine<T>(string path) where T : BasePopUp
+    {
+        var popup = Popup<T>(path);
+        var c = popup.container;
+        Set(popup, "Mask", World.Child(c, "Mask"));
+        Set(popup, "Basket", World.Child(c, "Basket").transform);
+        Set(popup, "handUITip", World.Child<RectTransform>(c, "Hand"));
+        Set(popup, "doneParticle", World.Child<ParticleSystem>(c, "Done"));
+        Set(popup, "madicineParticle", World.Child<ParticleSystem>(c, "Dust"));
+        var used = World.Child(c, "Used").transform;
+        Set(popup, "UsedMadicine", used);
+        var herbs = new Image[3];
+        for (int i = 0; i < 3; i++)
+        {
+            World.Image(used, "Used" + i);
+            herbs[i] = World.Image(c, "HerbIcon" + i);
+            Tool(c, "Herb" + i, new Vector3(-3, i, 0), Target(c, "Spot" + i, new Vector3(3, i, 0), typeof(Image)));
+        }
+        Set(popup, "madicines", herbs);
+        var mortar = Target(c, "Mortar", new Vector3(0, -2, 0), typeof(Image));
+        mortar.parent.GetComponent<Image>().color = Color.clear;
+        var pestle = Tool(c, "Pestle", new Vector3(-3, -2, 0), mortar).gameObject.AddComponent<UIToolCompleteCheck>();
+        pestle.touchEnable = false;
+        Set(popup, "PestleTool", pestle);
+    }
+
+    /// <summary>Plays the open medicine popup: the herbs, then the pestle until the medicine is ground.</summary>
+    public static void GrindMedicine(BasePopUp popup, System.Action<CollisionTriggerTool> onHerb, System.Action<CollisionTriggerTool> onPestle)
+    {
+        Wire(popup, onHerb, "Herb");
+        Wire(popup, onPestle, "Pestle");
+        foreach (var herb in System.Linq.Enumerable.Where(popup.GetComponentsInChildren<CollisionTriggerTool>(), t => t.name.StartsWith("Herb")))
+        {
+            Drag(herb, herb.colliders[0].transform.position, release: false);
+            PlayerLoop.Run(1.2f);
+        }
+        var pestle = popup.transform.Find("Container/Pestle").GetComponent<CollisionTriggerTool>();
+        Drag(pestle, pestle.colliders[0].transform.position, hold: 205, release: false);
+        PlayerLoop.Run(3);
+    }
+
     class PointerData : UnityEngine.EventSystems.PointerEventData
     {
         public PointerData(Vector3 world) : base(UnityEngine.EventSystems.EventSystem.current) { position = Camera.main.WorldToScreenPoint(world); }
