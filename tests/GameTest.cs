@@ -9,6 +9,7 @@ public abstract class GameTest
     protected GameTest()
     {
         PlayerLoop.Reset();
+        Random.InitState(1);
         PlayerPrefs.DeleteAll();
         PlayerPrefs.Reload();
         UnlockManager.currentLv = 1;

@@ -29,7 +29,9 @@ public class Level3Tests : GameTest
         sickle.doneParticle = World.Child<ParticleSystem>(c, "Done");
         for (int i = 0; i < 9; i++)
         {
-            var herb = PopupKit.Target(sickle.MadicineGroup, "Herb" + i, new Vector3(i - 4, 2, 0), typeof(Image)).parent;
+            var herbTarget = PopupKit.Target(sickle.MadicineGroup, "Herb" + i, new Vector3(i * 1.2f - 4.8f, 2, 0), typeof(Image));
+            herbTarget.GetComponent<BoxCollider2D>().size = new Vector2(0.6f, 0.6f);
+            var herb = herbTarget.parent;
             herb.GetComponent<Image>().sprite = PopupKit.AnySprite;
             World.Child<ParticleSystem>(herb, "Glow");
         }
@@ -82,6 +84,7 @@ public class Level3Tests : GameTest
     [Fact]
     public void Level3UnlocksThenPlaysSickleMedicineTipWaterAndHouseToLevelComplete()
     {
+        Random.InitState(3);
         Popups3();
         Prefabs.Store("MiniIapPopup", IapPopUp.IapShopType.Full_Level);
         Prefabs.SceneLock();
