@@ -12,14 +12,6 @@ public class Level1Tests : GameTest
 {
     static void Click(Component tool) => tool.GetComponent<UGUIDrag>().OnBeginDrag(new PointerEventData(EventSystem.current));
 
-    static void Tap(Component target)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
-        Input.SetMouseButton(0, true);
-        PlayerLoop.Step();
-        Input.SetMouseButton(0, false);
-        PlayerLoop.Step();
-    }
 
     static void Prefabs1()
     {
@@ -97,7 +89,7 @@ public class Level1Tests : GameTest
         Assert.True(kit.gameView.activeSelf);
         Assert.True(World.Playing("water"));
         Assert.True(view.GrassTouchs.All(g => g.touchEnable));
-        foreach (var grass in view.GrassTouchs) Tap(grass);
+        foreach (var grass in view.GrassTouchs) World.Tap(grass);
         Assert.True(PlayerLoop.RunUntil(() => story == null, 3));
         Assert.Equal(Color.clear, view.GrassTouchs[0].GetComponentInParent<Slot>().color);
         Assert.False(World.Playing("water"));

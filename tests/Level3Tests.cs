@@ -11,12 +11,6 @@ public class Level3Tests : GameTest
 {
     static void Click(Component tool) => tool.GetComponent<UGUIDrag>().OnBeginDrag(new PointerEventData(EventSystem.current));
 
-    static void Mouse(Vector3 world, bool? pressed = null)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-        if (pressed.HasValue) Input.SetMouseButton(0, pressed.Value);
-        PlayerLoop.Step();
-    }
 
     static void Popups3()
     {
@@ -168,9 +162,9 @@ public class Level3Tests : GameTest
         Assert.True(view.TipTool1.GetComponent<PolygonCollider2D>().enabled);
         foreach (var (tip, target) in new[] { (view.TipTool1, tipTarget1), (view.TipTool2, tipTarget2) })
         {
-            Mouse(tip.transform.position, true);
-            Mouse(target.position);
-            Mouse(target.position, false);
+            World.Mouse(tip.transform.position, true);
+            World.Mouse(target.position);
+            World.Mouse(target.position, false);
             PlayerLoop.Run(0.5f);
         }
         Assert.Equal(0, tipSlot.displayIndex);
@@ -184,8 +178,8 @@ public class Level3Tests : GameTest
         PopupKit.Drag(cup.ScikleTool, cup.ScikleTool.colliders[0].transform.position, release: false);
         PlayerLoop.Run(5.5f);
         Assert.True(cup.CupTouch.touchEnable);
-        Mouse(cup.CupTouch.transform.position, true);
-        Mouse(cup.CupTouch.transform.position, false);
+        World.Mouse(cup.CupTouch.transform.position, true);
+        World.Mouse(cup.CupTouch.transform.position, false);
         PlayerLoop.Run(4);
         Assert.True(cup == null);
         Assert.True(waterTool.transform.Find("Tool").gameObject.activeSelf);

@@ -29,14 +29,6 @@ public class Level4Tests : GameTest
         drag.OnEndDrag(At(from));
     }
 
-    static void Tap(Component target)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
-        Input.SetMouseButton(0, true);
-        PlayerLoop.Step();
-        Input.SetMouseButton(0, false);
-        PlayerLoop.Step();
-    }
 
     static Armature ArmatureWithRegions(Transform parent, string path)
     {
@@ -157,7 +149,7 @@ public class Level4Tests : GameTest
         Assert.Equal(-60, view.btnStore.anchoredPosition.y, 2);
         Assert.True(paintTouch.touchEnable);
 
-        Tap(paintTouch);
+        World.Tap(paintTouch);
         PlayerLoop.Run(1.2f);
         Assert.Equal(1, painting.localScale.y, 3);
         Assert.Equal(140, ((RectTransform)pen.transform).anchoredPosition.x, 2);
@@ -189,7 +181,7 @@ public class Level4Tests : GameTest
         DragPath(view.FrameTool, view.FrameTool.colliders[0].transform.position);
         PlayerLoop.Run(1.5f);
         Assert.Equal(Color.white, photoframe.color);
-        Tap(view.FinishPaintTouch);
+        World.Tap(view.FinishPaintTouch);
         PlayerLoop.Run(1.2f);
         foreach (var hole in holes)
         {
@@ -206,7 +198,7 @@ public class Level4Tests : GameTest
         }
         Assert.False(c.Find("NailSlot3/nial").gameObject.activeSelf);
         Assert.True(view.NailTouch.touchEnable);
-        Tap(view.NailTouch);
+        World.Tap(view.NailTouch);
         PlayerLoop.Run(1.2f);
         Assert.True(picture.GetComponent<BoxCollider2D>().enabled);
 

@@ -24,12 +24,6 @@ public class PaintTests : GameTest
         drag.OnEndDrag(At(to));
     }
 
-    static void Mouse(Vector3 world, bool? pressed = null)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-        if (pressed.HasValue) Input.SetMouseButton(0, pressed.Value);
-        PlayerLoop.Step();
-    }
 
     static ScribbleCheckData Line(float fromX, float toX, int count, float gridPixels = 30)
     {
@@ -124,11 +118,11 @@ public class PaintTests : GameTest
         crayon.SetActive(true);
         PlayerLoop.Step();
 
-        Mouse(new Vector3(-2, 0, 0), true);
-        for (int i = 1; i <= 20; i++) Mouse(new Vector3(-2 + 4f * i / 20, 0, 0));
+        World.Mouse(new Vector3(-2, 0, 0), true);
+        for (int i = 1; i <= 20; i++) World.Mouse(new Vector3(-2 + 4f * i / 20, 0, 0));
         Assert.True(complete);
         Assert.True(progress.Count > 3 && progress.Last() > progress.First());
-        Mouse(new Vector3(2, 0, 0), false);
+        World.Mouse(new Vector3(2, 0, 0), false);
         PlayerLoop.Run(0.5f);
         Assert.True(new Vector3(-2, 0, -1) == crayon.transform.position);
     }
@@ -254,16 +248,16 @@ public class PaintTests : GameTest
         hose.SetActive(true);
         PlayerLoop.Step();
 
-        Mouse(new Vector3(-2.5f, 0, 0), true);
-        for (int i = 1; i <= 10; i++) Mouse(new Vector3(-2.5f + 5f * i / 10, 0, 0));
-        Mouse(new Vector3(2.5f, 0, 0), false);
+        World.Mouse(new Vector3(-2.5f, 0, 0), true);
+        for (int i = 1; i <= 10; i++) World.Mouse(new Vector3(-2.5f + 5f * i / 10, 0, 0));
+        World.Mouse(new Vector3(2.5f, 0, 0), false);
         PlayerLoop.Run(0.5f);
         Assert.True(foamed);
         Assert.False(foam.IsCleanOver());
 
-        Mouse(new Vector3(-2.5f, -1, 0), true);
-        for (int i = 1; i <= 10; i++) Mouse(new Vector3(-2.5f + 5f * i / 10, 0, 0));
-        Mouse(new Vector3(2.5f, 0, 0), false);
+        World.Mouse(new Vector3(-2.5f, -1, 0), true);
+        for (int i = 1; i <= 10; i++) World.Mouse(new Vector3(-2.5f + 5f * i / 10, 0, 0));
+        World.Mouse(new Vector3(2.5f, 0, 0), false);
         PlayerLoop.Run(0.5f);
         Assert.True(foam.IsCleanOver());
         Assert.True(washed);

@@ -7,12 +7,6 @@ using Xunit;
 
 public class ToolsTests : GameTest
 {
-    static void Mouse(Vector3 world, bool? pressed = null)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-        if (pressed.HasValue) Input.SetMouseButton(0, pressed.Value);
-        PlayerLoop.Step();
-    }
 
     static GameObject Sprite2D(string name, Vector3 position)
     {
@@ -48,23 +42,23 @@ public class ToolsTests : GameTest
         arrow.SetActive(true);
         PlayerLoop.Step();
 
-        Mouse(Vector3.zero, true);
+        World.Mouse(Vector3.zero, true);
         Assert.True(indicator.activeSelf);
-        Mouse(new Vector3(3, 0, 0));
-        Mouse(new Vector3(3.1f, 0, 0));
-        Mouse(new Vector3(1.5f, 3, 0));
-        Mouse(new Vector3(1.5f, 3.1f, 0));
-        Mouse(new Vector3(3, 0, 0));
-        Mouse(new Vector3(3, 0, 0), false);
+        World.Mouse(new Vector3(3, 0, 0));
+        World.Mouse(new Vector3(3.1f, 0, 0));
+        World.Mouse(new Vector3(1.5f, 3, 0));
+        World.Mouse(new Vector3(1.5f, 3.1f, 0));
+        World.Mouse(new Vector3(3, 0, 0));
+        World.Mouse(new Vector3(3, 0, 0), false);
         Assert.Equal(new[] { "pick", "enter Bow", "in", "exit Bow", "out", "enter Bow", "drop", "drop in Bow" }, heard);
         Assert.False(indicator.activeSelf);
         PlayerLoop.Run(0.5f);
         Assert.Equal(Vector3.zero, arrow.transform.position);
 
         heard.Clear();
-        Mouse(Vector3.zero, true);
-        Mouse(new Vector3(-3, 0, 0));
-        Mouse(new Vector3(-3, 0, 0), false);
+        World.Mouse(Vector3.zero, true);
+        World.Mouse(new Vector3(-3, 0, 0));
+        World.Mouse(new Vector3(-3, 0, 0), false);
         Assert.Equal(new[] { "pick", "out", "drop", "drop out" }, heard);
     }
 
@@ -85,13 +79,13 @@ public class ToolsTests : GameTest
         spade.SetActive(true);
         PlayerLoop.Step();
         Assert.False(hole.GetComponent<Collider2D>().enabled);
-        Mouse(Vector3.zero, true);
+        World.Mouse(Vector3.zero, true);
         Assert.True(hole.GetComponent<Collider2D>().enabled);
-        Mouse(new Vector3(3, 0, 0));
-        Mouse(new Vector3(3.1f, 0, 0));
+        World.Mouse(new Vector3(3, 0, 0));
+        World.Mouse(new Vector3(3.1f, 0, 0));
         Assert.Equal(1, hovers);
         Assert.Same(hole.GetComponent<Collider2D>(), trigger.hoverCollider2D);
-        Mouse(new Vector3(3.1f, 0, 0), false);
+        World.Mouse(new Vector3(3.1f, 0, 0), false);
         Assert.False(hole.GetComponent<Collider2D>().enabled);
 
         var zone = Sprite2D("Zone", new Vector3(0, -3, 1));
@@ -105,11 +99,11 @@ public class ToolsTests : GameTest
         dragTool.onDragMove.AddListener(() => moves++);
         sponge.SetActive(true);
         PlayerLoop.Step();
-        Mouse(new Vector3(0, -3, 0), true);
-        Mouse(new Vector3(4, -3, 0));
+        World.Mouse(new Vector3(0, -3, 0), true);
+        World.Mouse(new Vector3(4, -3, 0));
         Assert.Equal(1, sponge.transform.position.x, 3);
         Assert.True(moves > 0);
-        Mouse(new Vector3(4, -3, 0), false);
+        World.Mouse(new Vector3(4, -3, 0), false);
 
         var flower = Sprite2D("Flower", new Vector3(-4, 3, 0));
         var touch = flower.AddComponent<SpriteTouch>();
@@ -117,15 +111,15 @@ public class ToolsTests : GameTest
         touch.onDown.AddListener(() => downs++);
         var scale = flower.AddComponent<SpriteTouchScale>();
         PlayerLoop.Step();
-        Mouse(new Vector3(-4, 3, 0), true);
+        World.Mouse(new Vector3(-4, 3, 0), true);
         PlayerLoop.Run(0.2f);
         Assert.Equal(1.1f, flower.transform.localScale.x, 3);
-        Mouse(new Vector3(-4, 3, 0), false);
+        World.Mouse(new Vector3(-4, 3, 0), false);
         PlayerLoop.Run(0.2f);
         Assert.Equal(1f, flower.transform.localScale.x, 3);
         touch.touchEnable = false;
-        Mouse(new Vector3(-4, 3, 0), true);
-        Mouse(new Vector3(-4, 3, 0), false);
+        World.Mouse(new Vector3(-4, 3, 0), true);
+        World.Mouse(new Vector3(-4, 3, 0), false);
         Assert.Equal(1, downs);
     }
 
@@ -171,9 +165,9 @@ public class ToolsTests : GameTest
         gesture.OnFinished += g => finished = true;
         from.SetActive(true);
         PlayerLoop.Step();
-        Mouse(Vector3.zero, true);
-        Mouse(new Vector3(2.8f, 0, 0));
-        Mouse(new Vector3(2.9f, 0.2f, 0), false);
+        World.Mouse(Vector3.zero, true);
+        World.Mouse(new Vector3(2.8f, 0, 0));
+        World.Mouse(new Vector3(2.9f, 0.2f, 0), false);
         PlayerLoop.Run(0.6f);
         Assert.True(finished);
         Assert.True(to.transform.position == from.transform.position);
@@ -188,17 +182,17 @@ public class ToolsTests : GameTest
         bool lineDone = false;
         pen.OnFinished += () => lineDone = true;
         PlayerLoop.Step();
-        Mouse(Vector3.zero);
+        World.Mouse(Vector3.zero);
         pen.OnDown();
-        Mouse(new Vector3(2, 1, 0));
+        World.Mouse(new Vector3(2, 1, 0));
         pen.OnMove();
         Assert.True(new Vector3(2, 0, 0) == pen.transform.localPosition);
-        Mouse(new Vector3(1, 0, 0));
+        World.Mouse(new Vector3(1, 0, 0));
         pen.OnMove();
         Assert.True(new Vector3(2, 0, 0) == pen.transform.localPosition);
         PlayerLoop.Step();
         Assert.Equal(2, mask.maskSize.x, 3);
-        Mouse(new Vector3(2.9f, 0, 0));
+        World.Mouse(new Vector3(2.9f, 0, 0));
         pen.OnMove();
         Assert.True(lineDone);
     }

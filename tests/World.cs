@@ -89,6 +89,21 @@ public static class World
         return heard;
     }
 
+    /// <summary>Moves the mouse to a world point, pressing or releasing its button, for one frame.</summary>
+    public static void Mouse(Vector3 world, bool? pressed = null)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+        if (pressed.HasValue) Input.SetMouseButton(0, pressed.Value);
+        PlayerLoop.Step();
+    }
+
+    /// <summary>A tap on a sprite with a collider.</summary>
+    public static void Tap(Component target)
+    {
+        Mouse(target.transform.position, true);
+        Mouse(target.transform.position, false);
+    }
+
     public static Image Image(Transform parent, string name) => Child<Image>(parent, name);
     public static Text Text(Transform parent, string name) => Child<Text>(parent, name);
 }
