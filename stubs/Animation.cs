@@ -1,6 +1,6 @@
 // Stand-ins for the animation runtimes (not here): Spine's SkeletonAnimation and the Bone2D armature.
 // They record the animation set on each track; an armature clip plays for a fixed stand-in length on
-// the clock and then calls its callback; a slot shows the display child at its index.
+// the clock and then calls its callback; a slot shows the display child (a child that draws) at its index.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -66,7 +66,10 @@ namespace Bone2D
             set
             {
                 m_DisplayIndex = value;
-                for (int i = 0; i < transform.childCount; i++) transform.GetChild(i).gameObject.SetActive(i == value);
+                int index = 0;
+                foreach (Transform child in transform)
+                    if (child.GetComponent<Renderer>() != null || child.GetComponent<UnityEngine.UI.Graphic>() != null)
+                        child.gameObject.SetActive(index++ == value);
             }
         }
     }

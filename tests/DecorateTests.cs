@@ -20,7 +20,7 @@ public class DecorateTests : GameTest
     static Slot Slot(Transform parent, string name)
     {
         var slot = World.Child<Slot>(parent, name);
-        for (int i = 0; i < 3; i++) World.Child(slot.transform, name + i);
+        for (int i = 0; i < 3; i++) World.Child(slot.transform, name + i, typeof(SpriteRenderer));
         return slot;
     }
 

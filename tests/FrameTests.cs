@@ -120,7 +120,7 @@ public class FrameTests : GameTest
         var table = World.Child<Slot>(kit.container, "TableCloth");
         kit.view.tableTouch = World.Child<SpriteTouch>(table.transform, "Touch");
         kit.view.TableStyle = World.Child<Slot>(kit.container, "TableStyle");
-        for (int i = 0; i < 3; i++) World.Child(kit.view.TableStyle.transform, "Style" + i);
+        for (int i = 0; i < 3; i++) World.Child(kit.view.TableStyle.transform, "Style" + i, typeof(SpriteRenderer));
         kit.Tool("TableTool", false);
         kit.Tool("FireTool", true);
         var group = kit.Choices("TableIcons", 3);

@@ -37,7 +37,7 @@ public class Level2Tests : GameTest
         var names = path.Split('/');
         for (int i = 0; i < names.Length - 1; i++) parent = World.Child(parent, names[i]).transform;
         var slot = World.Child<Slot>(parent, names[names.Length - 1]);
-        for (int i = 0; i < displays; i++) World.Child(slot.transform, "Display" + i);
+        for (int i = 0; i < displays; i++) World.Child(slot.transform, "Display" + i, typeof(SpriteRenderer));
         return slot;
     }
 
@@ -62,6 +62,7 @@ public class Level2Tests : GameTest
         var featherTarget = World.Child(box.transform, "featherTarget", typeof(BoxCollider2D)).transform;
         featherTarget.position = new Vector3(2, 0, 0);
         var featherIn = SlotWith(box.transform, "slots/feather2_in", 1);
+        featherIn.displayIndex = -1;
         var featherArm = World.Child<Armature>(c, "feather");
         var chainArm = World.Child<Armature>(c, "chain");
         var glue = SlotWith(chainArm.transform, "slots/glue", 0);
@@ -103,7 +104,7 @@ public class Level2Tests : GameTest
         World.Child<Armature>(crossTool.transform, "clip").gameObject.SetActive(false);
         Tool(toolsRoot, "PliersTool4", new Vector3(-6, -2, 0), Target(c, "Clamp3", new Vector3(0, 1, 0)));
         var necklaceSlot = World.Child<Slot>(c, "NecklaceSlot");
-        for (int i = 0; i < 3; i++) World.Child(necklaceSlot.transform, "Necklace" + i);
+        for (int i = 0; i < 3; i++) World.Child(necklaceSlot.transform, "Necklace" + i, typeof(SpriteRenderer));
         var necklaceTarget = World.Child(necklaceSlot.transform, "Target", typeof(BoxCollider2D)).transform;
         necklaceTarget.position = new Vector3(0, -1, 0);
         var necklaceTool = Tool(toolsRoot, "NecklaceTool", new Vector3(-6, -3, 0), necklaceTarget);

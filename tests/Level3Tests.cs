@@ -93,7 +93,8 @@ public class Level3Tests : GameTest
         sore.gameObject.AddComponent<SpriteRenderer>().color = Color.clear;
         var soreTarget = kit.Target("SoreTarget", new Vector3(1, 3, 0), sore.transform);
         var tipSlot = World.Child<Slot>(kit.container, "TipSlot");
-        World.Child(tipSlot.transform, "Torn");
+        World.Child(tipSlot.transform, "Torn", typeof(SpriteRenderer));
+        tipSlot.displayIndex = -1;
         var tipTarget1 = kit.Target("TipTarget1", new Vector3(3, -3, 0), tipSlot.transform);
         var bandage = World.Child(kit.container, "Bandage").transform;
         World.Image(bandage, "Tool").color = Color.clear;

@@ -77,7 +77,8 @@ public class Level4Tests : GameTest
         var close = World.Child(painting, "Close", typeof(SpriteRenderer)).AddComponent<DisplaySpriteFrames>();
         close.displaySpriteList = new[] { PopupKit.AnySprite, PopupKit.AnySprite };
         var lineSlot = World.Child<Slot>(World.Child(World.Child(painting, "painting").transform, "slots").transform, "line");
-        World.Child(lineSlot.transform, "Line");
+        World.Child(lineSlot.transform, "Line", typeof(SpriteRenderer));
+        lineSlot.displayIndex = -1;
         var regions = ArmatureWithRegions(view.mainArmature.transform.parent, "Regions").transform.Find("slots");
         view.mainArmature.transform.SetParent(null);
         Object.Destroy(view.mainArmature.gameObject);
