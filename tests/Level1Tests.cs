@@ -10,7 +10,6 @@ using L1 = Level1;
 
 public class Level1Tests : GameTest
 {
-    static void Click(Component tool) => tool.GetComponent<UGUIDrag>().OnBeginDrag(new PointerEventData(EventSystem.current));
 
 
     static void Prefabs1()
@@ -96,7 +95,7 @@ public class Level1Tests : GameTest
         PlayerLoop.Run(3);
         Assert.Equal(90, kit.ui.firstBar.anchoredPosition.x, 2);
 
-        Click(view.allToolsDic["BasketTool"]);
+        World.Click(view.allToolsDic["BasketTool"]);
         PlayerLoop.Run(2.5f);
         var container = Object.FindObjectOfType<ContainerController>();
         PopupKit.Wire(container, container.OnVolcanoHover);
@@ -114,7 +113,7 @@ public class Level1Tests : GameTest
         PlayerLoop.Run(2);
         Assert.True(kit.ui.ToolBookDic[scissors.gameObject]);
 
-        Click(view.allToolsDic["ArrowTool"]);
+        World.Click(view.allToolsDic["ArrowTool"]);
         Assert.True(arrow.GetComponent<CapsuleCollider2D>().enabled);
         Input.mousePosition = Camera.main.WorldToScreenPoint(arrow.transform.position);
         Input.SetMouseButton(0, true);
@@ -126,7 +125,7 @@ public class Level1Tests : GameTest
         Assert.True(arrow == null);
         Assert.True(kit.ui.ToolBookDic[view.allToolsDic["ArrowTool"].gameObject]);
 
-        Click(medicineTool);
+        World.Click(medicineTool);
         PlayerLoop.Run(2.5f);
         var medicine = Object.FindObjectOfType<MadicineController>();
         PopupKit.GrindMedicine(medicine, medicine.OnMadicineHover, medicine.OnPestleHover);
@@ -138,7 +137,7 @@ public class Level1Tests : GameTest
         Assert.Equal(Color.clear, scarSlot.color);
         Assert.True(kit.ui.ToolBookDic[medicineTool.gameObject]);
 
-        Click(waterTool);
+        World.Click(waterTool);
         PlayerLoop.Run(2.5f);
         var water = Object.FindObjectOfType<WaterController>();
         PopupKit.Wire(water, water.OnMadicineHover);
@@ -181,7 +180,7 @@ public class Level1Tests : GameTest
         kit.Activate();
         kit.view.StartPreLoad();
 
-        Click(medicine);
+        World.Click(medicine);
         PlayerLoop.Run(2.5f);
         Object.FindObjectOfType<MadicineController>().Close();
         PlayerLoop.Run(2.5f);

@@ -9,7 +9,6 @@ using L3 = Level3;
 
 public class Level3Tests : GameTest
 {
-    static void Click(Component tool) => tool.GetComponent<UGUIDrag>().OnBeginDrag(new PointerEventData(EventSystem.current));
 
 
     static void Popups3()
@@ -135,7 +134,7 @@ public class Level3Tests : GameTest
         PlayerLoop.Run(3);
         Assert.Equal(90, kit.ui.firstBar.anchoredPosition.x, 2);
 
-        Click(view.allToolsDic["SickleTool"]);
+        World.Click(view.allToolsDic["SickleTool"]);
         PlayerLoop.Run(2.5f);
         var sickle = Object.FindObjectOfType<SicklePopup>();
         PopupKit.Wire(sickle, sickle.OnScikleHover);
@@ -148,7 +147,7 @@ public class Level3Tests : GameTest
         Assert.True(sickle == null);
         Assert.True(kit.ui.ToolBookDic[view.allToolsDic["SickleTool"].gameObject]);
 
-        Click(medicineTool);
+        World.Click(medicineTool);
         PlayerLoop.Run(2.5f);
         var medicine = Object.FindObjectOfType<MadicineController2>();
         PopupKit.GrindMedicine(medicine, medicine.OnMadicineHover, medicine.OnPestleHover);
@@ -159,7 +158,7 @@ public class Level3Tests : GameTest
         Assert.Equal(Color.clear, sore.color);
         Assert.True(kit.ui.ToolBookDic[medicineTool.gameObject]);
 
-        Click(view.allToolsDic["TipTool"]);
+        World.Click(view.allToolsDic["TipTool"]);
         Assert.True(view.TipTool1.GetComponent<PolygonCollider2D>().enabled);
         foreach (var (tip, target) in new[] { (view.TipTool1, tipTarget1), (view.TipTool2, tipTarget2) })
         {
@@ -172,7 +171,7 @@ public class Level3Tests : GameTest
         Assert.Equal(1, bandage.Find("Tool").GetComponent<Image>().color.a, 3);
         Assert.True(kit.ui.ToolBookDic[view.allToolsDic["TipTool"].gameObject]);
 
-        Click(waterTool);
+        World.Click(waterTool);
         PlayerLoop.Run(2.5f);
         var cup = Object.FindObjectOfType<CupPopup>();
         PopupKit.Wire(cup, cup.OnScikleHover);
@@ -195,7 +194,7 @@ public class Level3Tests : GameTest
         Assert.True(view.TipTool3 == null);
         Assert.True(kit.ui.ToolBookDic[waterTool.gameObject]);
 
-        Click(view.allToolsDic["HouseTool"]);
+        World.Click(view.allToolsDic["HouseTool"]);
         PlayerLoop.Run(2.5f);
         var house = Object.FindObjectOfType<HorsePopup>();
         PopupKit.Wire(house, house.OnTool1Hover, "Plank");

@@ -10,7 +10,6 @@ using L5 = Level5;
 
 public class Level5Tests : GameTest
 {
-    static void Click(Component tool) => tool.GetComponent<UGUIDrag>().OnBeginDrag(new PointerEventData(EventSystem.current));
 
     static SpriteTouch Touch(Transform parent, string name, Vector3 at)
     {
@@ -156,7 +155,7 @@ public class Level5Tests : GameTest
         PlayerLoop.Run(2);
         Assert.True(kit.ui.ToolBookDic[table.gameObject]);
 
-        Click(view.allToolsDic["FireTool"]);
+        World.Click(view.allToolsDic["FireTool"]);
         PlayerLoop.Run(2);
         Assert.False(kit.ui.firstBar.gameObject.activeSelf);
         foreach (var firefly in fireflies)
@@ -170,7 +169,7 @@ public class Level5Tests : GameTest
         Assert.True(kit.ui.firstBar.gameObject.activeSelf);
         Assert.True(kit.ui.ToolBookDic[view.allToolsDic["FireTool"].gameObject]);
 
-        Click(view.allToolsDic["FoodTool"]);
+        World.Click(view.allToolsDic["FoodTool"]);
         PlayerLoop.Run(2.5f);
         var food = Object.FindObjectOfType<FoodPopup>();
         PopupKit.Wire(food, food.OnToolHover, "Item");
@@ -183,7 +182,7 @@ public class Level5Tests : GameTest
         }
         Assert.Equal(0, food.holder_front.displayIndex);
         Assert.True(food.MatchTool.touchEnable);
-        Click(food.MatchTool);
+        World.Click(food.MatchTool);
         PlayerLoop.Run(1.2f);
         Assert.False(food.MatchTool.clickTool);
         PopupKit.Drag(food.MatchTool, food.MatchTool.GetComponent<CollisionTriggerTool>().colliders[0].transform.position);
@@ -191,7 +190,7 @@ public class Level5Tests : GameTest
         Assert.True(food == null);
         Assert.Equal(0, view.bowlSlots[1].displayIndex);
 
-        Click(view.allToolsDic["FruitTool"]);
+        World.Click(view.allToolsDic["FruitTool"]);
         PlayerLoop.Run(2.5f);
         var fruit = Object.FindObjectOfType<FruitPopup>();
         PopupKit.Wire(fruit, fruit.OnKnifeHover);
@@ -223,7 +222,7 @@ public class Level5Tests : GameTest
         PlayerLoop.Run(1.5f);
         Assert.True(kit.ui.ToolBookDic[view.allToolsDic["FruitTool"].gameObject]);
 
-        Click(view.allToolsDic["GuitarTool"]);
+        World.Click(view.allToolsDic["GuitarTool"]);
         PlayerLoop.Run(2.5f);
         var guitar = Object.FindObjectOfType<GuitarPopup>();
         foreach (var part in guitar.container.GetComponentsInChildren<SpriteTouch>()) World.Tap(part);

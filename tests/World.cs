@@ -104,6 +104,9 @@ public static class World
         Mouse(target.transform.position, false);
     }
 
+    /// <summary>A press on a uGUI tool, which a click tool takes as its click.</summary>
+    public static void Click(Component tool) => tool.GetComponent<UGUIDrag>().OnBeginDrag(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+
     public static Image Image(Transform parent, string name) => Child<Image>(parent, name);
     public static Text Text(Transform parent, string name) => Child<Text>(parent, name);
 }
