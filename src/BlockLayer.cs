@@ -26,7 +26,7 @@ public class BlockLayer : MonoBehaviour
     public static void Show(string name = "BlockLayer2")
     {
         GameObject prefab = Resources.Load<GameObject>(name);
-        GameObject go = prefab != null ? Instantiate(prefab) : new GameObject(name, typeof(Image));
+        GameObject go = prefab != null ? Instantiate(prefab) : new GameObject(name);
         go.name = name;
         if (go.GetComponent<BlockLayer>() == null)
         {

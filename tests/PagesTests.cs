@@ -263,6 +263,7 @@ public class PagesTests : GameTest
         BlockLayer.Show();
         PlayerLoop.Step();
         Assert.True(InputUtil.CheckMouseOnUI());
+        Assert.Equal(Color.clear, UnityEngine.Object.FindObjectOfType<BlockLayer>().GetComponent<Image>().color);
 
         BlockLayer.Remove(0.5f);
         PlayerLoop.Run(0.3f);
