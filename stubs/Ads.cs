@@ -82,7 +82,6 @@ namespace GoogleMobileAds.Api
 public class AdFinishedEventArgs : EventArgs
 {
     public bool IsCompletedView { get; set; }
-    public bool WasCallToActionClicked { get; set; }
 }
 
 public static class Vungle

@@ -30,7 +30,6 @@ namespace Spine.Unity
     {
         public Spine.AnimationState state { get; } = new Spine.AnimationState();
         public float timeScale = 1;
-        public string AnimationName { get => state.GetCurrent(0)?.Animation; set => state.SetAnimation(0, value, true); }
     }
 }
 

@@ -65,7 +65,6 @@ namespace DG.Tweening
             foreach (var t in s_Tweens.ToArray()) if (!t.m_Killed) { t.Kill(complete); n++; }
             return n;
         }
-        public static bool IsTweening(object targetOrId) => s_Tweens.Any(t => !t.m_Killed && !t.m_Complete && (Equals(t.target, targetOrId) || Equals(t.id, targetOrId)));
     }
 
     public static class TweenSettingsExtensions
@@ -88,10 +87,8 @@ namespace DG.Tweening
         public static T Pause<T>(this T t) where T : Tween { t.m_Playing = false; return t; }
 
         public static Sequence Append(this Sequence s, Tween t) => s.Insert(s.End, t);
-        public static Sequence Join(this Sequence s, Tween t) => s.Insert(s.LastStart, t);
         public static Sequence Insert(this Sequence s, float atPosition, Tween t) => s.Insert(atPosition, t);
         public static Sequence AppendInterval(this Sequence s, float interval) { s.InsertCallback(s.End + interval, () => { }); return s; }
-        public static Sequence AppendCallback(this Sequence s, TweenCallback callback) => s.InsertCallback(s.End, callback);
         public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback) => s.InsertCallback(atPosition, callback);
     }
 
@@ -263,7 +260,6 @@ namespace DG.Tweening
         }
         public void DOPlay() => tween?.Play();
         public void DOPause() => tween?.Pause();
-        public void DORestart() => TweenExtensions.Restart(tween);
         public void DOKill() { tween?.Kill(); tween = null; }
     }
 

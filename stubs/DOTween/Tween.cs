@@ -41,8 +41,6 @@ namespace DG.Tweening
         internal abstract void Apply(float eased, float linear);
 
         internal float Total => m_Loops < 0 ? float.PositiveInfinity : m_Duration * m_Loops;
-        public float Duration(bool includeLoops = true) => includeLoops ? Total : m_Duration;
-        public float Elapsed(bool includeLoops = true) => Math.Max(0, m_Elapsed - m_Delay);
 
         internal void KillTween(bool complete)
         {
@@ -118,9 +116,6 @@ namespace DG.Tweening
         public static void Complete(this Tween t) { if (t != null && !t.m_Killed && t.m_Loops >= 0) t.Goto(t.Total, true); }
         public static void Restart(this Tween t) => t?.Restart();
         public static void Rewind(this Tween t) => t?.Rewind();
-        public static bool IsActive(this Tween t) => t != null && !t.m_Killed;
-        public static bool IsPlaying(this Tween t) => t != null && !t.m_Killed && t.m_Playing && !t.m_Complete;
-        public static bool IsComplete(this Tween t) => t != null && t.m_Complete;
     }
 
     /// <summary>A tween of one value between its start and end, through a getter and a setter.</summary>

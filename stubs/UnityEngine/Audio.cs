@@ -7,7 +7,6 @@ namespace UnityEngine
         public float length { get; private set; }
         public int frequency { get; private set; } = 44100;
         public int channels { get; private set; } = 1;
-        public int samples => (int)(length * frequency);
         /// <summary>A clip of the given length in seconds, as an imported sound file would be.</summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name, length = (float)lengthSamples / frequency, channels = channels, frequency = frequency };
@@ -25,8 +24,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1;
         public float pitch { get; set; } = 1;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         bool m_Playing;
         float m_Start;
         float m_PausedAt = -1;
@@ -39,9 +36,7 @@ namespace UnityEngine
         }
         public void Play() { m_Playing = true; m_Start = Time.unscaledTime; m_PausedAt = -1; }
         public void PlayDelayed(float delay) { m_Playing = true; m_Start = Time.unscaledTime + delay; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
         public void Stop() { m_Playing = false; m_PausedAt = -1; }
         public void Pause() { if (m_Playing) { m_PausedAt = Time.unscaledTime - m_Start; m_Playing = false; } }
-        public void UnPause() { if (m_PausedAt >= 0) { m_Playing = true; m_Start = Time.unscaledTime - m_PausedAt; m_PausedAt = -1; } }
     }
 }

@@ -19,12 +19,10 @@ namespace UnityEngine
         }
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception e) => Write(LogType.Exception, e);
         public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float duration = 0) { }
     }
@@ -37,7 +35,6 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Data");
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         static string s_Persistent;
@@ -98,7 +95,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0) => Get(key, 'f') is string v ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         /// <summary>Reads the file again, as a new run of the game does.</summary>
         public static void Reload() { s_Values = null; }
@@ -113,8 +109,6 @@ namespace UnityEngine
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
-        public TouchPhase phase;
     }
 
     /// <summary>Holds what the example or a test sets; the key and button presses last one frame.</summary>
@@ -130,15 +124,12 @@ namespace UnityEngine
         public static Touch GetTouch(int i) => touchList[i];
         public static Touch[] touches => touchList.ToArray();
 
-        public static bool GetKey(KeyCode key) => s_Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
         public static bool GetMouseButton(int button) => s_Buttons[button];
         public static bool GetMouseButtonDown(int button) => s_ButtonsDown[button];
         public static bool GetMouseButtonUp(int button) => s_ButtonsUp[button];
 
         public static void PressKey(KeyCode key) { s_Held.Add(key); s_Down.Add(key); }
-        public static void ReleaseKey(KeyCode key) { s_Held.Remove(key); s_Up.Add(key); }
         public static void SetMouseButton(int button, bool pressed)
         {
             if (s_Buttons[button] == pressed) return;
@@ -195,8 +186,6 @@ namespace UnityEngine
             r.Complete();
             return r;
         }
-        public static void UnloadAsset(Object asset) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }
 
     public class ResourceRequest : AsyncOperation
@@ -209,8 +198,6 @@ namespace UnityEngine
         public int value;
         static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
         public static int NameToLayer(string name) => Array.IndexOf(s_Names, name);
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Length ? s_Names[layer] : "";
-        public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(i => i >= 0).Aggregate(0, (m, i) => m | 1 << i);
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
@@ -251,7 +238,6 @@ namespace UnityEngine
             return keys[keys.Length - 1].value;
         }
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
     }
 
     public class ScriptableObject : Object

@@ -20,16 +20,9 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public int pointerId { get; set; }
         public bool dragging { get; set; }
-        public int clickCount { get; set; } = 1;
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public Camera pressEventCamera { get; set; }
-        public Camera enterEventCamera { get; set; }
     }
 
     public interface IEventSystemHandler { }
@@ -60,6 +53,5 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject(int pointerId) => RaycastAll(Input.mousePosition) != null;
         internal static GameObject RaycastAll(Vector2 screen) =>
             FindObjectsOfType<UnityEngine.UI.Graphic>().Where(g => g.raycastTarget && g.enabled && g.Contains(screen)).Select(g => g.gameObject).LastOrDefault();
-        public GameObject currentSelectedGameObject { get; set; }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> m_Calls = new List<Delegate>();
         public void RemoveAllListeners() => m_Calls.Clear();
-        public int GetPersistentEventCount() => 0;
         protected void Call(params object[] args)
         {
             foreach (var d in m_Calls.ToArray())

@@ -16,7 +16,6 @@ namespace UnityEngine
         [NonSerialized] string m_Name = "";
 
         public virtual string name { get => m_Name; set => m_Name = value; }
-        public int GetInstanceID() => m_InstanceID;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => other is Object o ? this == o : other == null && m_Destroyed;
         public override int GetHashCode() => m_InstanceID;
@@ -221,7 +220,6 @@ namespace UnityEngine
             return Scene.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
         public static GameObject FindGameObjectWithTag(string tag) => Scene.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Scene.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 
@@ -277,7 +275,6 @@ namespace UnityEngine
         public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this, c => true);
 
         public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => PlayerLoop.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => PlayerLoop.CancelInvoke(this, methodName);
         public bool IsInvoking(string methodName) => PlayerLoop.IsInvoking(this, methodName);

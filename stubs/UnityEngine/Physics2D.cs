@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
         protected virtual Vector2 LocalSize => Vector2.one;
         public Bounds bounds
         {
@@ -31,7 +30,6 @@ namespace UnityEngine
             Bounds a = bounds, b = o.bounds;
             return a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y;
         }
-        public bool IsTouching(Collider2D other) => Active && other.Active && Overlaps(other);
     }
 
     public class BoxCollider2D : Collider2D
@@ -60,11 +58,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public bool simulated { get; set; } = true;
-        public bool isKinematic { get; set; }
-        public RigidbodyType2D bodyType { get; set; }
-        public float gravityScale { get; set; } = 1;
-        public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
     }
 
     public struct RaycastHit2D
@@ -93,7 +86,6 @@ namespace UnityEngine
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = -5) => OverlapPointAll(point, layerMask).FirstOrDefault();
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = -5) =>
             All(layerMask).Where(c => { var b = c.bounds; var q = new Vector2(Mathf.Clamp(point.x, b.min.x, b.max.x), Mathf.Clamp(point.y, b.min.y, b.max.y)); return Vector2.Distance(q, point) <= radius; }).ToArray();
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = -5) => OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -5)
         {

@@ -14,8 +14,6 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time - PlayerLoop.s_LevelLoadTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; internal set; }
     }
@@ -73,7 +71,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress => isDone ? 1 : 0.9f;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; completed?.Invoke(this); }
     }

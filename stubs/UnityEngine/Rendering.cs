@@ -42,12 +42,9 @@ namespace UnityEngine
             return r;
         }
         public void SetPixels(Color[] colors) { for (int i = 0; i < m_Pixels.Length && i < colors.Length; i++) m_Pixels[i] = colors[i]; }
-        public Color32[] GetPixels32() => (Color32[])m_Pixels.Clone();
-        public void SetPixels32(Color32[] colors) => Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         public void Compress(bool highQuality) { }
-        public bool Resize(int w, int h) { width = w; height = h; m_Pixels = new Color32[w * h]; return true; }
 
         /// <summary>Copies from the active render texture (or the blank screen) into this texture.</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
@@ -122,8 +119,6 @@ namespace UnityEngine
         }
         public bool Create() => true;
         public void Release() { }
-        public static RenderTexture GetTemporary(int width, int height, int depth = 0) => new RenderTexture(width, height, depth);
-        public static void ReleaseTemporary(RenderTexture rt) { }
         internal void Clear(Color c) { Color32 p = c; for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = p; }
     }
 
@@ -160,10 +155,6 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; foreach (var p in source.m_Props) m_Props[p.Key] = p.Value; }
         public void SetFloat(string name, float v) => m_Props[name] = v;
         public float GetFloat(string name) => m_Props.TryGetValue(name, out var v) ? (float)v : 0;
-        public void SetColor(string name, Color v) => m_Props[name] = v;
-        public Color GetColor(string name) => m_Props.TryGetValue(name, out var v) ? (Color)v : default;
-        public void SetTexture(string name, Texture v) => m_Props[name] = v;
-        public Texture GetTexture(string name) => m_Props.TryGetValue(name, out var v) ? (Texture)v : null;
         public void SetVector(string name, Vector4 v) => m_Props[name] = v;
     }
 
@@ -195,19 +186,14 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; } = new Material((Shader)null);
-        public Material sharedMaterial { get => material; set => material = value; }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public Vector2 size { get; set; } = Vector2.one;
         public override Bounds bounds
         {
@@ -235,7 +221,6 @@ namespace UnityEngine
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.SolidColor;
         public RenderTexture targetTexture { get; set; }
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
         public int pixelWidth => targetTexture?.width ?? Screen.width;
         public int pixelHeight => targetTexture?.height ?? Screen.height;
         public static Camera main => GameObject.FindGameObjectsWithTag("MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
@@ -250,8 +235,6 @@ namespace UnityEngine
             var c = transform.position;
             return new Vector3(((p.x - c.x) / (2 * orthographicSize * aspect) + 0.5f) * pixelWidth, ((p.y - c.y) / (2 * orthographicSize) + 0.5f) * pixelHeight, p.z - c.z);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z));
-        public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
         public void Render()
         {
             if (targetTexture != null && clearFlags == CameraClearFlags.SolidColor) targetTexture.Clear(backgroundColor);
@@ -262,7 +245,6 @@ namespace UnityEngine
     {
         bool m_Playing;
         public bool isPlaying => m_Playing;
-        public bool isStopped => !m_Playing;
         public void Play() => Play(true);
         public void Play(bool withChildren)
         {

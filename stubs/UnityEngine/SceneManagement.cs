@@ -9,7 +9,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => name != null;
         public GameObject[] GetRootGameObjects() =>
             GameObject.Scene.Where(g => g.transform.parent == null && !g.m_DontDestroy).ToArray();
     }

@@ -83,7 +83,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string path) => Find(path);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
         public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
         public void SetSiblingIndex(int i)
@@ -93,8 +92,6 @@ namespace UnityEngine
             m_Parent.m_Children.Insert(Mathf.Clamp(i, 0, m_Parent.m_Children.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void DetachChildren() { foreach (var c in m_Children.ToArray()) c.SetParent(null); }
 
         public void Translate(Vector3 v) => position += rotation * v;
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
@@ -125,7 +122,6 @@ namespace UnityEngine
             get => new Vector2(localPosition.x, localPosition.y);
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
-        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
         /// <summary>The size, stretched with the parent's between the anchors; a root canvas fills the screen.</summary>
         public Rect rect
         {

@@ -11,19 +11,14 @@ namespace UnityEngine
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100;
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
-        public float scaleFactor { get; set; } = 1;
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -36,8 +31,6 @@ namespace UnityEngine.UI
         public virtual Material material { get; set; }
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
-        public void SetAllDirty() { }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = color; c.a = alpha; color = c; }
         /// <summary>Whether a screen point falls in the rect, the canvas root standing at the screen's centre in pixels.</summary>
         internal bool Contains(Vector2 screen)
         {
@@ -48,19 +41,16 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class MaskableGraphic : Graphic { public bool maskable { get; set; } = true; }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get => sprite; set => sprite = value; }
         public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
         public float fillAmount { get => m_Fill; set => m_Fill = Mathf.Clamp01(value); }
         float m_Fill = 1;
-        public bool preserveAspect { get; set; }
         public float preferredWidth => sprite == null ? 0 : sprite.rect.width;
         public float preferredHeight => sprite == null ? 0 : sprite.rect.height;
         public void SetNativeSize() { if (sprite != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height); }
@@ -69,7 +59,6 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
         public void SetNativeSize() { if (texture != null) rectTransform.sizeDelta = new Vector2(texture.width, texture.height); }
     }
 
@@ -123,7 +112,6 @@ namespace UnityEngine.UI
     {
         public bool allowSwitchOff { get; set; }
         internal Toggle[] Others(Toggle t) => FindObjectsOfType<Toggle>().Where(x => x.group == this && x != t).ToArray();
-        public bool AnyTogglesOn() => FindObjectsOfType<Toggle>().Any(x => x.group == this && x.isOn);
     }
 
     public class ScrollRect : UIBehaviour
@@ -139,19 +127,14 @@ namespace UnityEngine.UI
             get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
             set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
         }
-        public void StopMovement() { }
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        public RectOffset padding { get; set; } = new RectOffset();
-        public TextAnchor childAlignment { get; set; }
     }
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
-        public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
     }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
@@ -159,13 +142,11 @@ namespace UnityEngine.UI
     public class AspectRatioFitter : UIBehaviour
     {
         public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-        public AspectMode aspectMode { get; set; }
         public float aspectRatio { get; set; } = 1;
     }
 
     public class Mask : UIBehaviour
     {
-        public bool showMaskGraphic { get; set; } = true;
     }
 }
 
