@@ -10,8 +10,6 @@ using L1 = Level1;
 
 public class Level1Tests : GameTest
 {
-
-
     static void Prefabs1()
     {
         var container = PopupKit.Popup<ContainerController>("ContainerPopup");

@@ -9,8 +9,6 @@ using L3 = Level3;
 
 public class Level3Tests : GameTest
 {
-
-
     static void Popups3()
     {
         var sickle = PopupKit.Popup<SicklePopup>("SicklePopup");

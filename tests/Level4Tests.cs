@@ -29,7 +29,6 @@ public class Level4Tests : GameTest
         drag.OnEndDrag(At(from));
     }
 
-
     static Armature ArmatureWithRegions(Transform parent, string path)
     {
         var names = path.Split('/');

@@ -24,7 +24,6 @@ public class PaintTests : GameTest
         drag.OnEndDrag(At(to));
     }
 
-
     static ScribbleCheckData Line(float fromX, float toX, int count, float gridPixels = 30)
     {
         var data = ScriptableObject.CreateInstance<ScribbleCheckData>();
