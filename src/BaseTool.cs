@@ -191,13 +191,7 @@ public abstract class BaseTool : MonoBehaviour
             m_dragingToolSoundId = dragingToolSound.name;
             AudioManager.Instance.PlayMusic(m_dragingToolSoundId, 1, true, false);
         }
-        foreach (Transform tip in _draggingTips)
-        {
-            if (tip)
-            {
-                tip.gameObject.SetActive(true);
-            }
-        }
+        ShowDraggingTips(true);
     }
 
     protected virtual void OnDragTool(UGUIDrag drag, PointerEventData eventData)
@@ -207,11 +201,16 @@ public abstract class BaseTool : MonoBehaviour
     protected virtual void OnDragToolEnd(UGUIDrag drag, PointerEventData eventData)
     {
         StopSounds();
+        ShowDraggingTips(false);
+    }
+
+    void ShowDraggingTips(bool show)
+    {
         foreach (Transform tip in _draggingTips)
         {
             if (tip)
             {
-                tip.gameObject.SetActive(false);
+                tip.gameObject.SetActive(show);
             }
         }
     }

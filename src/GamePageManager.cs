@@ -162,17 +162,19 @@ public class GamePageManager : BasePageManager
     /// </summary>
     public void PlayRandomSound()
     {
-        if (praiseSounds.Length > 0)
-        {
-            AudioManager.Instance.PlaySoundEffect(praiseSounds[UnityEngine.Random.Range(0, praiseSounds.Length)], 1f, 0.5f);
-        }
+        PlayPraise(0.5f);
     }
 
     public void PlayRandomSoundImmediately()
     {
+        PlayPraise(0f);
+    }
+
+    void PlayPraise(float delay)
+    {
         if (praiseSounds.Length > 0)
         {
-            AudioManager.Instance.PlaySoundEffect(praiseSounds[UnityEngine.Random.Range(0, praiseSounds.Length)]);
+            AudioManager.Instance.PlaySoundEffect(praiseSounds[UnityEngine.Random.Range(0, praiseSounds.Length)], 1f, delay);
         }
     }
     #endregion
