@@ -20,7 +20,7 @@ public abstract class BaseTool : MonoBehaviour
     }
 
     /// <summary>
-    /// The tool in use: the last one whose drag began.
+    /// The tool last used: the last one whose drag ended.
     /// </summary>
     public static BaseTool currentTool { get; set; }
 
@@ -90,6 +90,11 @@ public abstract class BaseTool : MonoBehaviour
     void Awake()
     {
         m_drag = GetComponent<UGUIDrag>();
+        if (m_drag)
+        {
+            // Asked before any check that the other components add in their Start.
+            m_drag.DragValidCheckEvent += CheckLock;
+        }
         m_baseScale = transform.localScale;
         m_baseRotation = transform.localRotation;
         if (tool_default_Image)
@@ -106,7 +111,6 @@ public abstract class BaseTool : MonoBehaviour
             m_drag.OnDragAction += OnDragTool;
             m_drag.OnEndDragAction += OnDragToolEnd;
             m_drag.OnTweenOverAction += OnDragToolTweenOver;
-            m_drag.DragValidCheckEvent += CheckLock;
         }
 
         m_locked = lockType != LockType.None && !UnlockManager.instance.GetToolUnlockStatus(this);
@@ -177,7 +181,6 @@ public abstract class BaseTool : MonoBehaviour
 
     protected virtual void OnDragToolBegin(UGUIDrag drag, PointerEventData eventData)
     {
-        currentTool = this;
         if (tool_used_sprite != null && tool_default_Image)
         {
             tool_default_Image.sprite = tool_used_sprite;
@@ -200,6 +203,7 @@ public abstract class BaseTool : MonoBehaviour
 
     protected virtual void OnDragToolEnd(UGUIDrag drag, PointerEventData eventData)
     {
+        currentTool = this;
         StopSounds();
         ShowDraggingTips(false);
     }
@@ -235,11 +239,12 @@ public abstract class BaseTool : MonoBehaviour
     }
 
     /// <summary>
-    /// Ends any tween on the tool and puts its scale and rotation back.
+    /// Ends any tween on the tool at its end, so a way home still ends at home, and puts its
+    /// scale and rotation back.
     /// </summary>
     public void ResetAnim()
     {
-        DG.Tweening.DOTween.Kill(transform);
+        DG.Tweening.DOTween.Kill(transform, true);
         transform.localScale = m_baseScale;
         transform.localRotation = m_baseRotation;
     }

@@ -43,6 +43,14 @@ public class ControlPad : MonoBehaviour {
             Debug.Log(circleRect.anchoredPosition.ToString());
             return true;
         };
+
+        // Each pedal's down, up and click reach the pad.
+        foreach (UITouchScale pedal in GetComponentsInChildren<UITouchScale>(true))
+        {
+            pedal.onTouchDown.AddListener(() => TouchDown(pedal));
+            pedal.onTouchUp.AddListener(() => TouchUp(pedal));
+            pedal.onTouchClick.AddListener(() => Click(pedal));
+        }
     }
     private void TouchDown(UITouchScale touch)
     {

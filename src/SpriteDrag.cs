@@ -6,7 +6,7 @@ using DG.Tweening;
 /// Drags a world-space sprite that has a collider. While dragging it tells its own object each
 /// frame, through onHoverMethodName, which colliders lie under the trigger point, or through
 /// onHoverOutMethodName that none do; on release it sends onDropMethodName with the colliders
-/// under it, then tweens back home unless the drag was paused.
+/// under it, then tweens back to where it was picked up unless the drag was paused.
 /// </summary>
 public class SpriteDrag : MonoBehaviour
 {
@@ -40,6 +40,7 @@ public class SpriteDrag : MonoBehaviour
     Vector3 m_offset;
     bool m_dragging;
     bool m_paused;
+    bool m_returning;
 
     void Start()
     {
@@ -70,6 +71,10 @@ public class SpriteDrag : MonoBehaviour
         }
         m_dragging = true;
         m_paused = false;
+        if (!m_returning)
+        {
+            m_homePosition = dragTarget.localPosition;
+        }
         dragTarget.DOKill();
         m_offset = dragTarget.position - PointerWorld();
         if (OnBeginDragAction != null)
@@ -158,12 +163,13 @@ public class SpriteDrag : MonoBehaviour
     void BackPosition()
     {
         dragTarget.DOKill();
+        m_returning = true;
         dragTarget.DOLocalMove(m_homePosition, backDuration).OnComplete(() =>
         {
             if (OnTweenBackAction != null)
             {
                 OnTweenBackAction(this);
             }
-        });
+        }).OnKill(() => m_returning = false);
     }
 }

@@ -6,10 +6,10 @@ using DG.Tweening;
 /// <summary>
 /// Drags a uGUI tool with the pointer. While dragging it tells its own object, through
 /// onHoverMethodName, which colliders lie under the trigger point, and through
-/// onHoverOutMethodName when none do any more. On release the tool tweens back home, and
-/// OnTweenOverAction is raised when it arrives.
+/// onHoverOutMethodName when none do any more. On release the tool tweens back to where it was
+/// picked up, and OnTweenOverAction is raised when it arrives.
 /// </summary>
-public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     /// <summary>
     /// The object that moves; this one when not set.
@@ -32,7 +32,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     public string onHoverOutMethodName;
 
     /// <summary>
-    /// Asked when a drag begins; the drag starts only when every handler says yes.
+    /// Asked when the pointer goes down; a drag begins only when every handler said yes.
     /// </summary>
     public event Func<PointerEventData, bool> DragValidCheckEvent;
 
@@ -49,6 +49,8 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     Vector3 m_offset;
     bool m_dragging;
     bool m_hovering;
+    bool m_pressValid;
+    bool m_returning;
 
     public bool isDragging
     {
@@ -75,8 +77,9 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         return world;
     }
 
-    public void OnBeginDrag(PointerEventData eventData)
+    public void OnPointerDown(PointerEventData eventData)
     {
+        m_pressValid = false;
         if (!canDrag || m_dragging)
         {
             return;
@@ -91,7 +94,20 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
                 }
             }
         }
+        m_pressValid = true;
+    }
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        if (!m_pressValid || !canDrag || m_dragging)
+        {
+            return;
+        }
         m_dragging = true;
+        if (!m_returning)
+        {
+            m_homePosition = dragTarget.localPosition;
+        }
         dragTarget.DOKill();
         m_offset = dragTarget.position - PointerWorld(eventData);
         if (OnBeginDragAction != null)
@@ -123,15 +139,20 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         {
             return;
         }
+        EndDrag(eventData);
+        if (canDrag)
+        {
+            BackPosition();
+        }
+    }
+
+    void EndDrag(PointerEventData eventData)
+    {
         m_dragging = false;
         HoverOut();
         if (OnEndDragAction != null)
         {
             OnEndDragAction(this, eventData);
-        }
-        if (canDrag)
-        {
-            BackPosition();
         }
     }
 
@@ -165,17 +186,23 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     }
 
     /// <summary>
-    /// Tweens the tool back to where it started.
+    /// Takes the tool from the finger, ending a held drag, and tweens it back to where it was
+    /// picked up.
     /// </summary>
     public void BackPosition()
     {
+        if (m_dragging)
+        {
+            EndDrag(null);
+        }
         dragTarget.DOKill();
+        m_returning = true;
         dragTarget.DOLocalMove(m_homePosition, backDuration).OnComplete(() =>
         {
             if (OnTweenOverAction != null)
             {
                 OnTweenOverAction(this);
             }
-        });
+        }).OnKill(() => m_returning = false);
     }
 }

@@ -54,7 +54,7 @@ public class FrameTests : GameTest
         Assert.False(InputUtil.CheckMouseOnUI());
 
         var arrowTool = kit.view.allToolsDic["ArrowTool"];
-        arrowTool.GetComponent<UGUIDrag>().OnBeginDrag(new PointerEventData(EventSystem.current));
+        World.Click(arrowTool);
         var arrow = kit.view.mainArmature.transform.Find("Arrow1");
         Assert.True(arrow.GetComponent<CapsuleCollider2D>().enabled);
         Assert.True(arrow.Find("Arrow").gameObject.activeSelf);
@@ -110,6 +110,24 @@ public class FrameTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MapPage", 6));
         Assert.Equal(2, UnlockManager.instance.GetUnlockMapLevel());
         Assert.Equal(2, UnlockManager.currentLv);
+    }
+
+    [Fact]
+    public void AStepThatEndsUnderTheFingerTakesTheToolHomeAndCompletesOnce()
+    {
+        var kit = Level1Frame(out _);
+        var stain = World.Child<SpriteRenderer>(kit.container, "Stain");
+        var sponge = kit.Tool("Sponge", false, kit.Target("Spot", new Vector3(-2, 0, 0), stain.transform));
+        int done = 0;
+        sponge.onHoverCollisionsEvt.AddListener(() => CommonToolLogicManager.Instance.HandleEraseSpriteRenderer(sponge, () => done++, 0.1f));
+        PlayerLoop.Step();
+        var home = sponge.transform.position;
+        PopupKit.Drag(sponge, new Vector3(-2, 0, 0), hold: 30, release: false);
+        Assert.Equal(1, done);
+        Assert.Equal(home, sponge.transform.position);
+        sponge.drager.OnEndDrag(World.Pointer(new Vector3(-2, 0, 0)));
+        PlayerLoop.Run(1);
+        Assert.Equal(1, done);
     }
 
     [Fact]
@@ -171,7 +189,7 @@ public class FrameTests : GameTest
     }
 
     [Fact]
-    public void CompletionCheckShakesWhenLockedClicksAsAClickToolAndRecordsCompletion()
+    public void CompletionCheckShakesWhenLockedClicksOnATapUnlessStoreLockedAndRecordsCompletion()
     {
         World.Canvas();
         var go = World.Child(null, "Tool", typeof(Image), typeof(UGUIDrag));
@@ -183,7 +201,7 @@ public class FrameTests : GameTest
         var rect = go.GetComponent<RectTransform>();
 
         check.SetTouchEnable(false);
-        drag.OnBeginDrag(new PointerEventData(EventSystem.current));
+        World.BeginDrag(drag, new PointerEventData(EventSystem.current));
         Assert.False(drag.isDragging);
         PlayerLoop.Run(0.2f);
         Assert.NotEqual(Vector2.zero, rect.anchoredPosition);
@@ -192,15 +210,31 @@ public class FrameTests : GameTest
 
         check.SetTouchEnable(true);
         check.clickTool = true;
-        drag.OnBeginDrag(new PointerEventData(EventSystem.current));
+        World.Click(go.transform);
         Assert.Equal(1, clicks);
+        World.BeginDrag(drag, new PointerEventData(EventSystem.current));
+        Assert.Equal(2, clicks);
         Assert.False(drag.isDragging);
         check.clickTool = false;
-        drag.OnBeginDrag(new PointerEventData(EventSystem.current));
+        World.BeginDrag(drag, new PointerEventData(EventSystem.current));
         Assert.True(drag.isDragging);
 
         Assert.False(check.Complete || check.CouldUse);
         check.SetComplete();
         Assert.True(check.Complete && check.CouldUse);
+
+        // A store-locked click tool whose check starts first: the tap opens the store, not the click.
+        Prefabs.Store("IapPopUp");
+        var locked = World.Child(null, "Locked", typeof(Image), typeof(UGUIDrag));
+        locked.SetActive(false);
+        var lockedCheck = locked.AddComponent<UIToolCompleteCheck>();
+        lockedCheck.clickTool = true;
+        lockedCheck.OnClickToolClick.AddListener(() => clicks++);
+        locked.AddComponent<CollisionTriggerTool>().lockType = BaseTool.LockType.Iap;
+        locked.SetActive(true);
+        PlayerLoop.Step();
+        World.Click(locked.transform);
+        Assert.Equal(2, clicks);
+        Assert.NotNull(Object.FindObjectOfType<IapPopUp>());
     }
 }

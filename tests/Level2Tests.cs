@@ -171,7 +171,7 @@ public class Level2Tests : GameTest
         Drag("PliersTool4", 2);
         Assert.Equal(Color.white, necklaceArm.color);
 
-        necklaceTool.drager.OnBeginDrag(new PointerEventData(EventSystem.current));
+        World.Click(necklaceTool);
         PlayerLoop.Run(2.5f);
         var close = kit.ui.secondBar.Find("CloseBtn").GetComponent<UITouchScale>();
         kit.ui.m_SecondContent.GetChild(0).GetChild(1).GetComponent<Toggle>().OnPointerClick(new PointerEventData(EventSystem.current));

@@ -9,24 +9,22 @@ using L4 = Level4;
 
 public class Level4Tests : GameTest
 {
-    static PointerEventData At(Vector3 world) => new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(world) };
-
     /// <summary>Drags a uGUI tool from where it stands through the given world points, and lets it go.</summary>
     static void DragPath(Component tool, params Vector3[] points)
     {
         var drag = tool.GetComponent<UGUIDrag>();
         var from = tool.transform.position;
-        drag.OnBeginDrag(At(from));
+        World.BeginDrag(drag, World.Pointer(from));
         foreach (var to in points)
         {
             for (int i = 1; i <= 10; i++)
             {
-                drag.OnDrag(At(Vector3.Lerp(from, to, i / 10f)));
+                drag.OnDrag(World.Pointer(Vector3.Lerp(from, to, i / 10f)));
                 PlayerLoop.Step();
             }
             from = to;
         }
-        drag.OnEndDrag(At(from));
+        drag.OnEndDrag(World.Pointer(from));
     }
 
     static Armature ArmatureWithRegions(Transform parent, string path)

@@ -107,19 +107,17 @@ public class LevelKit<TPage, TView, TUI>
         PlayerLoop.Step();
     }
 
-    PointerEventData Pointer(Vector3 world) => new PointerEventData(EventSystem.current) { position = camera.WorldToScreenPoint(world) };
-
     /// <summary>Drags a tool from where it stands to a world point, and lets it go.</summary>
     public void Drag(Component tool, Vector3 to, bool release = true)
     {
         var drag = tool.GetComponent<UGUIDrag>();
         var from = tool.transform.position;
-        drag.OnBeginDrag(Pointer(from));
+        World.BeginDrag(drag, World.Pointer(from));
         for (int i = 1; i <= 5; i++)
         {
-            drag.OnDrag(Pointer(Vector3.Lerp(from, to, i / 5f)));
+            drag.OnDrag(World.Pointer(Vector3.Lerp(from, to, i / 5f)));
             PlayerLoop.Step();
         }
-        if (release) drag.OnEndDrag(Pointer(to));
+        if (release) drag.OnEndDrag(World.Pointer(to));
     }
 }

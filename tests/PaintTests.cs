@@ -9,19 +9,17 @@ using Xunit;
 
 public class PaintTests : GameTest
 {
-    static PointerEventData At(Vector3 world) => new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(world) };
-
     /// <summary>Drags a uGUI tool along a line of world points and lets it go.</summary>
     static void DragAlong(Component tool, Vector3 from, Vector3 to, int steps = 20)
     {
         var drag = tool.GetComponent<UGUIDrag>();
-        drag.OnBeginDrag(At(from));
+        World.BeginDrag(drag, World.Pointer(from));
         for (int i = 1; i <= steps; i++)
         {
-            drag.OnDrag(At(Vector3.Lerp(from, to, (float)i / steps)));
+            drag.OnDrag(World.Pointer(Vector3.Lerp(from, to, (float)i / steps)));
             PlayerLoop.Step();
         }
-        drag.OnEndDrag(At(to));
+        drag.OnEndDrag(World.Pointer(to));
     }
 
     static ScribbleCheckData Line(float fromX, float toX, int count, float gridPixels = 30)
@@ -54,6 +52,7 @@ public class PaintTests : GameTest
         go.AddComponent<Image>();
         go.AddComponent<UGUIDrag>();
         var tool = go.AddComponent<T>();
+        tool.tool_default_Image = go.GetComponent<Image>();
         go.SetActive(true);
         return tool;
     }
@@ -159,11 +158,18 @@ public class PaintTests : GameTest
         Assert.Equal(5, soap.foamCount);
         Assert.Equal(5, container.childCount);
         Assert.False(added);
+        soap.tool_used_sprite = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
         DragAlong(soap, new Vector3(-2.5f, 0, 0), new Vector3(2.5f, 0, 0));
         Assert.True(added);
         Assert.Equal(9, soap.foamCount);
         Assert.True(progress.Max() >= 1);
+        Assert.Same(soap.tool_used_sprite, soap.tool_default_Image.sprite);
 
+        // The shower taken up while the soap is still on its way home puts the soap down, at home.
+        World.BeginDrag(shower.GetComponent<UGUIDrag>(), World.Pointer(new Vector3(-2.5f, 0, 0)));
+        Assert.Null(soap.tool_default_Image.sprite);
+        Assert.Equal(new Vector3(-2.5f, 0, 0), soap.transform.position);
+        shower.GetComponent<UGUIDrag>().OnEndDrag(World.Pointer(new Vector3(-2.5f, 0, 0)));
         shower.RefreshTotalFoamCount();
         progress.Clear();
         DragAlong(shower, new Vector3(-2.5f, 0, 0), new Vector3(0, 0, 0));
@@ -207,7 +213,7 @@ public class PaintTests : GameTest
         group.tool_used_sprite = busy;
         bubbles.SetActive(true);
         PlayerLoop.Step();
-        bubbles.GetComponent<UGUIDrag>().OnBeginDrag(At(Vector3.zero));
+        DragAlong(group, Vector3.zero, Vector3.right, 2);
         Assert.Same(group, BaseTool.currentTool);
         Assert.Same(busy, group.tool_default_Image.sprite);
         FoamGroupTool.DisableCurrentFoamTool();

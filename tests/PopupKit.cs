@@ -52,14 +52,13 @@ public static class PopupKit
     {
         var drag = tool.GetComponent<UGUIDrag>();
         var from = tool.transform.position;
-        PointerData At(Vector3 w) => new PointerData(w);
-        drag.OnBeginDrag(At(from));
+        World.BeginDrag(drag, World.Pointer(from));
         for (int i = 1; i <= 5 + hold; i++)
         {
-            drag.OnDrag(At(Vector3.Lerp(from, to, Mathf.Min(1, i / 5f)) + new Vector3(0, (i % 2) * 0.01f, 0)));
+            drag.OnDrag(World.Pointer(Vector3.Lerp(from, to, Mathf.Min(1, i / 5f)) + new Vector3(0, (i % 2) * 0.01f, 0)));
             PlayerLoop.Step();
         }
-        if (release) drag.OnEndDrag(At(to));
+        if (release) drag.OnEndDrag(World.Pointer(to));
     }
 
     /// <summary>Sets a public field by name, for the popups whose prefabs hold the same fields on different classes.</summary>
@@ -105,10 +104,5 @@ public static class PopupKit
         var pestle = popup.transform.Find("Container/Pestle").GetComponent<CollisionTriggerTool>();
         Drag(pestle, pestle.colliders[0].transform.position, hold: 205, release: false);
         PlayerLoop.Run(3);
-    }
-
-    class PointerData : UnityEngine.EventSystems.PointerEventData
-    {
-        public PointerData(Vector3 world) : base(UnityEngine.EventSystems.EventSystem.current) { position = Camera.main.WorldToScreenPoint(world); }
     }
 }

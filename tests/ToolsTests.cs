@@ -63,6 +63,36 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
+    public void ToolsSlidInAfterWakingGoBackToWhereTheyWerePickedUp()
+    {
+        World.MainCamera();
+        var pen = World.Child<UGUIDrag>(World.Canvas().transform, "Pen");
+        pen.transform.localPosition = new Vector3(7, 0, 0);
+        var net = Sprite2D("Net", new Vector3(7, -2, 0));
+        net.AddComponent<SpriteDrag>();
+        PlayerLoop.Step();
+        pen.transform.DOLocalMoveX(1.4f, 0.5f);
+        net.transform.DOLocalMoveX(1.4f, 0.5f);
+        PlayerLoop.Run(1);
+
+        World.BeginDrag(pen, World.Pointer(pen.transform.position));
+        pen.OnDrag(World.Pointer(new Vector3(3, 3, 0)));
+        pen.OnEndDrag(World.Pointer(new Vector3(3, 3, 0)));
+        PlayerLoop.Run(0.1f);
+        // Taken up again on its way home, it still goes back to where it was first picked up.
+        World.BeginDrag(pen, World.Pointer(pen.transform.position));
+        pen.OnEndDrag(World.Pointer(pen.transform.position));
+        PlayerLoop.Run(0.5f);
+        Assert.Equal(1.4f, pen.transform.localPosition.x, 3);
+
+        World.Mouse(net.transform.position, true);
+        World.Mouse(new Vector3(3, 3, 0));
+        World.Mouse(new Vector3(3, 3, 0), false);
+        PlayerLoop.Run(0.5f);
+        Assert.Equal(1.4f, net.transform.localPosition.x, 3);
+    }
+
+    [Fact]
     public void SpriteToolsHoverOnlyWhileDraggedStayInTheirZoneAndAnswerTouches()
     {
         World.MainCamera();
@@ -344,7 +374,7 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void ControlPadReportsTouchesAndHoldsEveryFrameWhileHeld()
+    public void ControlPadReportsItsPedalsTouchesAndHoldsEveryFrameWhileHeld()
     {
         var canvas = World.Canvas();
         var padObject = World.Child(canvas.transform, "Pad", typeof(RectTransform));
@@ -357,16 +387,18 @@ public class ToolsTests : GameTest
         int holds = 0;
         pad.OnTouchDown = t => heard.Add("down " + t.name);
         pad.OnTouchUp = t => heard.Add("up " + t.name);
+        pad.OnClick = t => heard.Add("click " + t.name);
         pad.OnTouchDownHold = t => holds++;
         PlayerLoop.Step();
 
-        pad.SendMessage("TouchDown", button);
+        button.OnPointerDown(Pointer());
         PlayerLoop.Run(0.1f);
-        pad.SendMessage("TouchUp", button);
+        button.OnPointerUp(Pointer());
+        button.OnPointerClick(Pointer());
         PlayerLoop.Run(0.1f);
-        Assert.Equal(new[] { "down Speed", "up Speed" }, heard);
+        Assert.Equal(new[] { "down Speed", "up Speed", "click Speed" }, heard);
         Assert.InRange(holds, 5, 7);
-        pad.circleDrag.OnBeginDrag(Pointer());
+        World.BeginDrag(pad.circleDrag, Pointer());
         Assert.True(pad.circleDrag.isDragging);
     }
 }

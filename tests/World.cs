@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -104,8 +105,24 @@ public static class World
         Mouse(target.transform.position, false);
     }
 
-    /// <summary>A press on a uGUI tool, which a click tool takes as its click.</summary>
-    public static void Click(Component tool) => tool.GetComponent<UGUIDrag>().OnBeginDrag(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+    /// <summary>A tap on a uGUI object as the engine sends it: pointer down, up and click, with no drag.</summary>
+    public static void Click(Component target)
+    {
+        var e = new PointerEventData(EventSystem.current);
+        foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
+        foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(e);
+        foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(e);
+    }
+
+    /// <summary>A pointer event at a world point.</summary>
+    public static PointerEventData Pointer(Vector3 world) => new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(world) };
+
+    /// <summary>A drag begun as the engine begins it: pointer down, then begin drag once the pointer moves.</summary>
+    public static void BeginDrag(UGUIDrag drag, PointerEventData e)
+    {
+        drag.OnPointerDown(e);
+        drag.OnBeginDrag(e);
+    }
 
     public static Image Image(Transform parent, string name) => Child<Image>(parent, name);
     public static Text Text(Transform parent, string name) => Child<Text>(parent, name);

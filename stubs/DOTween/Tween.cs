@@ -45,7 +45,7 @@ namespace DG.Tweening
         internal void KillTween(bool complete)
         {
             if (m_Killed) return;
-            if (complete && !m_Complete) Goto(Total, true);
+            if (complete && !m_Complete && m_Loops >= 0) Goto(Total, true);
             m_Killed = true;
             m_OnKill?.Invoke();
         }
