@@ -4,11 +4,26 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The caption bar at the bottom of the screen: it shows a line of text for some seconds, from the
-/// right or the left side.
+/// right or the left side, as AudioHelper asks directly or through "EVENT_SHOW_TIMELINE_TEXT".
 /// </summary>
 public class BottomText : MonoBehaviour
 {
     public Text text;
+
+    void Awake()
+    {
+        Messenger.AddListener<string, float>("EVENT_SHOW_TIMELINE_TEXT", ShowTimeLineText);
+    }
+
+    void OnDestroy()
+    {
+        Messenger.RemoveListener<string, float>("EVENT_SHOW_TIMELINE_TEXT", ShowTimeLineText);
+    }
+
+    void ShowTimeLineText(string content, float seconds)
+    {
+        ShowText(content, seconds, true);
+    }
 
     public void ShowText(string content, float seconds, bool dirRight)
     {

@@ -54,6 +54,9 @@ public class FoodPopup : BasePopUp
                 }
                 Level5.LevelPageManager.Instance.PlayQuanpingsmallParticleAt(currentTarget.position);
                 tool.RemoveCurrentCollider(() => {
+                    // Taken out of ToolContainer first: Destroy takes effect at the end of the
+                    // frame, and the first child must be the next item.
+                    tool.transform.SetParent(null);
                     Object.Destroy(tool.gameObject);
                     // After the fifth item the match becomes touchable. Before that, only the
                     // first child of ToolContainer is enabled, so items are offered one at a time.

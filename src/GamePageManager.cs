@@ -11,9 +11,11 @@ public class GamePageManager : BasePageManager
 {
     public static GamePageManager gamePageInstance;
 
-    [HideInInspector]
+    /// <summary>
+    /// Set in the scene: the GameView is switched off until the level starts, and a switched-off
+    /// object is not found.
+    /// </summary>
     public BaseGameUIController baseGameUIController;
-    [HideInInspector]
     public BaseGameViewController baseGameViewController;
 
     [HideInInspector]
@@ -30,6 +32,8 @@ public class GamePageManager : BasePageManager
     protected virtual void Awake()
     {
         gamePageInstance = this;
+        // A level played before may have left its tools all done.
+        BaseGameViewController.AllToolDone = false;
         currentLevelIndex = GetLevelIndex();
         if (baseGameUIController == null)
         {

@@ -99,6 +99,8 @@ public class LevelStoryBase : MonoBehaviour
         while (m_lineIndex < m_lines.Count && !m_skipAll)
         {
             TimeLineData data = m_lines[m_lineIndex++];
+            // Set before the voice, so a StartNextDialogue during the voice counts.
+            m_waiting = data.interaction;
             CheckRoleAnimation(data);
 
             m_lineDone = string.IsNullOrEmpty(data.voice);
@@ -111,7 +113,6 @@ public class LevelStoryBase : MonoBehaviour
                 yield return null;
             }
 
-            m_waiting = data.interaction;
             while (m_waiting && !m_skipAll)
             {
                 yield return null;

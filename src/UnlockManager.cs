@@ -213,7 +213,7 @@ public class UnlockManager
     {
         // Checks run in this order: full version, then the purchase matching the icon's shop type,
         // then a video unlock younger than 24 hours.
-        if (PlayerPrefs.GetInt(full_version, 0) == 1)
+        if (GetUnlockFullVersion())
         {
             return true;
         }
@@ -252,7 +252,7 @@ public class UnlockManager
     /// </summary>
     public bool GetSpriteUnlockStatus(SpriteTouchLock icon)
     {
-        if (PlayerPrefs.GetInt(full_version, 0) == 1)
+        if (GetUnlockFullVersion())
         {
             return true;
         }
@@ -352,7 +352,7 @@ public class UnlockManager
     /// <returns></returns>
     public bool GetToolUnlockStatus(BaseTool icon)
     {
-        if (PlayerPrefs.GetInt(full_version, 0) == 1)
+        if (GetUnlockFullVersion())
         {
             return true;
         }

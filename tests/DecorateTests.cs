@@ -28,8 +28,9 @@ public class DecorateTests : GameTest
     public void BoardBarsSetPenColourPatternAndStickerDrawClearAndReportWhenClosed()
     {
         var kit = new LevelKit<L1.LevelPageManager, L1.GameViewController, L1.GameUIController>();
+        kit.view.startStory = World.Child<L1.LevelStartStory>(kit.gameView.transform, "StartStory");
         kit.Activate();
-        kit.view.StartPreLoad();
+        kit.page.SendMessage("OnLoadingRemoved");
         Prefabs.Confirm("ConfirmPopUp");
         var board = World.Prefab("DecoratePopup", typeof(RectTransform), typeof(BaseDecoratePopupController)).GetComponent<BaseDecoratePopupController>();
         board.container = World.Child<RectTransform>(board.transform, "Container");

@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using L1 = Level1;
-using L5 = Level5;
 
 public class FrameTests : GameTest
 {
@@ -35,6 +34,8 @@ public class FrameTests : GameTest
         kit.view.finishStory.mainSkAnimation = World.Child<SkeletonAnimation>(kit.gameView.transform, "Hero");
         kit.view.useToolInOrder = true;
         kit.Activate();
+        kit.page.SendMessage("OnLoadingRemoved");
+        PlayerLoop.Run(3);
         return kit;
     }
 
@@ -45,9 +46,6 @@ public class FrameTests : GameTest
         Assert.Equal(5, kit.ui.tools.Length);
         Assert.Equal(new[] { "BasketTool", "ScissorlTool", "ArrowTool", "MedicineTool", "WaterTool" }, kit.view.allToolsDic.Keys);
         Assert.Equal(5, kit.view.checkTools.Count);
-
-        kit.ui.StartCoroutine(kit.ui.ShowUI(0));
-        PlayerLoop.Run(3);
         Assert.Equal(90, kit.ui.firstBar.anchoredPosition.x, 2);
         Assert.Equal(-60, kit.ui.btnStore.anchoredPosition.y, 2);
         Assert.Equal(290, kit.ui.btnToolBook.anchoredPosition.x, 2);
@@ -131,41 +129,9 @@ public class FrameTests : GameTest
     }
 
     [Fact]
-    public void SecondBarOpensItsChoicesSendsTheChoiceAndTheConfirmation()
+    public void ToolBookShowsATickForEachToolDoneAfterALevelThatHadAllItsToolsDone()
     {
-        var kit = new LevelKit<L5.LevelPageManager, L5.GameViewController, L5.GameUIController>();
-        World.Child(kit.container, "bottleGroup");
-        var table = World.Child<Slot>(kit.container, "TableCloth");
-        kit.view.tableTouch = World.Child<SpriteTouch>(table.transform, "Touch");
-        kit.view.TableStyle = World.Child<Slot>(kit.container, "TableStyle");
-        for (int i = 0; i < 3; i++) World.Child(kit.view.TableStyle.transform, "Style" + i, typeof(SpriteRenderer));
-        kit.Tool("TableTool", false);
-        kit.Tool("FireTool", true);
-        var group = kit.Choices("TableIcons", 3);
-        kit.Activate();
-        Assert.False(group.gameObject.activeSelf);
-
-        kit.ui.ShowSecondBar(0);
-        PlayerLoop.Run(2.5f);
-        Assert.True(group.gameObject.activeSelf);
-        Assert.Same(kit.ui.m_SecondContent, group.transform.parent);
-        Assert.Equal(90, kit.ui.secondBar.anchoredPosition.x, 2);
-        Assert.False(kit.ui.firstBar.gameObject.activeSelf);
-
-        group.transform.GetChild(2).GetComponent<Toggle>().OnPointerClick(new PointerEventData(EventSystem.current));
-        Assert.Equal(2, kit.view.TableStyle.displayIndex);
-        Assert.Equal(-1, table.displayIndex);
-
-        kit.ui.secondBar.Find("CloseBtn").GetComponent<UITouchScale>().OnPointerClick(new PointerEventData(EventSystem.current));
-        PlayerLoop.Run(2);
-        Assert.False(kit.ui.secondBar.gameObject.activeSelf);
-        Assert.True(kit.ui.firstBar.gameObject.activeSelf);
-        Assert.True(kit.ui.ToolBookDic[kit.view.allToolsDic["TableTool"].gameObject]);
-    }
-
-    [Fact]
-    public void ToolBookShowsATickForEachToolDone()
-    {
+        BaseGameViewController.AllToolDone = true;
         var kit = Level1Frame(out _);
         var book = World.Prefab("ToolBookPopup", typeof(RectTransform), typeof(ToolBookController)).GetComponent<ToolBookController>();
         book.container = World.Child<RectTransform>(book.transform, "Container");

@@ -1,3 +1,4 @@
+using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -5,21 +6,20 @@ using Xunit;
 public class LaunchTests : GameTest
 {
     [Fact]
-    public void LaunchReadsSavedLevelAndVolumeThenOpensHomePage()
+    public void TheStartReadsSavedLevelAndVolumeOpensHomePageAndHasItsAdsReady()
     {
         PlayerPrefs.SetInt("CurrentLv", 3);
         PlayerPrefs.SetInt("audio", 0);
         PlayerPrefs.Reload();
+        MobileAds.fill = true;
 
-        new GameObject("LaunchPageManager").AddComponent<LaunchPageManager>();
-        PlayerLoop.Run(0.5f);
-
+        Assert.Equal(0, Program.Main());
         Assert.Equal(3, UnlockManager.currentLv);
         Assert.Equal(0f, AudioListener.volume);
-        Assert.NotNull(Loading.current);
-
-        PlayerLoop.Run(2f);
         Assert.Equal("HomePage", SceneManager.GetActiveScene().name);
-        Assert.Null(Loading.current);
+
+        // The launch scene's AdsManager has preloaded the interstitial for the first Play.
+        PlayerLoop.Run(1.5f);
+        Assert.True(AdsManager.Instance.ShowAds(AdType.Interstitial));
     }
 }

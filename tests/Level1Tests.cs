@@ -35,11 +35,12 @@ public class Level1Tests : GameTest
     public void Level1PlaysItsStoryThenTheBasketRopesArrowsMedicineAndWaterToLevelComplete()
     {
         foreach (var vo in new[] { "Vo/s1", "Vo/s2", "BGM/LV1story1", "water" }) World.Sound(vo, 1);
+        World.Sound("Vo/s6", 3);
         Prefabs1();
         var kit = new LevelKit<L1.LevelPageManager, L1.GameViewController, L1.GameUIController>();
         var view = kit.view;
         var story = World.Child<L1.LevelStartStory>(kit.gameView.transform, "StartStory");
-        story.storyData = new TextAsset("voice,text,role,animation,interaction\nVo/s1,Long ago,,4-1,0\n,,,6_1,1\nVo/s2,The peacock!,,7,0\n");
+        story.storyData = new TextAsset("voice,text,role,animation,interaction\nVo/s1,Long ago,,4-1,0\nVo/s6,Find him,,6_1,1\nVo/s2,The peacock!,,7,0\n");
         view.startStory = story;
         view.finishStory = World.Child<L1.LevelFinishStory>(kit.gameView.transform, "FinishStory");
         view.finishStory.mainSkAnimation = World.Child<SkeletonAnimation>(kit.gameView.transform, "Hero");
@@ -86,8 +87,9 @@ public class Level1Tests : GameTest
         Assert.True(kit.gameView.activeSelf);
         Assert.True(World.Playing("water"));
         Assert.True(view.GrassTouchs.All(g => g.touchEnable));
+        Assert.True(World.Playing("Vo/s6"));
         foreach (var grass in view.GrassTouchs) World.Tap(grass);
-        Assert.True(PlayerLoop.RunUntil(() => story == null, 3));
+        Assert.True(PlayerLoop.RunUntil(() => story == null, 5));
         Assert.Equal(Color.clear, view.GrassTouchs[0].GetComponentInParent<Slot>().color);
         Assert.False(World.Playing("water"));
         PlayerLoop.Run(3);
@@ -175,8 +177,9 @@ public class Level1Tests : GameTest
         var hat = choices.transform.GetChild(1).GetComponent<ToolIconButton>();
         hat.lockType = ToolIconButton.LockType.Iap;
         hat.iapUnlockSprite = PopupKit.AnySprite;
+        kit.view.startStory = World.Child<L1.LevelStartStory>(kit.gameView.transform, "StartStory");
         kit.Activate();
-        kit.view.StartPreLoad();
+        kit.page.SendMessage("OnLoadingRemoved");
 
         World.Click(medicine);
         PlayerLoop.Run(2.5f);

@@ -32,7 +32,7 @@ public class Level5Tests : GameTest
         {
             var item = PopupKit.Tool(food.ToolContainer, "Item" + i, new Vector3(-4, i - 2, 0),
                 PopupKit.Target(food.container, i == 4 ? "holder_back" : "Plate" + i, new Vector3(i - 2, 3, 0), typeof(Slot)));
-            item.gameObject.AddComponent<UIToolCompleteCheck>();
+            item.gameObject.AddComponent<UIToolCompleteCheck>().touchEnable = i == 0;
         }
         var match = PopupKit.Tool(food.container, "Match", new Vector3(4, -3, 0), PopupKit.Target(food.container, "Wood", new Vector3(0, -1, 0)));
         World.Child<ParticleSystem>(match.transform, "Flame");

@@ -7,8 +7,9 @@ using UnityEngine.UI;
 /// <summary>
 /// What a level scene holds: the Canvas with the level's UI controller and its HUD (buttons, hand
 /// hints, the first bar of tools, the second bar and its choice groups), the GameView with the
-/// level's view controller, and the level's page. Everything is built inactive; Activate wakes it
-/// in the scene's order.
+/// level's view controller, and the level's page, which links the two. Everything is built
+/// inactive; Activate wakes the canvas and the page, and the GameView stays off until the level
+/// starts it, as in the scene.
 /// </summary>
 public class LevelKit<TPage, TView, TUI>
     where TPage : GamePageManager
@@ -62,7 +63,6 @@ public class LevelKit<TPage, TView, TUI>
         page.baseGameUIController = ui;
         page.baseGameViewController = view;
         page.quanpingsmallParticle = World.Child<ParticleSystem>(pageObject.transform, "Sparkle");
-        BaseGameViewController.AllToolDone = false;
     }
 
     /// <summary>A world-space target of a tool, with its "Arrow" hint.</summary>
@@ -102,7 +102,6 @@ public class LevelKit<TPage, TView, TUI>
     public void Activate()
     {
         canvas.SetActive(true);
-        gameView.SetActive(true);
         pageObject.SetActive(true);
         PlayerLoop.Step();
     }

@@ -138,8 +138,14 @@ public class StoreTests : GameTest
         PlayerPrefs.SetInt(UnlockManager.all_content, 1);
         PlayerPrefs.SetInt(UnlockManager.all_level, 1);
         Assert.False(unlock.GetUnlockFullVersion());
+        var fullIcon = new GameObject("fullIcon").AddComponent<ToolIconButton>();
+        fullIcon.iapShopType = IapPopUp.IapShopType.All;
+        var fullSprite = new GameObject("fullSprite").AddComponent<SpriteTouchLock>();
+        fullSprite.iapShopType = IapPopUp.IapShopType.All;
+        Assert.False(unlock.GetSideIconUnlockStatus(fullIcon) || unlock.GetSpriteUnlockStatus(fullSprite));
         PluginManager.Instance.IsAdRemovedByIAP = true;
         Assert.True(unlock.GetUnlockFullVersion());
+        Assert.True(unlock.GetSideIconUnlockStatus(fullIcon) && unlock.GetSpriteUnlockStatus(fullSprite));
         PlayerPrefs.DeleteAll();
 
         Assert.False(unlock.GetMapSceneUnlockStatus("Level2"));

@@ -120,7 +120,6 @@ public class UiPiecesTests : GameTest
         World.Sound("Vo/2", 2);
         var caption = World.Child(World.Canvas().transform, "Caption", typeof(RectTransform)).AddComponent<BottomText>();
         caption.text = World.Text(caption.transform, "Text");
-        AudioHelper.Instance.bottomText = caption;
         int done = 0;
 
         AudioHelper.Instance.PlaySoundEffectWithText("Vo/1", "Look!", true, () => done++);
