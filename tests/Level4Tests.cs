@@ -1,7 +1,6 @@
 using System.IO;
 using Bone2D;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Bone2D;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
