@@ -220,6 +220,7 @@ public class AdsManager : MonoBehaviour
         interstitial.OnAdClosed += delegate (object sender, EventArgs e)
         {
             Debug.Log("AdsManager--->Interstitial Closed");
+            interstitial.Destroy();
             OnAdsClose(AdType.INTERTITIAL);
         };
 
@@ -523,6 +524,8 @@ public class AdsManager : MonoBehaviour
             case AdType.BANNER:
                 _isNeedBannerShow = true;
                 // Setting _isNeedBannerShow also makes a banner that loads later show itself.
+                if (_bannerView == null)
+                    return false;
                 _bannerView.Show();
                 return true;
             case AdType.INTERTITIAL:
@@ -610,7 +613,8 @@ public class AdsManager : MonoBehaviour
         {
             case AdType.BANNER:
                 // The banner reference is kept after Destroy. Only RemoveAllAds clears it.
-                _bannerView.Destroy();
+                if (_bannerView != null)
+                    _bannerView.Destroy();
                 break;
             case AdType.INTERTITIAL:
                 if(_interstitials.Count > 0)
@@ -648,6 +652,8 @@ public class AdsManager : MonoBehaviour
     #region UnityButton
     public void SetBannerVisible(bool visiable)
     {
+        if (_bannerView == null)
+            return;
         if (visiable)
         {
             _bannerView.Show();

@@ -137,6 +137,7 @@ public class MenuPopup : BasePopUp
 		// Disabling the component blocks repeat clicks while the close animation plays. The game
 		// resumes only after the fade ends.
 		this.enabled = false;
+		AudioManager.Instance.StopMusicByPath (sound);
 		container.DOScale (0f, 0.5f).SetEase (Ease.InBack);
 		mask.DOFade (0f, 0.25f).SetDelay (0.4f).OnComplete (() => {
 			Messenger.DispatchEvent(Director.EVENT_RESUME);
@@ -247,11 +248,11 @@ public class MenuPopup : BasePopUp
 			if (Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor) {
 				// dataPath ends in "Assets". Trimming it gives the project folder, for example
 				// "/proj/Assets" becomes "/proj/".
-				string tempPath = Application.dataPath.Substring (0, Application.dataPath.Length - "Assets".Length) + "/screenshot.png";
+				string tempPath = Application.dataPath.Substring (0, Application.dataPath.Length - "Assets".Length) + "/screenshot.jpg";
 				File.WriteAllBytes (tempPath, m_bytes);
 				return tempPath;
 			} else {
-				string tempPath = Application.persistentDataPath + "/screenshot.png";
+				string tempPath = Application.persistentDataPath + "/screenshot.jpg";
 				File.WriteAllBytes (tempPath, m_bytes);
 				return tempPath;
 			}

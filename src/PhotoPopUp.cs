@@ -202,6 +202,9 @@ public class PhotoPopUp : MonoBehaviour
 
     public void OnClickDown()
     {
+        // Saving needs the bytes that the capture encodes.
+        if (m_bytes == null) return;
+
         AudioManager.Instance.PlaySoundEffect(
             "UI/button_common",
             1f);
@@ -288,7 +291,7 @@ public class PhotoPopUp : MonoBehaviour
             {
                 // In the editor dataPath ends in "Assets" (6 characters). Stripping it writes the
                 // file into the project folder.
-                string screenShotPath = Application.dataPath.Substring(0, Application.dataPath.Length - 6) + "/screenshot.png";
+                string screenShotPath = Application.dataPath.Substring(0, Application.dataPath.Length - 6) + "/screenshot.jpg";
 
                 System.IO.File.WriteAllBytes(screenShotPath, m_bytes);
 
@@ -296,7 +299,7 @@ public class PhotoPopUp : MonoBehaviour
             }
             else
             {
-                string screenShotPath = Application.persistentDataPath + "/screenshot.png";
+                string screenShotPath = Application.persistentDataPath + "/screenshot.jpg";
 
                 System.IO.File.WriteAllBytes(screenShotPath, m_bytes);
 

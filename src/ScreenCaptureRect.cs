@@ -17,6 +17,8 @@ public class ScreenCaptureRect : MonoBehaviour
     protected List<int> _captureListLayer = new List<int>();
     public string screenShotLayer = "ScreenShot";
     protected Dictionary<string, int> _alphaDic = new Dictionary<string, int>();
+    // The texture and sprites of the last capture, released when the next capture replaces them.
+    protected List<Object> _lastCapture = new List<Object>();
     private bool scaleOnce = false;
     void Start()
     {
@@ -51,9 +53,9 @@ public class ScreenCaptureRect : MonoBehaviour
         {
             Transform obj = _captureList[i];
             _captureListLayer.Add(obj.gameObject.layer);
-            // Moves every target and its descendants onto the ScreenShot layer just for this
+            // Moves every target and its descendants onto the screenShotLayer just for this
             // render, then restores them below.
-            setLayer(obj, LayerMask.NameToLayer("ScreenShot"));
+            setLayer(obj, LayerMask.NameToLayer(screenShotLayer));
         }
         Texture2D tex = this.Test();
         for (int i = 0; i < _captureList.Count; i++)
@@ -69,6 +71,11 @@ public class ScreenCaptureRect : MonoBehaviour
         // The first call for a key stores the count of non-transparent pixels as the baseline and
         // returns 1; later calls return the ratio to it.
         Texture2D tex = this.Capture();
+        // With no capture targets nothing is drawn.
+        if (tex == null)
+        {
+            return 0;
+        }
         Color[] cs =  tex.GetPixels();
         int alphaCount = 0;
         for (int i = 0; i < cs.Length; i++)
@@ -129,9 +136,9 @@ public class ScreenCaptureRect : MonoBehaviour
             v1 = renderCamera.WorldToScreenPoint(v1);
             v2 = renderCamera.WorldToScreenPoint(v2);
             rect.x = v1.x;
-            rect.y = v2.y;
+            rect.y = v1.y;
             rect.width = v2.x - v1.x;
-            rect.height = v1.y - v2.y;
+            rect.height = v2.y - v1.y;
         }
         else {
             Vector3 pos3 = renderCamera.WorldToScreenPoint(this.transform.position);
@@ -142,29 +149,36 @@ public class ScreenCaptureRect : MonoBehaviour
             rect.size = captureSizePixel;
         }
 
+        foreach (Object item in _lastCapture)
+        {
+            DestroyImmediate(item);
+        }
+        _lastCapture.Clear();
         Texture2D tex = CaptureCamera(renderCamera, rect);
+        _lastCapture.Add(tex);
         if (outPutSprites != null)
         {
             Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
-            // scaleOnce limits scaling to the first capture after start or ClearAllCaptureTarget,
-            // so repeated captures do not compound the scale.
-            if (!this.scaleOnce)
+            _lastCapture.Add(sprite);
+            foreach (SpriteRenderer item in outPutSprites)
             {
-                foreach (SpriteRenderer item in outPutSprites)
-                {
-                    item.sprite = sprite;
-                    Vector3 scale = item.transform.localScale;
-                    // The factor is Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width; e.g.
-                    // 20 * 100 / 1000 multiplies the scale by 2.
-                    scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
-                    scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;
-                    item.transform.localScale = scale;
-                }
+                item.sprite = sprite;
+                // scaleOnce limits scaling to the first capture after start or
+                // ClearAllCaptureTarget, so repeated captures do not compound the scale.
+                if (this.scaleOnce)
+                    continue;
+                Vector3 scale = item.transform.localScale;
+                // The factor is Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width; e.g.
+                // 20 * 100 / 1000 multiplies the scale by 2.
+                scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
+                scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;
+                item.transform.localScale = scale;
             }
         }
         if (outPutSprite != null)
         {
             Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
+            _lastCapture.Add(sprite);
             outPutSprite.sprite = sprite;
             if (!this.scaleOnce)
             {
@@ -176,13 +190,14 @@ public class ScreenCaptureRect : MonoBehaviour
             }
         }
 
-        // Unlike the single painter, the painter array gets the new texture only while scaleOnce
-        // is false.
-        if (outPutPainters != null && !this.scaleOnce)
+        // As with the single painter, every capture hands the painters the new texture.
+        if (outPutPainters != null)
         {
             foreach (RenderTexturePainter item in outPutPainters)
             {
                 item.sourceTexture = tex;
+                if (this.scaleOnce)
+                    continue;
                 Vector3 scale = item.transform.localScale;
                 scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
                 scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;

@@ -293,7 +293,7 @@ public class PaintTests : GameTest
         Assert.Equal(160, photo.pic.texture.width);
         Assert.Equal(160f / 90f, photo.pic.GetComponent<AspectRatioFitter>().aspectRatio, 3);
         Assert.True(GameObject.Find("__temp") == null);
-        var shot = Path.Combine(Application.persistentDataPath, "screenshot.png");
+        var shot = Path.Combine(Application.persistentDataPath, "screenshot.jpg");
         var decoded = new Texture2D(2, 2);
         Assert.True(decoded.LoadImage(File.ReadAllBytes(shot)));
         Assert.Equal(90, decoded.height);
@@ -322,6 +322,10 @@ public class PaintTests : GameTest
         capture.renderCamera = camera;
         var painter = Canvas("Photo", new Vector3(0, 3, 0), RenderTexturePainter.PaintType.DrawTexture);
         capture.outPutPainter = painter;
+        var framed = Canvas("Frame", new Vector3(0, -3, 0), RenderTexturePainter.PaintType.DrawTexture);
+        capture.outPutPainters = new[] { framed };
+        var shown = new GameObject("Shown").AddComponent<SpriteRenderer>();
+        capture.outPutSprites = new[] { shown };
         PlayerLoop.Step();
         capture.AddCaptureTarget(new GameObject("Face").transform);
 
@@ -330,10 +334,23 @@ public class PaintTests : GameTest
         Assert.Same(tex, painter.sourceTexture);
         Assert.Equal(Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width, painter.transform.localScale.x, 3);
         Assert.Equal(1f, capture.CaculateTransparentPercent("face"));
+        Assert.True(tex == null);
+        Assert.Same(painter.sourceTexture, framed.sourceTexture);
+        Assert.Same(painter.sourceTexture, shown.sprite.texture);
+        Assert.Equal(Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width, shown.transform.localScale.x, 3);
         capture.ClearTransparentPercent("face");
         Assert.Equal(1f, capture.CaculateTransparentPercent("face"));
+
+        var zone = new GameObject("Zone");
+        World.Child(zone.transform, "BottomLeft").transform.position = new Vector3(-2, -1, 0);
+        World.Child(zone.transform, "TopRight").transform.position = new Vector3(2, 1, 0);
+        capture.m_camereZone = zone;
+        tex = capture.Capture();
+        Assert.Equal(new Vector2(40, 20), new Vector2(tex.width, tex.height));
+
         capture.ClearAllCaptureTarget();
         Assert.Null(capture.Capture());
+        Assert.Equal(0f, capture.CaculateTransparentPercent("face"));
     }
 
     [Fact]
@@ -368,11 +385,12 @@ public class PaintTests : GameTest
         Assert.Single(Directory.GetFiles(album));
         Assert.Contains("=====> OnPermissionAction", logs);
         shown.OnClickTwitter();
-        Assert.Contains("[share] Twitter: " + Path.Combine(Application.persistentDataPath, "screenshot.png").Replace('\\', '/'), logs.Select(l => l.Replace('\\', '/')));
+        Assert.Contains("[share] Twitter: " + Path.Combine(Application.persistentDataPath, "screenshot.jpg").Replace('\\', '/'), logs.Select(l => l.Replace('\\', '/')));
 
         shown.OnClickClose();
         PlayerLoop.Run(1);
         Assert.True(shown == null);
+        Assert.False(World.Playing("Menu/music"));
         Assert.Single(heard);
     }
 }

@@ -351,5 +351,8 @@ public class StoreTests : GameTest
         PlayerLoop.Run(1.5f);
         Assert.Contains("PluginManager--->ads shown: CROSSPROM", logs);
         Assert.Contains(AdType.CROSSPROM, removed);
+
+        ads.RemoveAllAds();
+        Assert.False(ads.ShowAds(AdType.BANNER));
     }
 }
