@@ -106,7 +106,8 @@ public class AlertPopUpController : MonoBehaviour {
     void OnDestroy()
     {
         // Clears the static reference so it does not keep pointing at this destroyed popup.
-        instance = null;
+        if (instance == this)
+            instance = null;
     }
 
 

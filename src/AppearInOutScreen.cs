@@ -51,11 +51,13 @@ public class AppearInOutScreen : MonoBehaviour {
 	float hideX;
 	float desinationX;
 	float spriteWidth;//图片宽度
+	Vector3 m_scale;
 
 	// Use this for initialization
 	void Start () {
 		SpriteRenderer renderer = this.gameObject.GetComponent<SpriteRenderer> ();
 		spriteWidth = renderer.bounds.size.x;
+		m_scale = transform.localScale;
 
 		if (appearType == AppearType.Left) {
 			desinationX = Native2dScreenUtil.GetScreenBottomLeft().x + spriteWidth / 2 + appearOffsetX;
@@ -84,10 +86,12 @@ public class AppearInOutScreen : MonoBehaviour {
 		AudioManager.Instance.PlaySoundEffect (showSound, 1f, 0f);
 		m_isShowing = true;
 		m_isShowEnd = false;
-		// Stops a running pulse loop or hide slide so only this slide moves the object.
+		// Stops a running pulse loop or hide slide so only this slide moves the object, and undoes
+		// the scale that a stopped pulse left.
 		transform.DOKill (false);
+		transform.localScale = m_scale;
 
-		Sequence appearSequence = DOTween.Sequence();
+		Sequence appearSequence = DOTween.Sequence().SetTarget(transform);
 		appearSequence.Append(transform.DOMoveX(desinationX, showTime).SetEase(appearEase));
 		appearSequence.Play().OnComplete(() => {
 			eventCallBack.OnShowEnd.Invoke();
@@ -104,6 +108,8 @@ public class AppearInOutScreen : MonoBehaviour {
 			return;
 		}
 		AudioManager.Instance.PlaySoundEffect (disappearSound, 1f, 0f);
+		// Stops a running show slide, so its end starts no pulse, and the pulse loop.
+		transform.DOKill (false);
 		transform.DOMoveX (hideX, hideTime).OnComplete(() => {
 			m_isShowing = false;
 			eventCallBack.OnHideEnd.Invoke();

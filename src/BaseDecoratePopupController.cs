@@ -375,6 +375,9 @@ public class BaseDecoratePopupController : BasePopUp
 
         var max = Math.Max(r, Math.Max(g, b));
         var min = Math.Min(r, Math.Min(g, b));
+        // A grey has no hue or saturation.
+        if (max == min)
+            return new float[] { 0, 0, max / 255f };
 
         if (r == max)
             hsv[0] = (g - b) / (max - min);
@@ -386,9 +389,9 @@ public class BaseDecoratePopupController : BasePopUp
         if (hsv[0] < 0)
             hsv[0] = hsv[0] + 360;
 
-        hsv[1] = max;
+        hsv[1] = (max - min) / max;
 
-        hsv[2] = (max - min) / max;
+        hsv[2] = max / 255f;
         return hsv;
     }
 

@@ -143,6 +143,7 @@ public class ConfirmPopUpController : MonoBehaviour
     /// </summary>
     private void OnDestroy()
     {
-        instance = null;
+        if (instance == this)
+            instance = null;
     }
 }

@@ -264,6 +264,8 @@ public class PresentPopupController : BasePopUp
 
 	public void OnClickClose()
 	{
+		// Stops the box's pending handoff, so it happens once.
+		base.StopAllCoroutines();
 		if (this.OnComplete != null)
 		{
 			this.OnComplete();

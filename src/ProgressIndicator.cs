@@ -203,6 +203,7 @@ public class ProgressIndicator : MonoBehaviour
 		// A different key jumps straight to percent without the stepped animation.
 		if(m_currentProgressKey !=key)
 		{
+			progressDic[key] = percent;
 			swithProgress(key,percent);
 			return;
 		}

@@ -56,7 +56,7 @@ public class ShakeEvent : MonoBehaviour
     public void Shake(Action callBack = null,float changeScale = 0.15f,float during = 1f)
     {
         Vector3 originaScale = transform.localScale;
-        Sequence sequence = DOTween.Sequence();
+        Sequence sequence = DOTween.Sequence().SetTarget(transform);
         // When x and y have the same sign, x grows while y shrinks, then the reverse. With a
         // mirrored axis, both components shift the same way instead.
         if (originaScale.x * originaScale.y > 0)

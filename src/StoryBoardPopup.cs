@@ -49,6 +49,9 @@ public class StoryBoardPopup : BasePopUp
 				bg.texture = tex;
 			})));
 		}
+		if (loadedTexture2D.ContainsKey (txtInfoUrl)) {
+			txtInfo.texture = loadedTexture2D[txtInfoUrl];
+		}
 		base.OnStart ();
 	}
 

@@ -66,7 +66,7 @@ public class SummaryDisplayUI : MonoBehaviour {
 		yield return _nextBgImage.DOColor (Color.white, 0.5f).WaitForCompletion ();
 		yield return new WaitForSeconds (0.5f);
 		_BGImage.rectTransform.DOAnchorPosY (0f, 0.8f);
-		_BGImage.DOColor (Color.clear, 0.5f);
+		_BGImage.DOColor (Color.white, 0.5f);
 		_textBgImage.rectTransform.DOSizeDelta (new Vector2 (598f, 191f), 1.2f);
 		yield return _BGImage.rectTransform.DOScale (Vector3.one, 1.2f).WaitForCompletion ();
 		// Captions start about 2.7 s after Show (0.5 + 0.5 + 0.5 + 1.2). The skip button follows

@@ -201,9 +201,7 @@ public class UIEffect : Effect
         }
         else
         {
-            // This path applies no easing, so easeShow has an effect only when showMoveBackEffect
-            // is on.
-            effectTarget.DOMove(m_targetPos, tweenTime).OnComplete(() =>
+            effectTarget.DOMove(m_targetPos, tweenTime).SetEase(easeShow).OnComplete(() =>
             {
                 showEnd();
             });

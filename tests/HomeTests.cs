@@ -184,5 +184,17 @@ public class HomeTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MapPage", 5));
         PlayerPrefs.SetString("gift_hat", System.DateTime.Now.AddHours(-24.5).Ticks.ToString());
         Assert.False(UnlockManager.instance.GetIDUnlockStatus("gift_hat"));
+
+        World.Canvas();
+        present.autoMap = false;
+        popup = BasePopUp.Show<PresentPopupController>("PresentPopup");
+        int handoffs = 0;
+        popup.OnComplete = () => handoffs++;
+        PlayerLoop.Run(3.5f);
+        popup.animArmature.transform.Find("Box").GetComponent<UITouchScale>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        PlayerLoop.Run(2f);
+        popup.OnClickClose();
+        PlayerLoop.Run(5f);
+        Assert.Equal(1, handoffs);
     }
 }

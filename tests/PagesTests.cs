@@ -178,6 +178,7 @@ public class PagesTests : GameTest
 
         Assert.True(PlayerLoop.RunUntil(() => World.Playing("Story/1"), 10));
         Assert.True(PlayerLoop.RunUntil(() => page.prevSmDisplay._nextText.text == "Once upon a time", 2));
+        Assert.Equal(Color.white, page.prevSmDisplay._BGImage.color);
         Assert.True(PlayerLoop.RunUntil(() => page.prevSmDisplay._nextText.text == "The end", 5));
         Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MapPage", 5));
     }
@@ -222,6 +223,7 @@ public class PagesTests : GameTest
         var board = StoryBoardPopup.ShowStoyBoard("story/board.png", "story/text.png", "Story/board", 3);
         PlayerLoop.Run(2.5f);
         Assert.Equal(16, board.bg.texture.width);
+        Assert.Equal(4, board.txtInfo.texture.width);
         Assert.True(World.Playing("Story/board"));
 
         PlayerLoop.Run(4.5f);

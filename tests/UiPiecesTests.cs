@@ -54,6 +54,8 @@ public class UiPiecesTests : GameTest
         Messenger.DispatchEvent<string>(ProgressIndicator.EVENT_SHOW_PROGRESS, "rinse");
         Messenger.DispatchEvent<string, float>(ProgressIndicator.EVENT_SET_PROGRESS, "rinse", 0.5f);
         PlayerLoop.Run(1);
+        Messenger.DispatchEvent<string, float>(ProgressIndicator.EVENT_SET_PROGRESS, "soap", 0.4f);
+        Assert.Equal(0.4f, indicator.GetProgress("soap"));
         Messenger.DispatchEvent<string>(ProgressIndicator.EVENT_RESET_PROGRESS, "rinse");
         Assert.Equal(0f, indicator.progress.fillAmount);
         Assert.Equal(0f, indicator.GetProgress("rinse"));
@@ -179,6 +181,24 @@ public class UiPiecesTests : GameTest
         PlayerLoop.Run(1.5f);
         Assert.True(sign.transform.position.x < Native2dScreenUtil.GetScreenBottomLeft().x);
         Assert.False(sign.activeSelf);
+
+        sign.SetActive(true);
+        slide.appearIndicate = true;
+        slide.show();
+        PlayerLoop.Run(0.2f);
+        slide.hide(false);
+        PlayerLoop.Run(1.5f);
+        Assert.False(sign.activeSelf);
+        sign.SetActive(true);
+        slide.show();
+        PlayerLoop.Run(0.75f);
+        Assert.True(sign.transform.localScale.x > 1.02f);
+        slide.hide(false);
+        PlayerLoop.Run(1.5f);
+        sign.SetActive(true);
+        slide.show();
+        PlayerLoop.Run(0.5f);
+        Assert.Equal(1f, sign.transform.localScale.x, 2);
     }
 
     [Fact]
