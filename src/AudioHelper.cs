@@ -61,9 +61,13 @@ public class AudioHelper : MonoBehaviour {
 
     public float PlaySoundEffectWithText(string resourcePath, string text, bool dirRight = true,Action callBack = null)
     {
-        // Each path can have only one pending callback: Dictionary.Add throws if the same path is
-        // still waiting.
-        _soundEffectCallBack.Add(resourcePath, callBack);
+        // Each path has one pending callback: a path still waiting is played again from the start,
+        // its earlier sound stopped and its callback replaced.
+        if (_soundEffectCallBack.ContainsKey(resourcePath))
+        {
+            AudioManager.Instance.StopSoundEffect(resourcePath);
+        }
+        _soundEffectCallBack[resourcePath] = callBack;
         AudioClip audioClip = (AudioClip)Resources.Load(resourcePath, typeof(AudioClip));
         if (audioClip)
         {

@@ -127,9 +127,8 @@ public class BasePageManager : MonoBehaviour
                             {
                                 cachedSprite[asset.path + "/" + sprites[j].name] = sprites[j];
                             }
-                            // Throws when nothing is found at the path, since sprites is then
-                            // empty.
-                            cachedTexture2D[asset.path] = sprites[0].texture;
+                            if (sprites.Length > 0)
+                                cachedTexture2D[asset.path] = sprites[0].texture;
                         }
                     }
                     else if(!loadedTexture2D.ContainsKey(asset.path))
@@ -139,7 +138,8 @@ public class BasePageManager : MonoBehaviour
                         {
                             loadedSprite[asset.path + "/" + sprites[j].name] = sprites[j];
                         }
-                        loadedTexture2D[asset.path] = sprites[0].texture;
+                        if (sprites.Length > 0)
+                            loadedTexture2D[asset.path] = sprites[0].texture;
                     }
                     break;
             }
@@ -264,11 +264,13 @@ public class BasePageManager : MonoBehaviour
         {
             if (s != null)
             {
-                // Only sprites that span their whole texture are destroyed; atlas sub-sprites are
-                // left, with their texture freed through the texture dictionary.
+                // Only sprites that span their whole texture are freed; atlas sub-sprites are
+                // left, with their texture freed through the texture dictionary. Assets loaded
+                // from Resources (a positive id) are unloaded, what was made at run time destroyed.
                 if (s.textureRect.width == s.texture.width && s.textureRect.height == s.texture.height)
                 {
-                    DestroyImmediate(s);
+                    if (s.GetInstanceID() > 0) Resources.UnloadAsset(s);
+                    else DestroyImmediate(s);
                 }
             }
         }
@@ -276,7 +278,8 @@ public class BasePageManager : MonoBehaviour
         {
             if (t != null)
             {
-                DestroyImmediate(t);
+                if (t.GetInstanceID() > 0) Resources.UnloadAsset(t);
+                else DestroyImmediate(t);
             }
         }
         loadedSprite.Clear();
@@ -291,7 +294,8 @@ public class BasePageManager : MonoBehaviour
             {
                 if(s.textureRect.width == s.texture.width && s.textureRect.height == s.texture.height)
                 {
-                    DestroyImmediate(s);
+                    if (s.GetInstanceID() > 0) Resources.UnloadAsset(s);
+                    else DestroyImmediate(s);
                 }
             }
         }
@@ -300,7 +304,8 @@ public class BasePageManager : MonoBehaviour
         {
             if(t != null)
             {
-                DestroyImmediate(t);
+                if (t.GetInstanceID() > 0) Resources.UnloadAsset(t);
+                else DestroyImmediate(t);
             }
         }
 

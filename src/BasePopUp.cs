@@ -36,6 +36,7 @@ public class BasePopUp : MonoBehaviour
     public Transform scaleCenter;    //从屏幕的中心点开始放大动画里
     public AnimType animType = AnimType.Scale;
     Vector3 m_ContainerPos;
+    bool m_closing;
 
     /// <summary>
     /// Steps run in order: pause, hide the content, fade the mask, wait, wait for the checked view,
@@ -353,7 +354,8 @@ public class BasePopUp : MonoBehaviour
             {
                 Texture2D t = www.textureNonReadable;
                 t.wrapMode = TextureWrapMode.Clamp;
-                sr.texture = t;
+                if (sr)
+                    sr.texture = t;
                 t.name = url;
                 if (callBack != null)
                     callBack(t);
@@ -406,6 +408,10 @@ public class BasePopUp : MonoBehaviour
 
     public virtual void Close()
     {
+        // A second tap while closing starts no second close.
+        if (m_closing)
+            return;
+        m_closing = true;
         StartCoroutine(_Close());
     }
 
@@ -443,7 +449,7 @@ public class BasePopUp : MonoBehaviour
     }
 
     /// <summary>
-    /// Only sprites that cover their whole texture are destroyed here. Sliced sheet sprites are
+    /// Only sprites that cover their whole texture are freed here. Sliced sheet sprites are
     /// released through their shared texture in the next loop.
     /// </summary>
     protected virtual void OnDestroy()
@@ -456,16 +462,20 @@ public class BasePopUp : MonoBehaviour
                 {
                     if (sprite.textureRect.height == sprite.texture.height)
                     {
-                        DestroyImmediate(sprite, true);
+                        if (sprite.GetInstanceID() > 0) Resources.UnloadAsset(sprite);
+                        else DestroyImmediate(sprite, true);
                     }
                 }
             }
         }
-        // Every cached texture is destroyed, including ones loaded through Resources.
+        // Textures loaded through Resources (a positive id) are unloaded, not destroyed.
         foreach (Texture2D texture in loadedTexture2D.Values)
         {
             if (texture != null)
-                DestroyImmediate(texture, true);
+            {
+                if (texture.GetInstanceID() > 0) Resources.UnloadAsset(texture);
+                else DestroyImmediate(texture, true);
+            }
         }
         loadedSprite.Clear();
         loadedTexture2D.Clear();

@@ -79,7 +79,8 @@ public class BaseView : MonoBehaviour
                         {
                             loadedSprite[asset.path + "/" + sprites[j].name] = sprites[j];
                         }
-                        loadedTexture2D[asset.path] = sprites[0].texture;
+                        if (sprites.Length > 0)
+                            loadedTexture2D[asset.path] = sprites[0].texture;
                     }
                     break;
             }
@@ -156,9 +157,12 @@ public class BaseView : MonoBehaviour
         {
             if (s != null)
             {
+                // Assets loaded from Resources (a positive id) are unloaded, what was made at run
+                // time destroyed.
                 if (s.textureRect.width == s.texture.width && s.textureRect.height == s.texture.height)
                 {
-                    DestroyImmediate(s);
+                    if (s.GetInstanceID() > 0) Resources.UnloadAsset(s);
+                    else DestroyImmediate(s);
                 }
             }
         }
@@ -166,7 +170,8 @@ public class BaseView : MonoBehaviour
         {
             if (t != null)
             {
-                DestroyImmediate(t);
+                if (t.GetInstanceID() > 0) Resources.UnloadAsset(t);
+                else DestroyImmediate(t);
             }
         }
         loadedSprite.Clear();

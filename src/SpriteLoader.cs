@@ -52,8 +52,14 @@ public class SpriteLoader : UnityEngine.Object
 
             yield return www;
 
-            if (www.isDone)
+            if (string.IsNullOrEmpty(www.error))
             {
+                // A sprite that an earlier load made is freed with its texture.
+                if (sr.sprite != null && sr.sprite.texture.GetInstanceID() < 0)
+                {
+                    DestroyImmediate(sr.sprite.texture, false);
+                    DestroyImmediate(sr.sprite, false);
+                }
                 Texture2D tex = www.textureNonReadable;
                 sr.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
             }
@@ -83,7 +89,7 @@ public class SpriteLoader : UnityEngine.Object
 
             yield return www;
 
-            if (www.isDone)
+            if (string.IsNullOrEmpty(www.error))
             {
                 // The previous sprite and its texture are destroyed at once. They must not be in
                 // use anywhere else.
@@ -123,7 +129,7 @@ public class SpriteLoader : UnityEngine.Object
 
             Sprite sprite = null;
 
-            if (www.isDone)
+            if (string.IsNullOrEmpty(www.error))
             {
                 Texture2D tex = www.textureNonReadable;
                 sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
@@ -151,7 +157,7 @@ public class SpriteLoader : UnityEngine.Object
 
             yield return www;
 
-            if (www.isDone)
+            if (string.IsNullOrEmpty(www.error))
             {
                 Texture2D tex = www.textureNonReadable;
                 if (callBack != null)

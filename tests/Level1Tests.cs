@@ -39,6 +39,7 @@ public class Level1Tests : GameTest
         Prefabs1();
         var kit = new LevelKit<L1.LevelPageManager, L1.GameViewController, L1.GameUIController>();
         var view = kit.view;
+        view.preLoadTextures = new[] { new BasePageManager.Asset { path = "Level1/Sheet", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.Sprites } };
         var story = World.Child<L1.LevelStartStory>(kit.gameView.transform, "StartStory");
         story.storyData = new TextAsset("voice,text,role,animation,interaction\nVo/s1,Long ago,,4-1,0\nVo/s6,Find him,,6_1,1\nVo/s2,The peacock!,,7,0\n");
         view.startStory = story;

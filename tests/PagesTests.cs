@@ -23,6 +23,7 @@ public class PagesTests : GameTest
         Resources.Add("Page/icon", sprite);
         WritePng("page/bg.png", 8, 6);
         var music = World.Sound("BGM/page", 30);
+        var logs = World.Logs();
 
         var page = new GameObject("Page").AddComponent<GamePageManager>();
         page.bgMusic = music;
@@ -30,11 +31,13 @@ public class PagesTests : GameTest
         {
             new BasePageManager.Asset { path = "Page/icon", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.Sprite },
             new BasePageManager.Asset { path = "page/bg.png", folder = BasePageManager.AssetPath.StreamingAssets, type = BasePageManager.AssetType.Texture2D },
+            new BasePageManager.Asset { path = "Page/sheet", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.Sprites, cache = true },
         };
         PlayerLoop.Run(0.5f);
 
         Assert.Same(sprite, BasePageManager.loadedSprite["Page/icon"]);
-        Assert.Equal(8, BasePageManager.loadedTexture2D["page/bg.png"].width);
+        var bg = BasePageManager.loadedTexture2D["page/bg.png"];
+        Assert.Equal(8, bg.width);
         var source = AudioManager.Instance.GetComponent<AudioSource>();
         Assert.Same(music, source.clip);
         Assert.True(source.isPlaying);
@@ -43,7 +46,37 @@ public class PagesTests : GameTest
         PlayerLoop.Step();
         Assert.Empty(BasePageManager.loadedSprite);
         Assert.Empty(BasePageManager.loadedTexture2D);
-        Assert.True(sprite == null);
+        Assert.True(bg == null);
+        Assert.False(sprite == null);
+        Assert.DoesNotContain(logs, l => l.StartsWith("Destroying assets"));
+    }
+
+    static void Finish(System.Collections.IEnumerator load)
+    {
+        while (load.MoveNext()) { }
+    }
+
+    [Fact]
+    public void SpriteLoaderFreesTheSpriteItReplacesAndKeepsItWhenTheFileIsMissing()
+    {
+        WritePng("loader/a.png", 4, 4);
+        var renderer = new GameObject("Picture").AddComponent<SpriteRenderer>();
+        var image = World.Image(World.Canvas().transform, "Picture");
+
+        Finish(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, "loader/a.png", renderer.gameObject));
+        var first = renderer.sprite;
+        Assert.Equal(4, first.texture.width);
+        Finish(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, "loader/a.png", renderer.gameObject));
+        Assert.True(first == null);
+        var second = renderer.sprite;
+        Finish(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, "loader/none.png", renderer.gameObject));
+        Assert.Same(second, renderer.sprite);
+
+        Finish(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, "loader/a.png", image));
+        var shown = image.sprite;
+        Finish(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, "loader/none.png", image));
+        Assert.Same(shown, image.sprite);
+        Assert.Equal(4, shown.texture.width);
     }
 
     static RateUsPopUp RateUsPrefab()
@@ -58,7 +91,9 @@ public class PagesTests : GameTest
     public void PopupPausesAnimatesInShowsThenClosesResumesAndIsDestroyed()
     {
         World.Canvas();
-        RateUsPrefab();
+        var art = new Texture2D(2, 2);
+        Resources.Add("Popup/art", art);
+        RateUsPrefab().preLoadTextures = new[] { new BasePageManager.Asset { path = "Popup/art", folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.Texture2D } };
         var heard = World.Events(Director.EVENT_PAUSE, Director.EVENT_RESUME);
 
         var popup = BasePopUp.Show<RateUsPopUp>("RateUsPopUp");
@@ -79,6 +114,7 @@ public class PagesTests : GameTest
         Assert.True(closed);
         Assert.Equal(new[] { Director.EVENT_PAUSE, Director.EVENT_RESUME }, heard);
         Assert.True(popup == null);
+        Assert.False(art == null);
     }
 
     static T DialogPrefab<T>(string path) where T : MonoBehaviour

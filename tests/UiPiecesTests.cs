@@ -139,6 +139,15 @@ public class UiPiecesTests : GameTest
         Assert.False(World.Playing("Vo/2"));
         PlayerLoop.Run(3);
         Assert.Equal(2, done);
+
+        AudioHelper.Instance.PlaySoundEffectWithText("Vo/1", "Look!", true, () => done++);
+        PlayerLoop.Run(1);
+        AudioHelper.Instance.PlaySoundEffectWithText("Vo/1", "Look!", true, () => done += 10);
+        PlayerLoop.Run(1.5f);
+        Assert.Equal(2, done);
+        Assert.True(World.Playing("Vo/1"));
+        PlayerLoop.Run(1);
+        Assert.Equal(12, done);
     }
 
     [Fact]

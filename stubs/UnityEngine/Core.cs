@@ -158,8 +158,12 @@ namespace UnityEngine
         public static void Add(string path, Object asset)
         {
             if (!s_Assets.TryGetValue(path, out var list)) s_Assets[path] = list = new List<Object>();
+            asset.m_FromFile = true;
             list.Add(asset);
         }
+
+        /// <summary>The assets here are only the objects placed at their paths, with nothing else to free.</summary>
+        public static void UnloadAsset(Object assetToUnload) { }
 
         static Object Find(string path, Type type)
         {
@@ -169,7 +173,7 @@ namespace UnityEngine
                 if (o == null) continue;
                 if (type.IsInstanceOfType(o)) return o;
                 if (o is GameObject go && typeof(Component).IsAssignableFrom(type)) { var c = go.GetComponent(type); if (c != null) return c; }
-                if (o is Texture2D tex && type == typeof(Sprite)) return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                if (o is Texture2D tex && type == typeof(Sprite)) { var s = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)); s.m_FromFile = true; return s; }
             }
             return null;
         }

@@ -13,12 +13,15 @@ namespace UnityEngine
         static int s_NextId;
         [NonSerialized] internal int m_InstanceID = ++s_NextId;
         [NonSerialized] internal bool m_Destroyed;
+        /// <summary>An asset placed in Resources, as if loaded from a file: its id is positive, as in Unity.</summary>
+        [NonSerialized] internal bool m_FromFile;
         [NonSerialized] string m_Name = "";
 
         public virtual string name { get => m_Name; set => m_Name = value; }
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => other is Object o ? this == o : other == null && m_Destroyed;
         public override int GetHashCode() => m_InstanceID;
+        public int GetInstanceID() => m_FromFile ? m_InstanceID : -m_InstanceID;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
         public static bool operator ==(Object a, Object b)
@@ -31,7 +34,12 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
 
         public static void Destroy(Object obj, float t = 0) { if (!IsNull(obj)) PlayerLoop.ScheduleDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { if (!IsNull(obj)) Lifecycle.DestroyNow(obj); }
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
+        {
+            if (IsNull(obj)) return;
+            if (obj.m_FromFile && !allowDestroyingAssets) { Debug.LogError("Destroying assets is not permitted to avoid data loss."); return; }
+            Lifecycle.DestroyNow(obj);
+        }
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -52,7 +60,7 @@ namespace UnityEngine
             GameObject.s_All.Where(g => g.IsLive).SelectMany(g => g.m_Components).OfType<T>().ToArray();
 
         internal virtual Object CloneAsset() => (Object)MemberwiseClone();
-        internal void NewId() { m_InstanceID = ++s_NextId; m_Destroyed = false; }
+        internal void NewId() { m_InstanceID = ++s_NextId; m_Destroyed = m_FromFile = false; }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
