@@ -146,15 +146,13 @@ public class BaseGameUIController : MonoBehaviour {
 			if (cToolComplete) {
 				ToolBookDic.Add (cToolComplete.gameObject, false);
 				ToolUseCountDic.Add (cToolComplete.gameObject, 0);
-				// This check reads the image from cTool while the sprite below comes from
-				// cToolComplete, and cTool is still unchecked for null at this point.
-				if(cTool.GetComponent<Image>()!=null)
+				if(cToolComplete.GetComponent<Image>()!=null)
 				BookIcons.Add (cToolComplete.GetComponent<Image>().sprite);
 				GamePageManager.gamePageInstance.baseGameViewController.checkTools.Add (cToolComplete);
 				if (cToolComplete.clickTool) {
 					// Click handler names embed the running count of active tools, so reordering
 					// or toggling tools in the hierarchy changes which method receives the call.
-					clickMethodName = "OnTool" + _pCount.ToString () + cTool.name.Substring (0, cTool.name.Length - 4) + "Click";
+					clickMethodName = "OnTool" + _pCount.ToString () + tool.name.Substring (0, tool.name.Length - 4) + "Click";
 					content = "public void " + clickMethodName + "(CollisionTriggerTool tool) {}\n";
 				}
 			}

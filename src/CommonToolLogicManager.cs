@@ -106,8 +106,8 @@ public class CommonToolLogicManager : MonoBehaviour {
             finallyDisplay.SetParent(targetTransform.parent);
             finallyDisplay.transform.localScale = finallyTrans.localScale;
             finallyDisplay.position = finallyTrans.position;
-            finallyDisplay.DOLocalRotate(new Vector3(0, 0, 360), 0.5f, RotateMode.Fast).SetRelative();
-            finallyDisplay.DOJump(finallyDisplay.position + new Vector3(0, -0.5f, 0), 1f, 1, 0.5f).SetRelative();
+            finallyDisplay.DOLocalRotate(new Vector3(0, 0, 360), 0.5f, RotateMode.FastBeyond360).SetRelative();
+            finallyDisplay.DOJump(new Vector3(0, -0.5f, 0), 1f, 1, 0.5f).SetRelative();
             ((finallyDisplay.GetComponent<SpriteRenderer>()).DOFade(0f, 0.1f)).SetDelay(0.4f).OnComplete(delegate () {
                 GameObject.Destroy(finallyDisplay.gameObject);
             });

@@ -98,7 +98,7 @@ public class ContainerController : BasePopUp
         //开启时引导
         handUITip.gameObject.SetActive(true);
         // The hint loops 8 times, then hides. A hover on the target hides it earlier.
-        handUITip.DOLocalMove(handUITip.position + new Vector3(-70, -150, 0), 1).SetRelative().SetLoops(8).OnComplete(() =>
+        handUITip.DOLocalMove(new Vector3(-70, -150, 0), 1).SetRelative().SetLoops(8).OnComplete(() =>
         {
             handUITip.gameObject.SetActive(false);
         });

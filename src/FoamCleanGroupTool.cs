@@ -89,6 +89,7 @@ public class FoamCleanGroupTool : BaseTool
     /// </summary>
     private void OnDisable()
     {
-        OnDragToolEnd(m_drag, null);
+        if (m_drag.isDragging)
+            OnDragToolEnd(m_drag, null);
     }
 }

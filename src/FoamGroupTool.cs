@@ -167,8 +167,8 @@ public class FoamGroupTool : BaseTool
                     m_isComplete = true;
 
                     onAddComplete.Invoke();
-                    // Stops adding more foam in this call once complete; m_isComplete is never
-                    // reset here, so the event fires once.
+                    // Stops adding more foam in this call once complete; m_isComplete is reset
+                    // only with the foam data, so the event fires once a round.
                     return;
                 }
             }
@@ -216,10 +216,12 @@ public class FoamGroupTool : BaseTool
     public void ClearFoamData()
     {
         foamsDictionary.Clear();
+        m_isComplete = false;
     }
 
     private void OnDisable()
     {
-        OnDragToolEnd(m_drag, null);
+        if (m_drag.isDragging)
+            OnDragToolEnd(m_drag, null);
     }
 }

@@ -40,7 +40,7 @@ public class FoodPopup : BasePopUp
         CommonToolLogicManager.Instance.HandleMoveToTarget(tool, () =>
         {
             // A relative 720 degrees gives two full spins in 0.8 s before the item drops.
-            tool.transform.DORotate(new Vector3(0, 0, 720), 0.8f, RotateMode.Fast).SetRelative()
+            tool.transform.DORotate(new Vector3(0, 0, 720), 0.8f, RotateMode.FastBeyond360).SetRelative()
             .OnComplete(delegate {
                 AudioManager.Instance.PlaySoundEffect("drop");
                 tool.GetComponent<Image>().enabled = false;
@@ -153,7 +153,7 @@ public class FoodPopup : BasePopUp
         base.OnShow();
         handUITip.gameObject.SetActive(true);
         // The hint loops 8 times and then hides itself.
-        handUITip.transform.DOLocalMove(handUITip.position + new Vector3(150, 300, 0), 1).SetRelative().SetLoops(8)
+        handUITip.transform.DOLocalMove(new Vector3(150, 300, 0), 1).SetRelative().SetLoops(8)
         .OnComplete(() => {
             handUITip.gameObject.SetActive(false);
         });

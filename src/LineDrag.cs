@@ -85,7 +85,7 @@ public class LineDrag : MonoBehaviour
                 curPos.x = transform.localPosition.x;
                 transform.localPosition = curPos;
             }
-            _distance = curDistance;
+            _distance = Vector2.Distance(curPos, finishTransform.localPosition);
         }
         else
         {

@@ -217,7 +217,7 @@ public class SicklePopup : BasePopUp
         base.OnShow();
 
         handUITip.gameObject.SetActive(true);
-        handUITip.transform.DOLocalMove(handUITip.position + new Vector3(-200, 300), 1f).SetRelative().SetLoops(8).OnComplete(() =>
+        handUITip.transform.DOLocalMove(new Vector3(-200, 300), 1f).SetRelative().SetLoops(8).OnComplete(() =>
         {
             handUITip.gameObject.SetActive(false);
         });

@@ -59,7 +59,10 @@ public class SpriteCollisionTriggerTool : MonoBehaviour
         // Colliders stay off until a drag begins so the tool cannot report hovers while resting.
         foreach (var col in cols)
         {
-            col.enabled = false;
+            if (col)
+            {
+                col.enabled = false;
+            }
         }
         
         m_drag = GetComponent<SpriteDrag>();

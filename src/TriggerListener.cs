@@ -41,13 +41,14 @@ public class TriggerListener : MonoBehaviour
 
 	void Start()
 	{
-		// The list is copied once here, so later edits to the inspector array are ignored. A
-		// collider that appears twice in the array makes the Add below throw.
-		m_targetListenColliders = targetListenColliders.ToList<Collider2D>();
+		// The list is copied once here, so later edits to the inspector array are ignored; colliders
+		// added through addCollider before Start are kept. A collider that appears twice in the
+		// array makes the Add below throw.
+		m_targetListenColliders = targetListenColliders.Concat(m_targetListenColliders ?? new List<Collider2D>()).ToList();
 
 		if (triggerOnce)
 		{
-			foreach (Collider2D col in m_targetListenColliders)
+			foreach (Collider2D col in targetListenColliders)
 			{
 				triggerStatus.Add (col, false);
 			}

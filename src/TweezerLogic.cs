@@ -9,14 +9,18 @@ using DG.Tweening;
 public class TweezerLogic : MonoBehaviour
 {
     public Image tweezerItemImage;
+    Vector3 m_scale;
     // Use this for initialization
     void Start()
     {
+        m_scale = tweezerItemImage.transform.localScale;
         ClearItem();
     }
 
     public void AddItem(SpriteRenderer render,float scale)
     {
+        this.tweezerItemImage.transform.rotation = render.transform.rotation;
+        this.tweezerItemImage.material = render.material;
         AddItem(render.sprite,scale, true);
     }
 
@@ -37,9 +41,9 @@ public class TweezerLogic : MonoBehaviour
         {
             time = 0.0f;
         }
-        // The target is the scale after SetNativeSize times the factor, so repeated calls
-        // compound: with a localScale of 1 and a scale of 0.8, two calls go to 0.8 and then 0.64.
-        tweezerItemImage.rectTransform.DOScale(tweezerItemImage.transform.localScale * scale, time);
+        // The target is the image's starting scale times the factor, so repeated calls do not
+        // compound: with a localScale of 1 and a scale of 0.8, every call goes to 0.8.
+        tweezerItemImage.rectTransform.DOScale(m_scale * scale, time);
     }
 
     public void AddItem(SpriteRenderer render)

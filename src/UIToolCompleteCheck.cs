@@ -71,6 +71,8 @@ public class UIToolCompleteCheck : MonoBehaviour
     void ShakeAnimation()
     {
         RectTransform obj = transform.GetComponent<RectTransform>();
+        // A shake still running ends first, so each one starts and ends where the tool rests.
+        obj.DOKill(true);
         obj.DOShakeAnchorPos(0.5f,10,20,40);
     }
 

@@ -11,7 +11,7 @@ using L1 = Level1;
 public class FrameTests : GameTest
 {
     /// <summary>Level 1's frame with its five tools; the scissors cut the one rope, one arrow waits in the hero.</summary>
-    static LevelKit<L1.LevelPageManager, L1.GameViewController, L1.GameUIController> Level1Frame(out Transform rope)
+    static LevelKit<L1.LevelPageManager, L1.GameViewController, L1.GameUIController> Level1Frame(out Transform rope, bool eraser = false)
     {
         var kit = new LevelKit<L1.LevelPageManager, L1.GameViewController, L1.GameUIController>();
         rope = World.Child(kit.container, "Rope").transform;
@@ -26,6 +26,12 @@ public class FrameTests : GameTest
         kit.Tool("ArrowTool", true);
         kit.Tool("MedicineTool", true);
         kit.Tool("WaterTool", true);
+        if (eraser)
+        {
+            var rubber = World.Child(kit.firstBar, "EraserTool", typeof(Image), typeof(UGUIDrag));
+            rubber.AddComponent<UIToolCompleteCheck>();
+            rubber.AddComponent<EarserTool>();
+        }
         var arrow = World.Child(kit.view.mainArmature.transform, "Arrow1", typeof(CapsuleCollider2D), typeof(SpriteDrag));
         arrow.GetComponent<CapsuleCollider2D>().enabled = false;
         World.Child(arrow.transform, "Arrow").SetActive(false);
@@ -42,10 +48,10 @@ public class FrameTests : GameTest
     [Fact]
     public void FirstBarSlidesInAndItsToolsSendTheirClickToTheViewAndTheHandHintsShowAndHide()
     {
-        var kit = Level1Frame(out _);
-        Assert.Equal(5, kit.ui.tools.Length);
-        Assert.Equal(new[] { "BasketTool", "ScissorlTool", "ArrowTool", "MedicineTool", "WaterTool" }, kit.view.allToolsDic.Keys);
-        Assert.Equal(5, kit.view.checkTools.Count);
+        var kit = Level1Frame(out _, eraser: true);
+        Assert.Equal(6, kit.ui.tools.Length);
+        Assert.Equal(new[] { "BasketTool", "ScissorlTool", "ArrowTool", "MedicineTool", "WaterTool", "EraserTool" }, kit.view.allToolsDic.Keys);
+        Assert.Equal(6, kit.view.checkTools.Count);
         Assert.Equal(90, kit.ui.firstBar.anchoredPosition.x, 2);
         Assert.Equal(-60, kit.ui.btnStore.anchoredPosition.y, 2);
         Assert.Equal(290, kit.ui.btnToolBook.anchoredPosition.x, 2);

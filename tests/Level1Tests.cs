@@ -14,6 +14,7 @@ public class Level1Tests : GameTest
     {
         var container = PopupKit.Popup<ContainerController>("ContainerPopup");
         container.handUITip = World.Child<RectTransform>(container.container, "Hand");
+        container.handUITip.localPosition = new Vector3(300, 0, 0);
         container.handClickTip = World.Child<RectTransform>(container.container, "Click");
         container.doneParticle = World.Child<ParticleSystem>(container.container, "Done");
         for (int i = 0; i < 5; i++)
@@ -99,6 +100,7 @@ public class Level1Tests : GameTest
         World.Click(view.allToolsDic["BasketTool"]);
         PlayerLoop.Run(2.5f);
         var container = Object.FindObjectOfType<ContainerController>();
+        Assert.InRange(container.handUITip.localPosition.x, 230, 299);
         PopupKit.Wire(container, container.OnVolcanoHover);
         foreach (var item in container.GetComponentsInChildren<CollisionTriggerTool>())
         {

@@ -17,6 +17,7 @@ public class Level3Tests : GameTest
         sickle.BottomUI = World.Child(c, "Bottom").transform;
         sickle.ToolContainer = World.Child(c, "Tools").transform;
         sickle.handUITip = World.Child<RectTransform>(c, "Hand");
+        sickle.handUITip.localPosition = new Vector3(300, 0, 0);
         sickle.doneParticle = World.Child<ParticleSystem>(c, "Done");
         for (int i = 0; i < 9; i++)
         {
@@ -135,6 +136,7 @@ public class Level3Tests : GameTest
         World.Click(view.allToolsDic["SickleTool"]);
         PlayerLoop.Run(2.5f);
         var sickle = Object.FindObjectOfType<SicklePopup>();
+        Assert.InRange(sickle.handUITip.localPosition.x, 100, 299);
         PopupKit.Wire(sickle, sickle.OnScikleHover);
         foreach (var pick in sickle.BottomUI.GetComponentsInChildren<Image>().Select(i => i.name).ToList())
         {

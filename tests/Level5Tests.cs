@@ -24,6 +24,7 @@ public class Level5Tests : GameTest
         var food = PopupKit.Popup<FoodPopup>("FoodPopup");
         food.ToolContainer = World.Child(food.container, "Items").transform;
         food.handUITip = World.Child<RectTransform>(food.container, "Hand");
+        food.handUITip.localPosition = new Vector3(-300, 0, 0);
         food.doneParticle = World.Child<ParticleSystem>(food.container, "Done");
         food.Fire = World.Child<ParticleSystem>(food.container, "Fire");
         food.holder_front = World.Child<Slot>(food.container, "holder_front");
@@ -172,6 +173,7 @@ public class Level5Tests : GameTest
         World.Click(view.allToolsDic["FoodTool"]);
         PlayerLoop.Run(2.5f);
         var food = Object.FindObjectOfType<FoodPopup>();
+        Assert.InRange(food.handUITip.localPosition.x, -299, -150);
         PopupKit.Wire(food, food.OnToolHover, "Item");
         PopupKit.Wire(food, food.OnMatchHover, "Match");
         food.MatchTool.OnClickToolClick.AddListener(() => food.OnMatchTake(food.MatchTool.GetComponentInChildren<Armature>()));

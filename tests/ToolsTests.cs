@@ -102,7 +102,7 @@ public class ToolsTests : GameTest
         spade.AddComponent<SpriteRenderer>();
         spade.AddComponent<SpriteDrag>();
         var trigger = spade.AddComponent<SpriteCollisionTriggerTool>();
-        trigger.cols = new[] { hole.GetComponent<Collider2D>() };
+        trigger.cols = new[] { hole.GetComponent<Collider2D>(), null };
         trigger.sendHoverOnce = true;
         int hovers = 0;
         trigger.onHover.AddListener(() => hovers++);
@@ -160,8 +160,10 @@ public class ToolsTests : GameTest
         basket.GetComponent<Collider2D>().isTrigger = true;
         var apple = Sprite2D("Apple", new Vector3(5, 0, 0));
         var stone = Sprite2D("Stone", new Vector3(5, 5, 0));
+        var pear = Sprite2D("Pear", new Vector3(-5, 0, 0));
         var listener = basket.AddComponent<TriggerListener>();
         listener.targetListenColliders = new[] { apple.GetComponent<Collider2D>() };
+        listener.addCollider(pear.GetComponent<Collider2D>());
         var heard = new List<string>();
         listener.callBack2O.onTriggerEnter2D.AddListener((a, b) => heard.Add("enter " + a.name));
         listener.callBack2O.onTriggerStay2D.AddListener((a, b) => heard.Add("stay " + a.name));
@@ -175,6 +177,9 @@ public class ToolsTests : GameTest
         apple.transform.position = new Vector3(5, 0, 0);
         PlayerLoop.Step();
         Assert.Equal(new[] { "enter Apple", "stay Apple", "exit Apple" }, heard);
+        pear.transform.position = new Vector3(0, 0.5f, 0);
+        PlayerLoop.Step();
+        Assert.Equal("enter Pear", heard[heard.Count - 1]);
     }
 
     [Fact]
@@ -277,6 +282,12 @@ public class ToolsTests : GameTest
         Assert.Equal(new Vector2(10, 20), tweezer.tweezerItemImage.rectTransform.sizeDelta);
         tweezer.ClearItem();
         Assert.Equal(Color.clear, tweezer.tweezerItemImage.color);
+        tweezer.AddItem(herb, 0.8f, false);
+        PlayerLoop.Step();
+        tweezer.ClearItem();
+        tweezer.AddItem(herb, 0.8f, false);
+        PlayerLoop.Step();
+        Assert.Equal(0.8f, tweezer.tweezerItemImage.transform.localScale.x, 3);
 
         var plateObject = World.Child(canvas.transform, "Plate", typeof(RectTransform));
         World.Image(plateObject.transform, "Slot1");

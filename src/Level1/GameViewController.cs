@@ -340,6 +340,9 @@ namespace Level1
         {
             for (int i = 0; i < arrows.Length; i++)
             {
+                // Arrows already dropped are destroyed.
+                if (arrows[i] == null)
+                    continue;
                 arrows[i].GetComponent<CapsuleCollider2D>().enabled = true;
                 // This shows the "Arrow" hint child that the hover handlers hide.
                 arrows[i].transform.Find("Arrow").gameObject.SetActive(true);

@@ -393,9 +393,9 @@ namespace Level3
         public void OnWaterFinish(bool isFinish)
         {
             UIToolCompleteCheck tool = allToolsDic["WaterTool"].GetComponent<UIToolCompleteCheck>();
-            // Touch returns immediately in both branches. On success, the "Tool" child is shown
-            // and a hint is added.
-            tool.SetTouchEnable(true);
+            // As for the medicine, touch stays off through the delays. On success, the "Tool"
+            // child is shown and a hint is added.
+            tool.SetTouchEnable(false);
 
             if (isFinish)
             {
@@ -415,6 +415,7 @@ namespace Level3
             }
             else
             {
+                tool.SetTouchEnable(true);
                 tool.clickTool = true;
             }
         }

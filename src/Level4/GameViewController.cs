@@ -506,7 +506,8 @@ namespace Level4
                     tool.drager.BackPosition();
                     tool.RemoveCurrentCollider(() =>
                     {
-                        // After each hit the nail can be tapped to go on to hanging.
+                        // Runs once the last nail is hit: the nail can then be tapped to go on to
+                        // hanging.
                         NailTouch.touchEnable = true;
                         LevelPageManager.Instance.uiController.ShowHandClickTip(NailTouch.transform.position);
                     }, true);
