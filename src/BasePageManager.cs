@@ -265,12 +265,10 @@ public class BasePageManager : MonoBehaviour
             if (s != null)
             {
                 // Only sprites that span their whole texture are freed; atlas sub-sprites are
-                // left, with their texture freed through the texture dictionary. Assets loaded
-                // from Resources (a positive id) are unloaded, what was made at run time destroyed.
+                // left, with their texture freed through the texture dictionary.
                 if (s.textureRect.width == s.texture.width && s.textureRect.height == s.texture.height)
                 {
-                    if (s.GetInstanceID() > 0) Resources.UnloadAsset(s);
-                    else DestroyImmediate(s);
+                    FreeAsset(s);
                 }
             }
         }
@@ -278,8 +276,7 @@ public class BasePageManager : MonoBehaviour
         {
             if (t != null)
             {
-                if (t.GetInstanceID() > 0) Resources.UnloadAsset(t);
-                else DestroyImmediate(t);
+                FreeAsset(t);
             }
         }
         loadedSprite.Clear();
@@ -294,8 +291,7 @@ public class BasePageManager : MonoBehaviour
             {
                 if(s.textureRect.width == s.texture.width && s.textureRect.height == s.texture.height)
                 {
-                    if (s.GetInstanceID() > 0) Resources.UnloadAsset(s);
-                    else DestroyImmediate(s);
+                    FreeAsset(s);
                 }
             }
         }
@@ -304,13 +300,22 @@ public class BasePageManager : MonoBehaviour
         {
             if(t != null)
             {
-                if (t.GetInstanceID() > 0) Resources.UnloadAsset(t);
-                else DestroyImmediate(t);
+                FreeAsset(t);
             }
         }
 
         cachedSprite.Clear();
         cachedTexture2D.Clear();
+    }
+
+    /// <summary>
+    /// Unloads an asset loaded from Resources (loaded from a file, so its id is positive) and
+    /// destroys a texture or sprite made at run time.
+    /// </summary>
+    public static void FreeAsset(UnityEngine.Object asset)
+    {
+        if (asset.GetInstanceID() > 0) Resources.UnloadAsset(asset);
+        else DestroyImmediate(asset);
     }
     #endregion
 

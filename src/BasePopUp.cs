@@ -462,20 +462,16 @@ public class BasePopUp : MonoBehaviour
                 {
                     if (sprite.textureRect.height == sprite.texture.height)
                     {
-                        if (sprite.GetInstanceID() > 0) Resources.UnloadAsset(sprite);
-                        else DestroyImmediate(sprite, true);
+                        BasePageManager.FreeAsset(sprite);
                     }
                 }
             }
         }
-        // Textures loaded through Resources (a positive id) are unloaded, not destroyed.
+        // Textures loaded through Resources are unloaded, not destroyed.
         foreach (Texture2D texture in loadedTexture2D.Values)
         {
             if (texture != null)
-            {
-                if (texture.GetInstanceID() > 0) Resources.UnloadAsset(texture);
-                else DestroyImmediate(texture, true);
-            }
+                BasePageManager.FreeAsset(texture);
         }
         loadedSprite.Clear();
         loadedTexture2D.Clear();

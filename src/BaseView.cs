@@ -157,12 +157,9 @@ public class BaseView : MonoBehaviour
         {
             if (s != null)
             {
-                // Assets loaded from Resources (a positive id) are unloaded, what was made at run
-                // time destroyed.
                 if (s.textureRect.width == s.texture.width && s.textureRect.height == s.texture.height)
                 {
-                    if (s.GetInstanceID() > 0) Resources.UnloadAsset(s);
-                    else DestroyImmediate(s);
+                    BasePageManager.FreeAsset(s);
                 }
             }
         }
@@ -170,8 +167,7 @@ public class BaseView : MonoBehaviour
         {
             if (t != null)
             {
-                if (t.GetInstanceID() > 0) Resources.UnloadAsset(t);
-                else DestroyImmediate(t);
+                BasePageManager.FreeAsset(t);
             }
         }
         loadedSprite.Clear();
