@@ -22,75 +22,72 @@ public class ConfirmPopUpController : MonoBehaviour
     private void Awake()
     {
         instance = this;
-        Color color = this.mask.color;
+        Color color = mask.color;
         color.a = 0f;
-        this.mask.color = color;
-        this.container.localScale = Vector3.zero;
+        mask.color = color;
+        container.localScale = Vector3.zero;
     }
 
     public void Show(string info, Action<bool> callBack)
     {
         if (!string.IsNullOrEmpty(info))
         {
-            this.txtInfo.text = info;
+            txtInfo.text = info;
         }
         Messenger.DispatchEvent("event_popup");
         Messenger.DispatchEvent(Director.EVENT_PAUSE);
-        this.container.localScale = Vector3.zero;
+        container.localScale = Vector3.zero;
         // Callbacks are added with +=. Calling Show twice before closing invokes both callbacks.
-        this.OnCallBack += callBack;
-        this.mask.DOFade(0.5f, 0.25f);
+        OnCallBack += callBack;
+        mask.DOFade(0.5f, 0.25f);
         AudioManager.Instance.PlaySoundEffect("UI/pop_up_open", 1f, 0.5f);
 
         // The content scales in after a 0.5s delay, following the mask fade.
-        this.container.DOScale(Vector3.one, 0.7f).SetEase(Ease.OutQuart).SetDelay(0.5f);
+        container.DOScale(Vector3.one, 0.7f).SetEase(Ease.OutQuart).SetDelay(0.5f);
 
     }
     public void OnClickYES()
     {
         // Close disables this component, so this check ignores any second click after the first
         // choice.
-        if (base.enabled)
+        if (enabled)
         {
             AudioManager.Instance.PlaySoundEffect("UI/button_common", 1f, 0);
-            this.m_result = true;
-            this.Close();
+            m_result = true;
+            Close();
         }
 
     }
     public void OnClickNO()
     {
-        if (base.enabled)
+        if (enabled)
         {
             AudioManager.Instance.PlaySoundEffect("UI/button_common", 1f, 0);
-            this.m_result = false;
-            this.Close();
+            m_result = false;
+            Close();
         }
 
     }
     private void Close()
     {
-        base.enabled = false;
-        Button[] components = base.GetComponentsInChildren<Button>();
-        Button[] array = components;
-        for (int i = 0; i < array.Length; i++)
+        enabled = false;
+        foreach (Button button in GetComponentsInChildren<Button>())
         {
-            Button button = array[i];
             button.enabled = false;
         }
         AudioManager.Instance.PlaySoundEffect("UI/pop_up_close", 1f, 0.5f);
-        this.container.DOScale(0f, 0.7f).SetDelay(0.5f).SetEase(Ease.InQuart);
+        container.DOScale(0f, 0.7f).SetDelay(0.5f).SetEase(Ease.InQuart);
         // After a 1s delay, play resumes, the callback runs with the stored choice, and the object
         // is destroyed. By then the 0.5s delay plus the 0.7s scale-out is nearly done.
-        this.mask.DOFade(0f, 0.3f).SetDelay(1f).OnComplete(delegate
+        mask.DOFade(0f, 0.3f).SetDelay(1f).OnComplete(delegate
         {
             Messenger.DispatchEvent(Director.EVENT_RESUME);
-            if (this.OnCallBack != null)
+            if (OnCallBack != null)
             {
-                this.OnCallBack(this.m_result);
+                OnCallBack(m_result);
             }
-            this.OnCallBack = null;
-            UnityEngine.Object.Destroy(base.gameObject);
+            OnCallBack = null;
+            Destroy(gameObject);
         });
     }
     /// <summary>
@@ -101,7 +98,7 @@ public class ConfirmPopUpController : MonoBehaviour
         RectTransform original = Resources.Load<RectTransform>("ConfirmPopUp");
         if (original != null)
         {
-            RectTransform rectTransform = UnityEngine.Object.Instantiate<RectTransform>(original);
+            RectTransform rectTransform = Instantiate(original);
             rectTransform.SetParent(GameObject.Find("/Canvas").transform);
             rectTransform.localScale = Vector3.one;
             rectTransform.localPosition = Vector3.zero;
@@ -115,7 +112,7 @@ public class ConfirmPopUpController : MonoBehaviour
         RectTransform original = Resources.Load<RectTransform>("ConfirmPopUp2");
         if (original != null)
         {
-            RectTransform rectTransform = UnityEngine.Object.Instantiate<RectTransform>(original);
+            RectTransform rectTransform = Instantiate(original);
             rectTransform.SetParent(GameObject.Find("/Canvas").transform);
             rectTransform.localScale = Vector3.one;
             rectTransform.localPosition = Vector3.zero;
@@ -129,7 +126,7 @@ public class ConfirmPopUpController : MonoBehaviour
         RectTransform original = Resources.Load<RectTransform>("RestartPopUp");
         if (original != null)
         {
-            RectTransform rectTransform = UnityEngine.Object.Instantiate<RectTransform>(original);
+            RectTransform rectTransform = Instantiate(original);
             rectTransform.SetParent(GameObject.Find("/Canvas").transform);
             rectTransform.localScale = Vector3.one;
             rectTransform.localPosition = Vector3.zero;
