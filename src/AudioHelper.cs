@@ -20,8 +20,7 @@ public class AudioHelper : MonoBehaviour {
             {
                 GameObject go = new GameObject();
                 go.name = "AudioHelper";
-                AudioHelper ah = go.AddComponent<AudioHelper>();
-                return ah;
+                return go.AddComponent<AudioHelper>();
             }
 
             return m_instance;

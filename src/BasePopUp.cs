@@ -92,8 +92,8 @@ public class BasePopUp : MonoBehaviour
     {
         if (icons)
         {
-            ToolIconButton[] ticons = icons.GetComponentsInChildren<ToolIconButton>(true);
-            foreach (ToolIconButton t in ticons)
+            ToolIconButton[] toolIcons = icons.GetComponentsInChildren<ToolIconButton>(true);
+            foreach (ToolIconButton t in toolIcons)
                 t.Unlock(false);
         }
     }
@@ -148,11 +148,11 @@ public class BasePopUp : MonoBehaviour
                 case BasePageManager.AssetType.Sprites:
                     if (!loadedTexture2D.ContainsKey(asset.path))
                     {
-                        Sprite[] ss = Resources.LoadAll<Sprite>(asset.path);
-                        for (int i = 0; i < ss.Length; i++)
-                            loadedSprite[asset.path + "/" + ss[i].name] = ss[i];
-                        if (ss.Length > 0)
-                            loadedTexture2D[asset.path] = ss[0].texture;
+                        Sprite[] sprites = Resources.LoadAll<Sprite>(asset.path);
+                        for (int i = 0; i < sprites.Length; i++)
+                            loadedSprite[asset.path + "/" + sprites[i].name] = sprites[i];
+                        if (sprites.Length > 0)
+                            loadedTexture2D[asset.path] = sprites[0].texture;
                     }
                     break;
                 default:
@@ -194,8 +194,7 @@ public class BasePopUp : MonoBehaviour
                             if (asset.readable)
                                 tex = www.texture;
                             else tex = www.textureNonReadable;
-                            // A warpMode of 0 means Clamp. Any other value means Repeat.
-                            tex.wrapMode = asset.warpMode == 0 ? TextureWrapMode.Clamp : TextureWrapMode.Repeat;
+                            tex.wrapMode = asset.warpMode == BasePageManager.Wrap.Clamp ? TextureWrapMode.Clamp : TextureWrapMode.Repeat;
                             tex.filterMode = FilterMode.Bilinear;
                             loadedTexture2D[asset.path] = tex;
                             if (asset.type == BasePageManager.AssetType.Sprite)

@@ -108,7 +108,7 @@ public class HomePageManager : GamePageManager
         btnMore.GetComponent<UIEffect>().show();
 
         yield return new WaitForSeconds(1.5f);
-        yield return btnPlay.transform.DOScale(Vector3.one * 1f, 0.5f).SetEase(Ease.OutBack).WaitForCompletion();
+        yield return btnPlay.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack).WaitForCompletion();
         // Enabled only after the scale-in completes, so the button cannot be pressed while still
         // shrunk.
         btnPlay.GetComponent<Button>().enabled = true;
@@ -166,11 +166,11 @@ public class HomePageManager : GamePageManager
         // repeated presses do not stack dialogs.
         if (Loading.current == null && Input.GetKeyDown(KeyCode.Escape) && ConfirmPopUpController.instance == null)
         {
-            ConfirmPopUpController cpur = ConfirmPopUpController.CreateAlert2();
-            cpur.Show("Are you sure you want to quit this game?",
+            ConfirmPopUpController confirm = ConfirmPopUpController.CreateAlert2();
+            confirm.Show("Are you sure you want to quit this game?",
                 (bool result) =>
                 {
-                    if (result == true)
+                    if (result)
                     {
                         PluginManager.Instance.QuitGame();
                     }

@@ -120,7 +120,7 @@ public class LaunchPageManager : MonoBehaviour
 
         #region audio
         // Stored as an int. The default 1 is full volume and 0 is muted.
-        AudioListener.volume = (float)PlayerPrefs.GetInt("audio", 1);
+        AudioListener.volume = PlayerPrefs.GetInt("audio", 1);
         AudioManager.Instance.bgMusicVolume = bgVolume;
         #endregion
 

@@ -4,11 +4,11 @@ using DG.Tweening;
 
 public class LogoController : MonoBehaviour, IPointerClickHandler
 {
-    private float m_sc;
+    private float m_scale;
     // Use this for initialization
     void Start()
     {
-        m_sc = 1f;
+        m_scale = 1f;
     }
 
     //IPointerClickHandler
@@ -19,10 +19,10 @@ public class LogoController : MonoBehaviour, IPointerClickHandler
         enabled = false;
         
         Sequence seq = DOTween.Sequence();
-        // Squash to +0.05/−0.05, stretch the other way, then settle back to m_sc, 0.5 s in total.
-        seq.Append(transform.DOScale(new Vector3(m_sc + 0.05f, m_sc - 0.05f, 1f), 0.15f));
-        seq.Append(transform.DOScale(new Vector3(m_sc - 0.05f, m_sc + 0.05f, 1f), 0.2f));
-        seq.Append(transform.DOScale(new Vector3(m_sc, m_sc, 1f), 0.15f));
+        // Squash to +0.05/−0.05, stretch the other way, then settle back to m_scale, 0.5 s in total.
+        seq.Append(transform.DOScale(new Vector3(m_scale + 0.05f, m_scale - 0.05f, 1f), 0.15f));
+        seq.Append(transform.DOScale(new Vector3(m_scale - 0.05f, m_scale + 0.05f, 1f), 0.2f));
+        seq.Append(transform.DOScale(new Vector3(m_scale, m_scale, 1f), 0.15f));
 
         seq.Play();
         seq.OnComplete(() =>

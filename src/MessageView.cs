@@ -116,7 +116,7 @@ public class MessageView : MonoBehaviour
 		}
 	}
 
-	void AddNewMessage (int index, string text, string vofName)
+	void AddNewMessage (int roleIndex, string text, string voFileName)
 	{
 		var length = text.Length;
 		// Integer division gives one extra 10-unit line per 22 characters. For example, 45
@@ -126,11 +126,11 @@ public class MessageView : MonoBehaviour
 		var height = 82f + count * 10f;
 
 		// Role 1 is the sender's bubble. Any other role uses the received bubble.
-		var s = index == 1 ? "MessageSend" : "MessageRecieve";
+		var prefabName = roleIndex == 1 ? "MessageSend" : "MessageRecieve";
 
-		var template = Resources.Load<Transform>(s);
+		var template = Resources.Load<Transform>(prefabName);
 		
-		var message = (Transform) Instantiate(template.transform);
+		var message = Instantiate(template);
 
 		message.parent = _messageContent;
 		message.localScale = Vector3.one;
@@ -140,15 +140,15 @@ public class MessageView : MonoBehaviour
 		size.y = height;
 		messageRT.sizeDelta = size;
 
-		var makeBox = message.GetComponent<NewMessageBox>();
+		var messageBox = message.GetComponent<NewMessageBox>();
 
-		makeBox.messageText.text = string.Empty;
+		messageBox.messageText.text = string.Empty;
 
-		var p = AudioManager.Instance.PlaySoundEffectWithCallBack(vofName, 1, 0, CheckMessageFinished);
+		var voiceLength = AudioManager.Instance.PlaySoundEffectWithCallBack(voFileName, 1, 0, CheckMessageFinished);
 
 		// Typing lasts 80% of the value returned for the voice clip, so the text completes before
 		// the voice does.
-		makeBox.messageText.DOText(text, p * 0.8f);
+		messageBox.messageText.DOText(text, voiceLength * 0.8f);
 
 		CheckMessageViewDisplay();
 	}

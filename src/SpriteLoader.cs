@@ -71,7 +71,7 @@ public class SpriteLoader : UnityEngine.Object
         }
     }
 
-    public static IEnumerator LoadTexture(ResourceType type, string url, Image iamge, Action callBack = null)
+    public static IEnumerator LoadTexture(ResourceType type, string url, Image image, Action callBack = null)
     {
 
         if (type == ResourceType.Resources)
@@ -79,7 +79,7 @@ public class SpriteLoader : UnityEngine.Object
             Texture2D tex = Resources.Load<Texture2D>(url);
 
             if (tex != null)
-                iamge.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
+                image.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
             if (callBack != null)
                 callBack();
         }
@@ -93,14 +93,14 @@ public class SpriteLoader : UnityEngine.Object
             {
                 // The previous sprite and its texture are destroyed at once. They must not be in
                 // use anywhere else.
-                if (iamge.sprite != null && iamge.sprite.texture != null)
+                if (image.sprite != null && image.sprite.texture != null)
                 {
-                    DestroyImmediate(iamge.sprite.texture, false);
-                    DestroyImmediate(iamge.sprite, false);
+                    DestroyImmediate(image.sprite.texture, false);
+                    DestroyImmediate(image.sprite, false);
                 }
 
                 Texture2D tex = www.textureNonReadable;
-                iamge.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
+                image.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
             }
             if (callBack != null)
                 callBack();
