@@ -22,46 +22,46 @@ public class ScrollButtonController : MonoBehaviour
 	}
 	public ScrollRect scrollRect;
 
-	public ScrollButtonController.Direction direction;
+	public Direction direction;
 
 	private void Start()
 	{
-		base.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClickBtn));
+		GetComponent<Button>().onClick.AddListener(OnClickBtn);
 	}
 
 	private void OnClickBtn()
 	{
 		AudioManager.Instance.PlaySoundEffect("UI/button_common");
 		// Clicks do nothing without an enabled ScrollRect, though the click sound still plays.
-		if (this.scrollRect && this.scrollRect.enabled)
+		if (scrollRect && scrollRect.enabled)
 		{
-			if (this.direction.Equals(ScrollButtonController.Direction.LeftBtn))
+			if (direction == Direction.LeftBtn)
 			{
-				if (this.scrollRect.horizontalNormalizedPosition > 0f)
+				if (scrollRect.horizontalNormalizedPosition > 0f)
 				{
-					this.scrollRect.DOHorizontalNormalizedPos(this.scrollRect.horizontalNormalizedPosition - 0.1f,0.4f);
+					scrollRect.DOHorizontalNormalizedPos(scrollRect.horizontalNormalizedPosition - 0.1f,0.4f);
 				}
 			}
-			else if (this.direction.Equals(ScrollButtonController.Direction.RightBtn))
+			else if (direction == Direction.RightBtn)
 			{
-				if (this.scrollRect.horizontalNormalizedPosition < 1f)
+				if (scrollRect.horizontalNormalizedPosition < 1f)
 				{
-					this.scrollRect.DOHorizontalNormalizedPos(this.scrollRect.horizontalNormalizedPosition + 0.1f,0.4f);
+					scrollRect.DOHorizontalNormalizedPos(scrollRect.horizontalNormalizedPosition + 0.1f,0.4f);
 				}
 			}
-			else if (this.direction.Equals(ScrollButtonController.Direction.TopBtn))
+			else if (direction == Direction.TopBtn)
 			{
 				// TopBtn lowers verticalNormalizedPosition and DownBtn raises it.
-				if (this.scrollRect.verticalNormalizedPosition > 0f)
+				if (scrollRect.verticalNormalizedPosition > 0f)
 				{
-					this.scrollRect.DOVerticalNormalizedPos(this.scrollRect.verticalNormalizedPosition - 0.1f,0.4f);
+					scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition - 0.1f,0.4f);
 				}
 			}
-			else if (this.direction.Equals(ScrollButtonController.Direction.DownBtn))
+			else if (direction == Direction.DownBtn)
 			{
-				if (this.scrollRect.verticalNormalizedPosition < 1f)
+				if (scrollRect.verticalNormalizedPosition < 1f)
 				{
-					this.scrollRect.DOVerticalNormalizedPos(this.scrollRect.verticalNormalizedPosition + 0.1f,0.4f);
+					scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition + 0.1f,0.4f);
 				}
 			}
 		}
