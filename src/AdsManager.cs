@@ -152,7 +152,7 @@ public class AdsManager : MonoBehaviour
 
         _bannerView.OnAdFailedToLoad += delegate (object sender, AdFailedToLoadEventArgs e)
         {
-            Debug.Log($"AdsManager--->BannerView Failed to load: " + e.Message);
+            Debug.Log("AdsManager--->BannerView Failed to load: " + e.Message);
 
             OnAdsLoadFailed(AdType.BANNER);
         };
@@ -284,18 +284,16 @@ public class AdsManager : MonoBehaviour
             }
         };
 
-        Vungle.onAdFinishedEvent += (placementID, arg2) =>
+        Vungle.onAdFinishedEvent += (placementID, args) =>
         {
             if (vungleIntertitialPlacement == placementID)
             {
                 Debug.Log("AdsManager--->Vungle Interstitial Closed");
                 OnAdsClose(AdType.INTERTITIAL);
             }else{
-                Debug.Log("AdsManager--->Vungle RewardAds Finished: " + arg2.IsCompletedView + " placementID: " + placementID);
+                Debug.Log("AdsManager--->Vungle RewardAds Finished: " + args.IsCompletedView + " placementID: " + placementID);
 
-                // The completed-view flag is passed on as isSkip, and PluginManager receives it
-                // unchanged.
-                OnAdsReward(placementID, arg2.IsCompletedView);
+                OnAdsReward(placementID, args.IsCompletedView);
                 OnAdsClose(AdType.REWARDED_VIDEO);
             }
         };
@@ -334,9 +332,9 @@ public class AdsManager : MonoBehaviour
 
             // Loading waits until SDK initialization, then requests every placement once. Reloads
             // after each play happen in the show methods.
-            foreach (string placemant in _vunglePlacementArray)
+            foreach (string placement in _vunglePlacementArray)
             {
-                Vungle.loadAd(placemant);
+                Vungle.loadAd(placement);
             }
         };
 
@@ -557,23 +555,23 @@ public class AdsManager : MonoBehaviour
 
                 if (defaultInterstitialAdType == InterstitialAdType.Vungle)
                 {
-                        bool showRst = showVungleInterintial.Invoke();
+                        bool shown = showVungleInterintial.Invoke();
                         // showInterstitialAsPossible is always true here, so the fallback network
                         // is always tried.
-                        if (!showRst && showInterstitialAsPossible)
+                        if (!shown && showInterstitialAsPossible)
                         {
-                            showRst = showAdmobInterintial.Invoke();
+                            shown = showAdmobInterintial.Invoke();
                         }
-                        return showRst;
+                        return shown;
                 }
                 else if (defaultInterstitialAdType == InterstitialAdType.Admob)
                 {
-                        bool showRst = showAdmobInterintial.Invoke();
-                        if (!showRst && showInterstitialAsPossible)
+                        bool shown = showAdmobInterintial.Invoke();
+                        if (!shown && showInterstitialAsPossible)
                         {
-                            showRst = showVungleInterintial();
+                            shown = showVungleInterintial();
                         }
-                        return showRst;
+                        return shown;
                 }
                 // This is reached only if defaultInterstitialAdType is neither enum value. It
                 // returns false.
@@ -650,11 +648,11 @@ public class AdsManager : MonoBehaviour
     #endregion
 
     #region UnityButton
-    public void SetBannerVisible(bool visiable)
+    public void SetBannerVisible(bool visible)
     {
         if (_bannerView == null)
             return;
-        if (visiable)
+        if (visible)
         {
             _bannerView.Show();
         }else
@@ -685,9 +683,9 @@ public class AdsManager : MonoBehaviour
         PluginManager.Instance.OnAdsCollapsed(type);
     }
 
-    private void OnAdsReward(string placementID, bool isSkip)
+    private void OnAdsReward(string placementID, bool completed)
     {
-        PluginManager.Instance.OnRewarded(isSkip);
+        PluginManager.Instance.OnRewarded(completed);
     }
     #endregion
 }

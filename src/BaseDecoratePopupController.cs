@@ -72,12 +72,12 @@ public class BaseDecoratePopupController : BasePopUp
     {
         handTip = container.Find("Content/HandUITip").GetComponent<RectTransform>();
         closeBtn =container.Find("Content/CloseBtn").GetComponent<Image>();
-        var clickEvetn = container.Find("Content/CloseBtn").GetComponent<UITouchScale>();
+        var closeClick = container.Find("Content/CloseBtn").GetComponent<UITouchScale>();
         // Old listeners are removed so a click only runs Close, even if Awake setup runs again on
         // a reused prefab.
-        clickEvetn.onTouchClick.RemoveAllListeners();
+        closeClick.onTouchClick.RemoveAllListeners();
 
-        clickEvetn.onTouchClick.AddListener(Close);
+        closeClick.onTouchClick.AddListener(Close);
 
         baseDecorateItem = GetComponentInChildren<BaseDecorateItem>();
         secondContent = container.Find("Content/BottomUI/ScrollBar/Viewport/Content").GetComponent<RectTransform>();
@@ -265,12 +265,12 @@ public class BaseDecoratePopupController : BasePopUp
     {
         if (secondContent.childCount > 0)
         {
-            var myChild = secondContent.GetChild(0) as RectTransform;
+            var oldBar = secondContent.GetChild(0) as RectTransform;
             // The old bar is parked under the popup, off screen and inactive, rather than
             // destroyed, so ShowSecondBar can reuse it later.
-            myChild.SetParent(transform);
-            myChild.anchoredPosition = new Vector2(2000, 2000);
-            myChild.gameObject.SetActive(false);
+            oldBar.SetParent(transform);
+            oldBar.anchoredPosition = new Vector2(2000, 2000);
+            oldBar.gameObject.SetActive(false);
         }
     }
 
@@ -283,11 +283,11 @@ public class BaseDecoratePopupController : BasePopUp
             if (Input.GetMouseButton(0))
             {
                 // This only tests colliders on the "UI" layer at the pointer's world position.
-                var ss = Physics2D.OverlapPointAll(Camera.main.ScreenToWorldPoint(Input.mousePosition), 1 << LayerMask.NameToLayer("UI"));
+                var hits = Physics2D.OverlapPointAll(Camera.main.ScreenToWorldPoint(Input.mousePosition), 1 << LayerMask.NameToLayer("UI"));
 
                 // If the pointer is held but over no UI-layer collider, the stroke ends, so the
                 // next hit starts a new line instead of joining the old one.
-                if (ss == null || ss.Length == 0)
+                if (hits == null || hits.Length == 0)
                 {
                     baseDecorateItem.mainPaint.EndDraw();
                 }
@@ -444,7 +444,7 @@ public class BaseDecoratePopupController : BasePopUp
         alert.txtInfo.fontSize += 5;
         alert.Show("Delete it?", obj =>
         {
-            if (obj == true)
+            if (obj)
             {
                 // The silent overloads are used here and ClearAll plays one sound itself. These
                 // calls also run ChangeCloseButton, so isFinished and the sprite must be reset

@@ -1,9 +1,7 @@
-using System;
 using UnityEngine;
 
 public class CommUIButtonController : MonoBehaviour
 {
-	private static Action<bool> sh;
 	private void Start ()
 	{
 
@@ -16,10 +14,10 @@ public class CommUIButtonController : MonoBehaviour
 
     public void OnClickMapButton()
     {
-        ConfirmPopUpController controller1 = ConfirmPopUpController.CreateAlert();
+        ConfirmPopUpController confirm = ConfirmPopUpController.CreateAlert();
         // An empty info string keeps the prefab's default text. The map only loads when the player
         // confirms.
-        controller1.Show(string.Empty, delegate (bool flag)
+        confirm.Show(string.Empty, delegate (bool flag)
         {
             if (flag)
                 Loading.Create("MapPage", 0);

@@ -30,14 +30,14 @@ public class MenuPopup : BasePopUp
 	{
 		// The background is appended to the preload list before base.Start runs, so that
 		// base.Start loads it too.
-		List<BasePageManager.Asset> assetl = new List<BasePageManager.Asset> (preLoadTextures);
+		List<BasePageManager.Asset> assets = new List<BasePageManager.Asset> (preLoadTextures);
 
 		BasePageManager.Asset asset = new BasePageManager.Asset ();
 		asset.path = bgUrl;
 		asset.folder = BasePageManager.AssetPath.Resources;
 		asset.type = BasePageManager.AssetType.Sprite;
-		assetl.Add (asset);
-		preLoadTextures = assetl.ToArray ();
+		assets.Add (asset);
+		preLoadTextures = assets.ToArray ();
 
 		Messenger.DispatchEvent ("event_popup");
 		// This pairs with EVENT_RESUME in OnClickClose.
@@ -223,7 +223,7 @@ public class MenuPopup : BasePopUp
 			return;
 
 		string url = string.Empty;
-		if(!string.IsNullOrEmpty(UnlockManager.downloadLink)) url+=string.Empty+UnlockManager.downloadLink;
+		if(!string.IsNullOrEmpty(UnlockManager.downloadLink)) url+=UnlockManager.downloadLink;
 
 		PluginManager.Instance.sharePlugin.ShareToTwitter ( "content "+url, m_tempPath);
 	}
@@ -236,7 +236,7 @@ public class MenuPopup : BasePopUp
 			return;
 		
 		string url = string.Empty;
-		if(!string.IsNullOrEmpty(UnlockManager.downloadLink)) url+=string.Empty+UnlockManager.downloadLink;
+		if(!string.IsNullOrEmpty(UnlockManager.downloadLink)) url+=UnlockManager.downloadLink;
 
 		PluginManager.Instance.sharePlugin.ShareToEmail ("title", " content "+url, m_tempPath);
 	}

@@ -78,7 +78,7 @@ public class PhotoPopUp : MonoBehaviour
         Texture2D texture = Capture();
         if (logo)
         {
-            Destroy(logo.gameObject);
+            Destroy(logo);
         }
         yield return new WaitForEndOfFrame();
         transform.localScale = Vector3.one;

@@ -17,14 +17,14 @@ public class ScenLockedController : MonoBehaviour
 	/// <summary>
 	/// 锁按钮的原始大小
 	/// </summary>
-	private Vector3 m_LockSc;
+	private Vector3 m_LockScale;
 
 	private IEnumerator Start()
 	{
 		(transform as RectTransform).offsetMin = new Vector2(0f, 0f);
 		(transform as RectTransform).offsetMax = new Vector2(0f, 0f);
 		Instance = this;
-		m_LockSc = lockBtn.localScale;
+		m_LockScale = lockBtn.localScale;
 		mask.color = new Color(0, 0, 0, 0);
 		lockBtn.localScale = Vector3.zero;
 		lockBtn.GetComponent<Button>().enabled = false;
@@ -33,8 +33,8 @@ public class ScenLockedController : MonoBehaviour
 		// alert and enables the button, and only then listens for unlock events.
 		yield return mask.DOFade(0.7f, 0.25f).WaitForCompletion();
 
-		yield return lockBtn.DOScale(m_LockSc, 0.5f).SetEase(Ease.OutBack).WaitForCompletion();
-		m_yoyoTween = lockBtn.transform.DOScale(m_LockSc * 1.1f, 1f).SetLoops(-1, LoopType.Yoyo);
+		yield return lockBtn.DOScale(m_LockScale, 0.5f).SetEase(Ease.OutBack).WaitForCompletion();
+		m_yoyoTween = lockBtn.transform.DOScale(m_LockScale * 1.1f, 1f).SetLoops(-1, LoopType.Yoyo);
 
 		yield return new WaitForSeconds(0.25f);
 		ShowVideoAlert();

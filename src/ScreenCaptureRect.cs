@@ -57,7 +57,7 @@ public class ScreenCaptureRect : MonoBehaviour
             // render, then restores them below.
             setLayer(obj, LayerMask.NameToLayer(screenShotLayer));
         }
-        Texture2D tex = this.Test();
+        Texture2D tex = this.CaptureArea();
         for (int i = 0; i < _captureList.Count; i++)
         {
             Transform obj = _captureList[i];
@@ -76,11 +76,11 @@ public class ScreenCaptureRect : MonoBehaviour
         {
             return 0;
         }
-        Color[] cs =  tex.GetPixels();
+        Color[] colors =  tex.GetPixels();
         int alphaCount = 0;
-        for (int i = 0; i < cs.Length; i++)
+        for (int i = 0; i < colors.Length; i++)
         {
-            Color c = cs[i];
+            Color c = colors[i];
             // The cleared background has alpha 0, so only pixels drawn by the captured objects are
             // counted.
             if (c.a > 0.001f) {
@@ -97,7 +97,7 @@ public class ScreenCaptureRect : MonoBehaviour
             Debug.Log("alphaCount: " + alphaCount);
             // Example: baseline 1000, now 800 gives 0.8. A baseline of 0 makes this float division
             // give NaN or Infinity.
-            return (float)alphaCount / (float)_alphaDic[key];
+            return (float)alphaCount / _alphaDic[key];
         }
     }
     public void ClearTransparentPercent(string key) { 
@@ -119,7 +119,7 @@ public class ScreenCaptureRect : MonoBehaviour
         }
     }
 
-    Texture2D Test()
+    Texture2D CaptureArea()
     {
 
         // World units times 100 pixels; the default 0.5 × 0.5 gives a 50 × 50 pixel area.
