@@ -103,7 +103,7 @@ public class CollisionTriggerTool : BaseTool
 
         if (_colliders != null && _colliders.Count > 0)
         {
-            bool isH = false;
+            bool isHovered = false;
 
             foreach (var t in hoverObjs)
             {
@@ -113,17 +113,17 @@ public class CollisionTriggerTool : BaseTool
                     {
                         // Keep the first match in hover order as the current collider, even when
                         // several targets overlap.
-                        if (!isH)
+                        if (!isHovered)
                         {
                             m_currentCollider = t;
                         }
 
-                        isH = true;
+                        isHovered = true;
                     }
                 }
             }
 
-            if (isH)
+            if (isHovered)
             {
                 if (hoverParticle && !hoverParticle.isPlaying)
                 {
@@ -151,7 +151,7 @@ public class CollisionTriggerTool : BaseTool
     {
         base.OnDragToolBegin(drag, eventData);
 
-        if (_colliders != null && _colliders.Count > 0 && _colliders != null)
+        if (_colliders != null && _colliders.Count > 0)
         {
             foreach (Collider2D collider in _colliders)
             {
@@ -174,7 +174,7 @@ public class CollisionTriggerTool : BaseTool
     {
         base.OnDragToolEnd(drag, eventData);
 
-        if (_colliders != null && _colliders.Count > 0 && _colliders != null)
+        if (_colliders != null && _colliders.Count > 0)
         {
             foreach (Collider2D collider in _colliders)
             {

@@ -83,7 +83,7 @@ public class FoamCleanTool : BaseTool
 
         // Fraction washed so far, for example total 20 with 5 left gives 0.75. A total of zero
         // makes this NaN.
-        float progress = (float)(_totalFoamCount - lastCount) / (float)_totalFoamCount;
+        float progress = (float)(_totalFoamCount - lastCount) / _totalFoamCount;
 
         if (showProgress)
         {

@@ -161,8 +161,8 @@ public class FoamGroupTool : BaseTool
                 }
 
                 /// 完成检测
-                float scale = (float)foamsDictionary.Count / (float)checkData.checkPoints.Count;
-                if (!m_isComplete && scale >= this.addFoamCompleteRate)
+                float rate = (float)foamsDictionary.Count / checkData.checkPoints.Count;
+                if (!m_isComplete && rate >= addFoamCompleteRate)
                 {
                     m_isComplete = true;
 

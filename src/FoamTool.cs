@@ -178,10 +178,10 @@ public class FoamTool : BaseTool
                 }
 
                 /// 完成检测
-                float scale = (float)foamsDictionary.Count / (float)checkData.checkPoints.Count;
+                float rate = (float)foamsDictionary.Count / checkData.checkPoints.Count;
                 // Progress is scaled to the goal, so it reaches 1 at the completion rate, for
                 // example 0.95 coverage over a 0.95 rate gives 1.
-                float progress = scale / addFoamCompleteRate;
+                float progress = rate / addFoamCompleteRate;
 
                 if (showProgress)
                 {
@@ -189,7 +189,7 @@ public class FoamTool : BaseTool
                     Messenger.DispatchEvent<string, float>("event_set_progress_indicator_progress", name, progress);
                 }
 
-                if (!isComplete && scale >= this.addFoamCompleteRate)
+                if (!isComplete && rate >= addFoamCompleteRate)
                 {
                     // isComplete is public and is not cleared by ResetStatus, so the event will
                     // not fire again until it is set back to false.

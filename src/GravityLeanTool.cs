@@ -27,7 +27,7 @@ public class GravityLeanTool : MonoBehaviour {
     private void showIndicator()
     {
         // The indicator is told "left" only when endEulerAngles is negative.
-        bool isleft = endEulerAngles < 0 ? true : false;
+        bool isleft = endEulerAngles < 0;
         Messenger.DispatchEvent<Vector3, bool>("EVENT_SHOW_LEAN", this.transform.position, isleft);
     }
     private void hideIndicator()
@@ -51,8 +51,8 @@ public class GravityLeanTool : MonoBehaviour {
             SpriteTouch spriteTouch = this.GetComponent<SpriteTouch>();
             if (spriteTouch != null)
             {
-                this.GetComponent<SpriteTouch>().onDown.AddListener(onTouchDown);
-                this.GetComponent<SpriteTouch>().enabled = true;
+                spriteTouch.onDown.AddListener(onTouchDown);
+                spriteTouch.enabled = true;
             }
         }
     }
@@ -67,7 +67,7 @@ public class GravityLeanTool : MonoBehaviour {
             SpriteTouch spriteTouch = this.GetComponent<SpriteTouch>();
             if (spriteTouch != null)
             {
-                this.GetComponent<SpriteTouch>().onDown.RemoveListener(onTouchDown);
+                spriteTouch.onDown.RemoveListener(onTouchDown);
             }
         }
         _enableRotate = false;
@@ -88,16 +88,16 @@ public class GravityLeanTool : MonoBehaviour {
 	void Update () {
         if (_enableRotate)
         {
-            float deltaTime = Time.deltaTime * 80f;
+            float step = Time.deltaTime * 80f;
             // Tilt past 0.1 in either direction turns the target only toward the configured side,
             // at 80 degrees per second.
             if(Input.acceleration.x>0.1f && this.endEulerAngles<0)
             {
-                target.Rotate(Vector3.back, deltaTime);
+                target.Rotate(Vector3.back, step);
             }
             else if (Input.acceleration.x < -0.1f && this.endEulerAngles > 0)//左倾且被设置为右旋
             {
-                target.Rotate(Vector3.forward, deltaTime);
+                target.Rotate(Vector3.forward, step);
             } 
             float diff = Mathf.Abs(target.localEulerAngles.z - _endEulerAngles);
             // Finishes within 1 degree of the target, then stops and raises onFinished once.
@@ -111,13 +111,13 @@ public class GravityLeanTool : MonoBehaviour {
         }
         else if (_isManualTrigger)
         {
-            float deltaTime = Time.deltaTime * 300f;
+            float step = Time.deltaTime * 300f;
             // Turns forward when the target is 0–180 degrees ahead, else back; e.g. at 10 with
             // target 330 the gap is 320, so it turns back.
             if (this._endEulerAngles - target.localEulerAngles.z > 0 && (this._endEulerAngles - target.localEulerAngles.z) < 180) {
-                target.Rotate(Vector3.forward, deltaTime);
+                target.Rotate(Vector3.forward, step);
             }else{
-                target.Rotate(Vector3.back, deltaTime);
+                target.Rotate(Vector3.back, step);
             }
             float diff = Mathf.Abs(target.localEulerAngles.z - _endEulerAngles);
             // The faster manual turn at 300 degrees per second uses a looser 2-degree tolerance.

@@ -60,14 +60,14 @@ public class LineDrag : MonoBehaviour
         }
         _isFirstDrag = false;
 
-        Vector3 screenPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        Vector3 worldPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
-        Vector3 deltaV = screenPosition - _touchPrevPos;
+        Vector3 deltaV = worldPosition - _touchPrevPos;
         Vector3 curPos = transform.localPosition + deltaV;
         curPos.z = transform.localPosition.z;
         // The previous position is updated even for rejected moves, so backward motion is dropped,
         // not stored.
-        _touchPrevPos = screenPosition;
+        _touchPrevPos = worldPosition;
 
         // Distance is tested on the unconstrained position; the axis lock is applied only after
         // the move is accepted.

@@ -283,15 +283,15 @@ public class SpriteDragHoverListener : MonoBehaviour
     /// </summary>
     protected bool IsSpecifiedTarget(Collider2D col)
     {
-        bool flag = false;
+        bool found = false;
         foreach (Collider2D specifiedTarget in specifiedTargets)
         {
             if (col == specifiedTarget)
             {
-                flag = true;
+                found = true;
                 break;
             }
         }
-        return flag;
+        return found;
     }
 }

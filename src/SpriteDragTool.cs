@@ -70,16 +70,16 @@ public class SpriteDragTool : MonoBehaviour
             m_drag.dragTarget.position = pos;
         }
 
-        var pos1 = m_drag.dragTarget.position;
-        var pos2 = new Vector2(pos1.x, pos1.y);
+        var targetPos = m_drag.dragTarget.position;
+        var dragPos = new Vector2(targetPos.x, targetPos.y);
         // Fires each drag update whose step since the last update exceeds moveDistance, e.g. a
         // 0.05 step against 0.02 fires, 0.01 does not.
-        if (Vector2.Distance(pos2, m_dragPos) > moveDistance)
+        if (Vector2.Distance(dragPos, m_dragPos) > moveDistance)
         {
             m_onDragMove.Invoke();
         }
 
-        m_dragPos = pos2;
+        m_dragPos = dragPos;
     }
 
     protected virtual void OnBeginDragAction(SpriteDrag drag)

@@ -167,15 +167,15 @@ public class SpriteFoamTool : MonoBehaviour
                 // 0.5 local units.
                 if (!foamsDictionary.ContainsKey(key) && Vector2.Distance(foamPos, p) < m_checkData.gridSize.x * 0.01f)
                 {
-                    var f = GameObject.Instantiate(foamPrefab);
-                    f.parent = foamAddContainer;
-                    f.localScale = Vector3.zero;
-                    f.localPosition = new Vector3(p.x + UnityEngine.Random.Range(-randomOffset, randomOffset),
+                    var foam = GameObject.Instantiate(foamPrefab);
+                    foam.parent = foamAddContainer;
+                    foam.localScale = Vector3.zero;
+                    foam.localPosition = new Vector3(p.x + UnityEngine.Random.Range(-randomOffset, randomOffset),
                         p.y + UnityEngine.Random.Range(-randomOffset, randomOffset),
                         -foamAddContainer.childCount * 0.01f);
 
-                    f.DOScale(foamPrefab.localScale.x + UnityEngine.Random.Range(-randomScale, randomScale), 0.3f);
-                    foamsDictionary[key] = f;
+                    foam.DOScale(foamPrefab.localScale.x + UnityEngine.Random.Range(-randomScale, randomScale), 0.3f);
+                    foamsDictionary[key] = foam;
 
                     if (!string.IsNullOrEmpty(addFoamSoundPath))
                     {

@@ -37,7 +37,7 @@ public class TweezerLogic : MonoBehaviour
         float time = 0.5f;
         // When animation is false the tween runs with a duration of zero and reaches the target
         // scale at once.
-        if(animation == false)
+        if(!animation)
         {
             time = 0.0f;
         }

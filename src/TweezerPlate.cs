@@ -58,12 +58,12 @@ public class TweezerPlate : MonoBehaviour
         });
     }
 
-    public void AddToPlateAndHide(RectTransform transform, Action callback)
+    public void AddToPlateAndHide(RectTransform item, Action callback)
     {
         // Reparenting through parent keeps the world position, so the item slides from where it
         // was to the tray's anchor.
-        transform.parent = _rectTransform;
-        transform.DOAnchorPos(Vector2.zero, 0.5f).OnComplete(() =>
+        item.parent = _rectTransform;
+        item.DOAnchorPos(Vector2.zero, 0.5f).OnComplete(() =>
             {
                 Hide(callback);
             });
