@@ -87,17 +87,17 @@ public class BaseGameUIController : MonoBehaviour {
 					btn.onClickEvent.AddListener (() => {
 						// The last five characters of the group name are dropped to build the
 						// handler name, so a group name shorter than five characters throws here.
-						string str = "OnChange" + g.name.Substring (0, (g.name.Length - 5));
-						GamePageManager.gamePageInstance.baseGameViewController.SendMessage (str, btn.gameObject);
+						string methodName = "OnChange" + g.name.Substring (0, (g.name.Length - 5));
+						GamePageManager.gamePageInstance.baseGameViewController.SendMessage (methodName, btn.gameObject);
 
 						// The particle is reparented under the clicked button; its local scale is
 						// saved first and restored afterwards so the new parent's scale does not
 						// carry over.
-						var tempScaleVector3= ChooseParticle.transform.localScale;
+						var particleScale= ChooseParticle.transform.localScale;
 						ChooseParticle.gameObject.SetActive(true);
 						ChooseParticle.transform.position = btn.transform.position;
 						ChooseParticle.transform.SetParent(btn.transform);
-						ChooseParticle.transform.localScale = tempScaleVector3;
+						ChooseParticle.transform.localScale = particleScale;
 
 						//知道框滑动结束后再播放粒子
 						ChooseParticle.CouldPlay = true;
@@ -128,7 +128,7 @@ public class BaseGameUIController : MonoBehaviour {
 		tools = p.GetComponentsInChildren<BaseTool> (true);
 		string iapLevelTempStr = "Level" + GamePageManager.gamePageInstance.currentLevelIndex + "_" + "tool" + "_";
 		string clickFunction = string.Empty;
-		int _pCount = 0;
+		int activeToolCount = 0;
 		ToolBookDic.Clear ();
 		BookIcons.Clear ();
 		foreach (var tool in tools) {
@@ -137,7 +137,7 @@ public class BaseGameUIController : MonoBehaviour {
 			GamePageManager.gamePageInstance.baseGameViewController.allToolsDic.Add (tool.name, tool);
 			var cTool = tool.GetComponent<CollisionTriggerTool> ();
 			if (tool.gameObject.activeSelf) {
-				_pCount++;
+				activeToolCount++;
 			}
 
 			string clickMethodName = string.Empty;
@@ -152,7 +152,7 @@ public class BaseGameUIController : MonoBehaviour {
 				if (cToolComplete.clickTool) {
 					// Click handler names embed the running count of active tools, so reordering
 					// or toggling tools in the hierarchy changes which method receives the call.
-					clickMethodName = "OnTool" + _pCount.ToString () + tool.name.Substring (0, tool.name.Length - 4) + "Click";
+					clickMethodName = "OnTool" + activeToolCount.ToString () + tool.name.Substring (0, tool.name.Length - 4) + "Click";
 					content = "public void " + clickMethodName + "(CollisionTriggerTool tool) {}\n";
 				}
 			}
@@ -162,7 +162,7 @@ public class BaseGameUIController : MonoBehaviour {
 
 			// Hover handler names follow the same pattern: "OnTool", the active-tool count, the
 			// tool name without its last four characters, then "Hover".
-			string methodName = "OnTool" + _pCount.ToString () + cTool.name.Substring (0, cTool.name.Length - 4) + "Hover";
+			string methodName = "OnTool" + activeToolCount.ToString () + cTool.name.Substring (0, cTool.name.Length - 4) + "Hover";
 			// content is set only for click tools, so the click listener is wired only when the
 			// tool has a completion check marked as a click tool.
 			if (!string.IsNullOrEmpty (content))
@@ -405,8 +405,8 @@ public class BaseGameUIController : MonoBehaviour {
 
 		// Assumes the content still holds the current bar as child 0. The confirm name drops the
 		// last five characters, matching the OnChange name built in Awake.
-		var curretnTool = m_SecondContent.GetChild (0);
-		string methodName = "On" + curretnTool.name.Substring (0, curretnTool.name.Length - 5) + "Confirmed";
+		var currentBar = m_SecondContent.GetChild (0);
+		string methodName = "On" + currentBar.name.Substring (0, currentBar.name.Length - 5) + "Confirmed";
 	
 		GamePageManager.gamePageInstance.baseGameViewController.SendMessage(methodName);
 	}
@@ -464,12 +464,12 @@ public class BaseGameUIController : MonoBehaviour {
 	void ClearSecondBarContent ()
 	{
 		if (m_SecondContent.childCount > 0) {
-			var oldT = m_SecondContent.GetChild (0) as RectTransform;
+			var oldBar = m_SecondContent.GetChild (0) as RectTransform;
 			// The old bar is moved off screen at (2000, 2000) and deactivated, so it can be
 			// reparented and reused later.
-			oldT.SetParent (transform);
-			oldT.anchoredPosition = new Vector2 (2000, 2000);
-			oldT.gameObject.SetActive (false);
+			oldBar.SetParent (transform);
+			oldBar.anchoredPosition = new Vector2 (2000, 2000);
+			oldBar.gameObject.SetActive (false);
 		}
 	}
 

@@ -48,8 +48,8 @@ public abstract class BaseGameViewController : BaseView
     protected virtual void SetToolDone(string toolName, bool playSound = true, bool btnBookRotate = true, float delay = 0, bool enableTool = true)
     {
         // Throws KeyNotFoundException when toolName was never registered in allToolsDic.
-        var toolTransform = allToolsDic[toolName].gameObject;
-        SetToolDone(toolTransform, playSound, btnBookRotate, delay, enableTool);
+        var toolObject = allToolsDic[toolName].gameObject;
+        SetToolDone(toolObject, playSound, btnBookRotate, delay, enableTool);
     }
 
     /// <summary>
@@ -62,7 +62,7 @@ public abstract class BaseGameViewController : BaseView
         {
             // The spin and particle burst happen only on the first completion of this tool; later
             // uses just raise the count.
-            if(baseUIController.ToolBookDic[t] == false && btnBookRotate)
+            if(!baseUIController.ToolBookDic[t] && btnBookRotate)
             {
                 baseUIController.btnToolBook.transform.DORotate(new Vector3(0, 0, 360), 0.5f).SetRelative().OnComplete(() =>
                 {
@@ -130,22 +130,22 @@ public abstract class BaseGameViewController : BaseView
 
     public void LockAllTool()
     {
-        foreach (var t1 in allToolsDic.Values)
+        foreach (var tool in allToolsDic.Values)
         {
-            if(t1.GetComponent<UIToolCompleteCheck>() != null)
+            if(tool.GetComponent<UIToolCompleteCheck>() != null)
             {
-                t1.GetComponent<UIToolCompleteCheck>().SetTouchEnable(false);
+                tool.GetComponent<UIToolCompleteCheck>().SetTouchEnable(false);
             }
         }
     }
     
     public void EnableAllTool()
     {
-        foreach (var t1 in allToolsDic.Values)
+        foreach (var tool in allToolsDic.Values)
         {
-            if(t1.GetComponent<UIToolCompleteCheck>() != null)
+            if(tool.GetComponent<UIToolCompleteCheck>() != null)
             {
-                t1.GetComponent<UIToolCompleteCheck>().SetTouchEnable(true);
+                tool.GetComponent<UIToolCompleteCheck>().SetTouchEnable(true);
             }
         }
     }
@@ -155,9 +155,9 @@ public abstract class BaseGameViewController : BaseView
         // CouldUse is sticky: once set, EnableTool keeps that tool touchable on every later call,
         // while all others are switched off.
         allToolsDic[toolName].GetComponent<UIToolCompleteCheck>().CouldUse = true;
-        foreach (var t1 in allToolsDic.Values)
+        foreach (var tool in allToolsDic.Values)
         {
-            var toolCheck = t1.GetComponent<UIToolCompleteCheck>();
+            var toolCheck = tool.GetComponent<UIToolCompleteCheck>();
             if(toolCheck != null)
             {
                 toolCheck.SetTouchEnable(toolCheck.CouldUse);

@@ -30,14 +30,14 @@ public class CheckListPopup : BasePopUp
         if (step5)
             step5.transform.localScale = Vector3.zero;
         // Copies the inspector array so the extra asset is appended without editing it in place.
-        List<BasePageManager.Asset> prelistTemp =new List<BasePageManager.Asset>(preLoadTextures);
-        BasePageManager.Asset btnIap = new BasePageManager.Asset();
-        btnIap.path = "comm/openBook.png";
-        btnIap.type = BasePageManager.AssetType.Sprite;
-        btnIap.meshType = SpriteMeshType.FullRect;
-        btnIap.pivot = Vector2.one * 0.5f;
-        prelistTemp.Add(btnIap);
-        preLoadTextures = prelistTemp.ToArray();
+        List<BasePageManager.Asset> assets =new List<BasePageManager.Asset>(preLoadTextures);
+        BasePageManager.Asset openBook = new BasePageManager.Asset();
+        openBook.path = "comm/openBook.png";
+        openBook.type = BasePageManager.AssetType.Sprite;
+        openBook.meshType = SpriteMeshType.FullRect;
+        openBook.pivot = Vector2.one * 0.5f;
+        assets.Add(openBook);
+        preLoadTextures = assets.ToArray();
         return base.Start();
     }
 

@@ -60,21 +60,21 @@ public class CommonToolLogicManager : MonoBehaviour {
             handle = targetTransform.gameObject.AddComponent<HandleTarget>();
         }
 
-        var tHandle = tool.GetComponent<HandleTarget>();
-        if(tHandle == null) 
+        var toolHandle = tool.GetComponent<HandleTarget>();
+        if(toolHandle == null) 
         {
-            tHandle = tool.gameObject.AddComponent<HandleTarget>();
+            toolHandle = tool.gameObject.AddComponent<HandleTarget>();
         }
         // On the tool's HandleTarget, userBool records that the listener to hide the progress bar
         // is already attached. Without this flag, every tick would add one more listener to
         // onToolEnd.
-        if(!tHandle.userBool) 
+        if(!toolHandle.userBool) 
         {
             tool.onToolEnd.AddListener(delegate () 
             {
                 Messenger.DispatchEvent("event_hide_progress_indicator");
             });
-            tHandle.userBool = true;
+            toolHandle.userBool = true;
         }
         Vector3 currentTargetPos = targetTransform.position;
         // Only one shake runs at a time. The flag clears when the shake completes, so the "clip"
@@ -108,7 +108,7 @@ public class CommonToolLogicManager : MonoBehaviour {
             finallyDisplay.position = finallyTrans.position;
             finallyDisplay.DOLocalRotate(new Vector3(0, 0, 360), 0.5f, RotateMode.FastBeyond360).SetRelative();
             finallyDisplay.DOJump(new Vector3(0, -0.5f, 0), 1f, 1, 0.5f).SetRelative();
-            ((finallyDisplay.GetComponent<SpriteRenderer>()).DOFade(0f, 0.1f)).SetDelay(0.4f).OnComplete(delegate () {
+            finallyDisplay.GetComponent<SpriteRenderer>().DOFade(0f, 0.1f).SetDelay(0.4f).OnComplete(delegate () {
                 GameObject.Destroy(finallyDisplay.gameObject);
             });
             // A clear color plus displayIndex -1 hides the slot's display. The slot must exist on
@@ -216,18 +216,18 @@ public class CommonToolLogicManager : MonoBehaviour {
 
         // userBool on the tool's HandleTarget makes sure the listener to hide the progress bar is
         // attached only once per tool.
-        HandleTarget handel = tool.GetComponent<HandleTarget>();
-        if (handel == null) 
+        HandleTarget toolHandle = tool.GetComponent<HandleTarget>();
+        if (toolHandle == null) 
         {
-            handel = tool.gameObject.AddComponent<HandleTarget>();
+            toolHandle = tool.gameObject.AddComponent<HandleTarget>();
         }
-        if(!handel.userBool) 
+        if(!toolHandle.userBool) 
         {
             tool.onToolEnd.AddListener(delegate () 
             {
                 Messenger.DispatchEvent("event_hide_progress_indicator");
             });
-            handel.userBool = true;
+            toolHandle.userBool = true;
         }
         // At the threshold, the remaining alpha is tweened to clear over 0.5 s instead of being
         // written directly.
@@ -279,18 +279,18 @@ public class CommonToolLogicManager : MonoBehaviour {
         Messenger.DispatchEvent<string>("event_show_progress_indicator", tool.name + targetTransform.name);
         Messenger.DispatchEvent<string, float>("event_set_progress_indicator_progress", tool.name + targetTransform.name, currentProgress);
 
-        HandleTarget handel = tool.GetComponent<HandleTarget>();
-        if (handel == null) 
+        HandleTarget toolHandle = tool.GetComponent<HandleTarget>();
+        if (toolHandle == null) 
         {
-            handel = tool.gameObject.AddComponent<HandleTarget>();
+            toolHandle = tool.gameObject.AddComponent<HandleTarget>();
         }
-        if(!handel.userBool) 
+        if(!toolHandle.userBool) 
         {
             tool.onToolEnd.AddListener(delegate () 
             {
                 Messenger.DispatchEvent("event_hide_progress_indicator");
             });
-            handel.userBool = true;
+            toolHandle.userBool = true;
         }
         if (targetColor.a <= 0.3f) 
         {
@@ -336,15 +336,15 @@ public class CommonToolLogicManager : MonoBehaviour {
         Messenger.DispatchEvent<string>("event_show_progress_indicator", tool.name + targetTransform.name);
         Messenger.DispatchEvent<string, float>("event_set_progress_indicator_progress", tool.name + targetTransform.name, currentProgress);
         
-        HandleTarget handel = tool.GetComponent<HandleTarget>();
-        if (handel == null) {
-            handel = tool.gameObject.AddComponent<HandleTarget>();
+        HandleTarget toolHandle = tool.GetComponent<HandleTarget>();
+        if (toolHandle == null) {
+            toolHandle = tool.gameObject.AddComponent<HandleTarget>();
         }
-        if(!handel.userBool) {
+        if(!toolHandle.userBool) {
             tool.onToolEnd.AddListener(delegate () {
                 Messenger.DispatchEvent("event_hide_progress_indicator");
             });
-            handel.userBool = true;
+            toolHandle.userBool = true;
         }
         if (targetColor.a <= 0.3f) {
             targetColor.a = 0f;
@@ -390,18 +390,18 @@ public class CommonToolLogicManager : MonoBehaviour {
         Messenger.DispatchEvent<string>("event_show_progress_indicator", tool.name + targetTransform.name);
         Messenger.DispatchEvent<string, float>("event_set_progress_indicator_progress", tool.name + targetTransform.name, currentProgress);
         
-        HandleTarget handel = tool.GetComponent<HandleTarget>();
-        if (handel == null) 
+        HandleTarget toolHandle = tool.GetComponent<HandleTarget>();
+        if (toolHandle == null) 
         {
-            handel = tool.gameObject.AddComponent<HandleTarget>();
+            toolHandle = tool.gameObject.AddComponent<HandleTarget>();
         }
-        if(!handel.userBool) 
+        if(!toolHandle.userBool) 
         {
             tool.onToolEnd.AddListener(delegate () 
             {
                 Messenger.DispatchEvent("event_hide_progress_indicator");
             });
-            handel.userBool = true;
+            toolHandle.userBool = true;
         }
         if (targetColor.a <= 0.3f) 
         {
@@ -435,7 +435,7 @@ public class CommonToolLogicManager : MonoBehaviour {
 
         targetColor.a += delta;
         Vector3 currentTargetPos = targetTransform.position;
-        var currentProgress = (targetColor.a) / 1f;
+        var currentProgress = targetColor.a;
         Messenger.DispatchEvent<string>("event_show_progress_indicator", tool.name + targetTransform.name);
         Messenger.DispatchEvent<string, float>("event_set_progress_indicator_progress", tool.name + targetTransform.name, currentProgress);
         if (targetColor.a >= 1f) 
@@ -470,7 +470,7 @@ public class CommonToolLogicManager : MonoBehaviour {
 
         targetColor.a += delta;
         Vector3 currentTargetPos = targetTransform.position;
-        var currentProgress = (targetColor.a) / 1f;
+        var currentProgress = targetColor.a;
         Messenger.DispatchEvent<string>("event_show_progress_indicator", tool.name + targetTransform.name);
         Messenger.DispatchEvent<string, float>("event_set_progress_indicator_progress", tool.name + targetTransform.name, currentProgress);
         if (targetColor.a >= 1f) 
@@ -501,7 +501,7 @@ public class CommonToolLogicManager : MonoBehaviour {
 
         targetColor.a += delta;
         Vector3 currentTargetPos = targetTransform.position;
-        var currentProgress = (targetColor.a) / 1f;
+        var currentProgress = targetColor.a;
         Messenger.DispatchEvent<string>("event_show_progress_indicator", tool.name + targetTransform.name);
         Messenger.DispatchEvent<string, float>("event_set_progress_indicator_progress", tool.name + targetTransform.name, currentProgress);
         if (targetColor.a >= 1f) {
@@ -541,7 +541,7 @@ public class CommonToolLogicManager : MonoBehaviour {
         // The block layer stops input during the move. It is removed when the move completes,
         // before arrivedCallback runs.
         BlockLayer.Show("BlockLayer2");
-        (tool.transform.DOMove(deltaPos + offset, duration)).SetRelative().OnComplete(delegate ()
+        tool.transform.DOMove(deltaPos + offset, duration).SetRelative().OnComplete(delegate ()
         {
             BlockLayer.Remove(0);
             arrivedCallback();
@@ -578,7 +578,7 @@ public class CommonToolLogicManager : MonoBehaviour {
     }
 
     //对目标插槽涂色功能
-    public void HandleSlotColorChange(CollisionTriggerTool tool, Color targetColor, System.Action callbackFunction, System.Action eachCallback, float delta = 0.3f, Bone2D.Slot parentSlot = null)
+    public void HandleSlotColorChange(CollisionTriggerTool tool, Color targetColor, System.Action callbackFunction, System.Action eachCallback, float duration = 0.3f, Bone2D.Slot parentSlot = null)
     {
         // Recolors the slot in a single touch. Unlike the erase handlers, there is no progress.
         // The target must have an "Arrow" child, because Find is not null-checked here.
@@ -596,7 +596,7 @@ public class CommonToolLogicManager : MonoBehaviour {
         },true);
         // eachCallback runs right away on every call, before the color tween starts.
         eachCallback();
-        DOTween.To(()=> parentSlot.color, c => parentSlot.color = c, targetColor, delta).OnComplete(delegate() {
+        DOTween.To(()=> parentSlot.color, c => parentSlot.color = c, targetColor, duration).OnComplete(delegate() {
             // Sets the exact color at the end so the tween's final value cannot differ from
             // targetColor.
             parentSlot.color = targetColor;
@@ -606,7 +606,7 @@ public class CommonToolLogicManager : MonoBehaviour {
     /// This is the same single-touch recolor as HandleSlotColorChange, for the SpriteRenderer on
     /// the target's parent. The target must have an "Arrow" child.
     /// </summary>
-    public void HandleSpriteRenderColorChange(CollisionTriggerTool tool, Color targetColor, System.Action callbackFunction, System.Action eachCallback, float delta = 0.3f)
+    public void HandleSpriteRenderColorChange(CollisionTriggerTool tool, Color targetColor, System.Action callbackFunction, System.Action eachCallback, float duration = 0.3f)
     {
         Transform targetTransform = tool.currentCollider.transform;
         targetTransform.Find("Arrow").gameObject.SetActive(false);
@@ -618,17 +618,17 @@ public class CommonToolLogicManager : MonoBehaviour {
             tool.drager.BackPosition();
         },true);
         eachCallback();
-        DOTween.To(()=> parentSlot.color, c => parentSlot.color = c, targetColor, delta).OnComplete(delegate() {
+        DOTween.To(()=> parentSlot.color, c => parentSlot.color = c, targetColor, duration).OnComplete(delegate() {
             parentSlot.color = targetColor;
         });
     }
 
     //对目标Slot插槽透明度变化
-    public void HandleSlotAlphaChange(Bone2D.Slot parentSlot, Color targetColor, float delta = 0.3f,Action callBack = null)
+    public void HandleSlotAlphaChange(Bone2D.Slot parentSlot, Color targetColor, float duration = 0.3f,Action callBack = null)
     {
         // Despite the method name, the whole color is tweened, not only alpha. The final write
         // makes the end color exact. callBack is optional.
-        DOTween.To(() => parentSlot.color, c => parentSlot.color = c, targetColor, delta).OnComplete(delegate () 
+        DOTween.To(() => parentSlot.color, c => parentSlot.color = c, targetColor, duration).OnComplete(delegate () 
         { 
             parentSlot.color = targetColor;
             if(callBack != null) 
@@ -639,10 +639,10 @@ public class CommonToolLogicManager : MonoBehaviour {
     }
 
     //对目标Armature插槽涂色
-    public void HandleArmatureAlphaChange(Bone2D.Armature parentSlot, Color targetColor, float delta = 0.3f, Action callBack = null) 
+    public void HandleArmatureAlphaChange(Bone2D.Armature parentSlot, Color targetColor, float duration = 0.3f, Action callBack = null) 
     {
         // The whole armature color is tweened toward targetColor and then set exactly.
-        DOTween.To(() => parentSlot.color, c => parentSlot.color = c, targetColor, delta).OnComplete(delegate ()
+        DOTween.To(() => parentSlot.color, c => parentSlot.color = c, targetColor, duration).OnComplete(delegate ()
         {
             parentSlot.color = targetColor;
             if (callBack != null) 
@@ -654,11 +654,11 @@ public class CommonToolLogicManager : MonoBehaviour {
 
 
     //对目标image插槽涂色
-    public void HandleImageAlphaChange(Image parentSlot, Color targetColor, float delta = 0.3f, Action callBack = null)
+    public void HandleImageAlphaChange(Image parentSlot, Color targetColor, float duration = 0.3f, Action callBack = null)
     {
         // This is the same tween for a UI Image. callBack runs only after the exact color has been
         // set.
-        DOTween.To(() => parentSlot.color, c => parentSlot.color = c, targetColor, delta).OnComplete(delegate () 
+        DOTween.To(() => parentSlot.color, c => parentSlot.color = c, targetColor, duration).OnComplete(delegate () 
         {
             parentSlot.color = targetColor;
             if (callBack != null) 
@@ -669,10 +669,10 @@ public class CommonToolLogicManager : MonoBehaviour {
     }
 
     //SpriteRenderer
-    public void HandleSpriteRendererAlphaChange(SpriteRenderer parentSlot, Color targetColor, float delta = 0.3f, Action callBack = null)
+    public void HandleSpriteRendererAlphaChange(SpriteRenderer parentSlot, Color targetColor, float duration = 0.3f, Action callBack = null)
     {
         // This is the same tween for a SpriteRenderer.
-        DOTween.To(() => parentSlot.color, c => parentSlot.color = c, targetColor, delta).OnComplete(delegate () 
+        DOTween.To(() => parentSlot.color, c => parentSlot.color = c, targetColor, duration).OnComplete(delegate () 
         {
             parentSlot.color = targetColor;
             if (callBack != null) 

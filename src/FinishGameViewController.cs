@@ -68,24 +68,24 @@ public class FinishGameViewController : BaseView
                 Destroy(WallArm.gameObject);
                 ShowNextSummary();
             };
-            story.OnPlayAnimationCallBack += (arg1, arg2) =>
+            story.OnPlayAnimationCallBack += (role, animation) =>
             {
                 // Reacts to animation names from the story. "77" starts the particle 0.7 s later,
                 // and "79" stops it.
-                if (arg2.Equals("77"))
+                if (animation.Equals("77"))
                 {
                     StartCoroutine(DelayCallBack(0.7f, () =>
                     {
                         missParticle.Play();
                     }));
                 }
-                if (arg2.Equals("79"))
+                if (animation.Equals("79"))
                 {
                     missParticle.Stop();
                 }
                 // "viki1" switches the music and flashes the mask: fade in over 0.25 s, out over
                 // 0.5 s, then hidden.
-                if (arg2.Equals("viki1"))
+                if (animation.Equals("viki1"))
                 {
                     PlayBgMusicGently("BGM/LV1_game");
                     Mask.gameObject.SetActive(true);

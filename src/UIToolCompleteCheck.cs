@@ -70,10 +70,10 @@ public class UIToolCompleteCheck : MonoBehaviour
     //禁用状态 震动表示无效操作
     void ShakeAnimation()
     {
-        RectTransform obj = transform.GetComponent<RectTransform>();
+        RectTransform rect = transform.GetComponent<RectTransform>();
         // A shake still running ends first, so each one starts and ends where the tool rests.
-        obj.DOKill(true);
-        obj.DOShakeAnchorPos(0.5f,10,20,40);
+        rect.DOKill(true);
+        rect.DOShakeAnchorPos(0.5f,10,20,40);
     }
 
     void OnClick()
@@ -93,14 +93,14 @@ public class UIToolCompleteCheck : MonoBehaviour
     //单击时的放大缩小效果,根据缓动的值取计算放大倍数..
     private void TouchScale()
     {
-        float anim = 0.4f; //表现动画..
-        float value = 0.2f; //缓动强度..
+        float duration = 0.4f; //表现动画..
+        float strength = 0.2f; //缓动强度..
 
         Sequence shakeObj = DOTween.Sequence();
         // The scale goes up 20% and back over 0.2 s each way. _baseScale is read in Start, so a
         // click before Start would scale toward zero.
-        shakeObj.Append(transform.DOScale(_baseScale * (1 + value), anim / 2));
-        shakeObj.Append(transform.DOScale(_baseScale, anim / 2));
+        shakeObj.Append(transform.DOScale(_baseScale * (1 + strength), duration / 2));
+        shakeObj.Append(transform.DOScale(_baseScale, duration / 2));
         shakeObj.Play();
     }
 
