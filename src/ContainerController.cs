@@ -58,7 +58,7 @@ public class ContainerController : BasePopUp
                    OnComplete();
                }
            });
-        }, 0.2f, default(Vector3));
+        }, 0.2f);
     }
 
     void OnComplete()

@@ -132,7 +132,7 @@ public class CupPopup : BasePopUp
 
     protected override IEnumerator Start()
     {
-        return (base.Start());
+        return base.Start();
     }
 
     protected override void OnShow()

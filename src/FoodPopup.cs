@@ -57,7 +57,7 @@ public class FoodPopup : BasePopUp
                     // Taken out of ToolContainer first: Destroy takes effect at the end of the
                     // frame, and the first child must be the next item.
                     tool.transform.SetParent(null);
-                    Object.Destroy(tool.gameObject);
+                    Destroy(tool.gameObject);
                     // After the fifth item the match becomes touchable. Before that, only the
                     // first child of ToolContainer is enabled, so items are offered one at a time.
                     finishNum++;
@@ -84,7 +84,7 @@ public class FoodPopup : BasePopUp
             Level5.LevelPageManager.Instance.PlayQuanpingsmallParticleAt(currentTarget.position);
             // Stops the looping sound started when the match was struck.
             AudioManager.Instance.StopMusicByPath("match_fire");
-            Object.Destroy(tool.gameObject);
+            Destroy(tool.gameObject);
             Fire.Play();
             AudioManager.Instance.PlaySoundEffect("grill");
             OnComplete();
@@ -128,7 +128,7 @@ public class FoodPopup : BasePopUp
         yield return new WaitForSeconds(2);
         StartCoroutine(DelayCallFunc(0.5f, () => {
             Fire.Stop();
-            UnityEngine.Object.Destroy(Fire.gameObject);
+            Destroy(Fire.gameObject);
         }));
         Close();
     }

@@ -84,14 +84,14 @@ public class FruitPopup : BasePopUp
             AudioManager.Instance.PlayMusic("LV5/cut", 1, true);
             // The chop takes 0.15 + 6 × 0.15 = 1.05 s, inside the 1.5 s slide of 100 units. The
             // cut sound therefore ends before the slice lands.
-            tool.transform.DOLocalMoveY(25, 0.15f, false).SetRelative()
+            tool.transform.DOLocalMoveY(25, 0.15f).SetRelative()
                 .OnComplete(delegate {
-                    tool.transform.DOLocalMoveY(-25, 0.15f, false).SetRelative().SetLoops(6, LoopType.Yoyo)
+                    tool.transform.DOLocalMoveY(-25, 0.15f).SetRelative().SetLoops(6, LoopType.Yoyo)
                     .OnComplete(() => {
                         AudioManager.Instance.StopMusicByPath("LV5/cut");
                     });
                 });
-            tool.transform.DOLocalMoveX(100, 1.5f, false).SetRelative()
+            tool.transform.DOLocalMoveX(100, 1.5f).SetRelative()
                 .OnComplete(delegate
                 {
                     ShowParticle(currentTarget.position);

@@ -26,14 +26,14 @@ public class GuitarPopup : BasePopUp
     /// Replaced in Awake by every SpriteTouch under the container. Completion at three taps needs
     /// at least three of them.
     /// </summary>
-    SpriteTouch[] touchs = new SpriteTouch[3];
+    SpriteTouch[] touches = new SpriteTouch[3];
     
     void Awake()
     {
-        touchs = container.GetComponentsInChildren<SpriteTouch>();
-        for (int i = 0; i < touchs.Length; i++)
+        touches = container.GetComponentsInChildren<SpriteTouch>();
+        for (int i = 0; i < touches.Length; i++)
         {
-            touchs[i].onDown.AddListener(OnGuitarTouch);
+            touches[i].onDown.AddListener(OnGuitarTouch);
         }
     }
 
@@ -43,10 +43,10 @@ public class GuitarPopup : BasePopUp
         AudioManager.Instance.PlaySoundEffect("drop", 1,0);
         // Only the current touch is switched off. The next one is enabled through EnableTouch,
         // which keeps the taps in order.
-        touchs[touchNum].touchEnable = false;
+        touches[touchNum].touchEnable = false;
         handClickTip.gameObject.SetActive(false);
-        touchs[touchNum].transform.parent.GetComponent<Slot>().displayIndex = 0;
-        LevelPageManager.Instance.PlayQuanpingsmallParticleAt(touchs[touchNum].transform.position);
+        touches[touchNum].transform.parent.GetComponent<Slot>().displayIndex = 0;
+        LevelPageManager.Instance.PlayQuanpingsmallParticleAt(touches[touchNum].transform.position);
 
         touchNum++;
         if (touchNum>=3)
@@ -55,7 +55,7 @@ public class GuitarPopup : BasePopUp
         }
         else
         {
-            EnableTouch(touchs[touchNum]);
+            EnableTouch(touches[touchNum]);
         }
     }
 
@@ -101,7 +101,7 @@ public class GuitarPopup : BasePopUp
     protected override void OnShow()
     {
         base.OnShow();
-        EnableTouch(touchs[touchNum]);
+        EnableTouch(touches[touchNum]);
     }
 
     protected override void OnClose()

@@ -189,15 +189,15 @@ public class HorsePopup : BasePopUp
         // Maps alpha from 1 down to 0.3 onto progress from 0 to 1. Example: alpha 0.65 gives 1 -
         // 0.35/0.7 = 0.5, which is display index 1. With the default delta of 0.015, a fully
         // opaque slot needs about 47 calls.
-        float disPer = 1 - (slotColor.a - 0.3f) / 0.7f;
-        if (disPer >= 0.9f)
+        float progress = 1 - (slotColor.a - 0.3f) / 0.7f;
+        if (progress >= 0.9f)
         {
             currentTarget.GetComponentInParent<Slot>().displayIndex = 3;
         }
-        else if (disPer >= 0.6f)
+        else if (progress >= 0.6f)
         {
             currentTarget.GetComponentInParent<Slot>().displayIndex = 2;
-        }else if (disPer >= 0.3f)
+        }else if (progress >= 0.3f)
         {
             currentTarget.GetComponentInParent<Slot>().displayIndex = 1;
         }
@@ -205,23 +205,23 @@ public class HorsePopup : BasePopUp
         // The indicator is keyed by tool name plus target name, so each tool and target pair has
         // its own bar.
         Messenger.DispatchEvent("event_show_progress_indicator", tool.name + currentTarget.name);
-        Messenger.DispatchEvent("event_set_progress_indicator_progress", tool.name + currentTarget.name, disPer);
+        Messenger.DispatchEvent("event_set_progress_indicator_progress", tool.name + currentTarget.name, progress);
 
         // The HandleTarget flag ensures the hide-indicator listener is added to onToolEnd only
         // once per tool, however many calls arrive.
-        var hand = tool.GetComponent<HandleTarget>();
+        var toolHandle = tool.GetComponent<HandleTarget>();
 
-        if (!hand)
+        if (!toolHandle)
         {
-            hand = tool.gameObject.AddComponent<HandleTarget>();
+            toolHandle = tool.gameObject.AddComponent<HandleTarget>();
 		}
 
-		if (!hand.userBool)
+		if (!toolHandle.userBool)
 		{
             tool.onToolEnd.AddListener(() => {
                 Messenger.DispatchEvent("event_hide_progress_indicator");
             });
-            hand.userBool = true;
+            toolHandle.userBool = true;
         }
 
         // At 0.3 the remaining image fades to clear over 0.5 s. In this branch the tween sets

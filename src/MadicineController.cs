@@ -103,7 +103,7 @@ public class MadicineController : BasePopUp {
         madicineColor.a -= delta;
         Vector3      lastPosition = currentTarget.position;
         // The progress equals the target's alpha, from 0 to 1.
-        float        progress     = imgColor.a / 1;
+        float        progress     = imgColor.a;
 
         Messenger.DispatchEvent("event_show_progress_indicator", tool.name + currentTarget.name);
         Messenger.DispatchEvent("event_set_progress_indicator_progress", tool.name + currentTarget.name, progress);

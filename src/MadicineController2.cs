@@ -59,17 +59,17 @@ public class MadicineController2 : BasePopUp
             tool.transform.DORotate(new Vector3(0f,0f,720f),0.8f).SetRelative().OnComplete(()=> {
                 AudioManager.Instance.PlaySoundEffect("drop");
                 Destroy(tool.gameObject);
-                Image img = currentTarget.parent.GetComponent<Image>();
-                img.sprite = madicineSprite;
-                img.SetNativeSize();
-                img.DOFade(1, 0.3f);
+                Image targetImage = currentTarget.parent.GetComponent<Image>();
+                targetImage.sprite = madicineSprite;
+                targetImage.SetNativeSize();
+                targetImage.DOFade(1, 0.3f);
                 Level3.LevelPageManager.Instance.PlayQuanpingsmallParticleAt(Basket.position, true);
                 // finishNum picks the next used-herb slot, so UsedMadicine needs at least three
                 // children.
-                Image img1 = UsedMadicine.GetChild(finishNum).GetComponent<Image>();
-                img1.sprite = madicineSprite;
-                img1.SetNativeSize();
-                img1.DOFade(1, 0.3f);
+                Image madicineImage = UsedMadicine.GetChild(finishNum).GetComponent<Image>();
+                madicineImage.sprite = madicineSprite;
+                madicineImage.SetNativeSize();
+                madicineImage.DOFade(1, 0.3f);
                 Mask.SetActive(false);
                 tool.RemoveCurrentCollider(() =>
                 {
@@ -112,7 +112,7 @@ public class MadicineController2 : BasePopUp
     public void HandleDisplayImage(CollisionTriggerTool tool, Action doneCallback, float delta = 0.005f, bool destoryCollider = true)
     {
         Transform currentTarget = tool.currentCollider.transform;
-        Image displayImage = (Image)tool.currentCollider.transform.parent.GetComponent<Image>();
+        Image displayImage = tool.currentCollider.transform.parent.GetComponent<Image>();
         var displayImgColor = displayImage.color;
         displayImgColor.a += delta;
         // Every herb takes the colour of madicines[0], so they all fade together.
@@ -120,10 +120,10 @@ public class MadicineController2 : BasePopUp
         toolImgColor.a -= delta;
         Vector3 position = currentTarget.position;
 
-        float disPer = (displayImgColor.a / 1f);
+        float progress = displayImgColor.a;
 
         Messenger.DispatchEvent("event_show_progress_indicator", tool.name + currentTarget.name);
-        Messenger.DispatchEvent("event_set_progress_indicator_progress", tool.name + currentTarget.name, disPer);
+        Messenger.DispatchEvent("event_set_progress_indicator_progress", tool.name + currentTarget.name, progress);
         // Alpha is clamped to 1 here and written below, after the collider removal has started.
         if (displayImgColor.a >= 1f)
         {

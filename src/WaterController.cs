@@ -29,16 +29,16 @@ public class WaterController : BasePopUp {
 
         CommonToolLogicManager.Instance.HandleMoveToTarget(tool, () => {
             Destroy(tool.gameObject);
-            var slots = currentTarget.GetComponentInParent<Bone2D.Slot>();
-            var color = slots.color;
+            var slot = currentTarget.GetComponentInParent<Bone2D.Slot>();
+            var color = slot.color;
             // Each drop adds 0.17 alpha. Starting from 0, five drops give 0.85 and six give 1.02,
             // which completes the step.
             color.a += 0.17f;
-            slots.color =  color;
+            slot.color =  color;
             AudioManager.Instance.PlaySoundEffect("LV1/water_dropping2");
             ShowParticle(currentTarget.position);
 
-            if (slots.color.a >= 1) {
+            if (slot.color.a >= 1) {
                 OnComplete();
             }
         });
