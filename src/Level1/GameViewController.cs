@@ -79,14 +79,14 @@ namespace Level1
                 callBack();
                 PlayBgMusicGently("BGM/LV1_game", true);
             };
-            startStory.OnPlayAnimationCallBack += (arg1, arg2) =>
+            startStory.OnPlayAnimationCallBack += (role, animation) =>
             {
-                if (arg2.Equals("4-1"))
+                if (animation.Equals("4-1"))
                 {
                     // The water loop plays at 0.3 volume until it is stopped by path.
                     AudioManager.Instance.PlayMusic("water", 0.3f, true, false);
                 }
-                if (arg2.Equals("6_1"))
+                if (animation.Equals("6_1"))
                 {
                     // The story waits here for the grass step; OnGressTouch resumes it once all
                     // three grass patches are cleared.
@@ -501,7 +501,6 @@ namespace Level1
         public void WaterFinish(bool isFinish)
         {
             var tool = allToolsDic["WaterTool"].GetComponent<UIToolCompleteCheck>();
-            var tool2 = tool.GetComponent<CollisionTriggerTool>();
             tool.SetTouchEnable(false);
             if (isFinish)
             {

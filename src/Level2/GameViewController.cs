@@ -114,9 +114,9 @@ namespace Level2
             // Reacts to named animations inside the opening story: "28" starts the flying
             // particles and stops them 7.2 seconds later, "29" starts the flour particles that the
             // story-end handler later stops and destroys.
-            startStory.OnPlayAnimationCallBack += delegate (GameObject arg1, string arg2)
+            startStory.OnPlayAnimationCallBack += delegate (GameObject role, string animation)
             {
-                if (arg2.Equals("28"))
+                if (animation.Equals("28"))
                 {
                     flyParticle.Play();
                     StartCoroutine(DelayCallBack(7.2f, delegate
@@ -124,7 +124,7 @@ namespace Level2
                         flyParticle.Stop();
                     }));
                 }
-                if (arg2.Equals("29"))
+                if (animation.Equals("29"))
                 {
                     flour.Play();
                 }
@@ -560,10 +560,10 @@ namespace Level2
                 circleArm.PlayAnimation("4_disappear", delegate
                 {
                     featherTool.GetComponent<UIToolCompleteCheck>().SetTouchEnable(true);
-                    CollisionTriggerTool tool1 = featherTool.GetComponent<CollisionTriggerTool>();
+                    CollisionTriggerTool featherTrigger = featherTool.GetComponent<CollisionTriggerTool>();
                     // The hint targets the feather tool's first collider, so that collider must
                     // still exist at this point.
-                    LevelPageManager.Instance.uiController.ShowHandTip(featherTool.transform.position, tool1.colliders[0].transform.position);
+                    LevelPageManager.Instance.uiController.ShowHandTip(featherTool.transform.position, featherTrigger.colliders[0].transform.position);
                 });
             });
         }

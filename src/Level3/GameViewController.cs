@@ -494,10 +494,10 @@ namespace Level3
 
 
             finishStory.OnStoryEnd += OnGameDone;
-            finishStory.OnPlayAnimationCallBack += (arg1, arg2) =>
+            finishStory.OnPlayAnimationCallBack += (role, animation) =>
             {
                 // The heart particles play when the animation reported is named "47".
-                if (arg2.Equals("47"))
+                if (animation.Equals("47"))
                 {
                     heart.Play();
                 }

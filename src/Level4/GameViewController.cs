@@ -105,16 +105,16 @@ namespace Level4
             };
 
             // On "55" missParticle starts 1.4 s later; on "56" it stops 0.3 s later.
-            startStory.OnPlayAnimationCallBack += (arg1, arg2) =>
+            startStory.OnPlayAnimationCallBack += (role, animation) =>
             {
-                if (arg2.Equals("55"))
+                if (animation.Equals("55"))
                 {
                     StartCoroutine(DelayCallBack(1.4f, () =>
                      {
                          missParticle.Play();
                      }));
                 }
-                if (arg2.Equals("56"))
+                if (animation.Equals("56"))
                 {
                     StartCoroutine(DelayCallBack(0.3f, () =>
                     {
@@ -390,7 +390,7 @@ namespace Level4
                 {
                     tool.RemoveCurrentCollider(() => { }, true);
                 }));
-            }, 0.2f, default(Vector3));
+            }, 0.2f);
         }
 
         public void OnFrameToolHover(CollisionTriggerTool tool)
@@ -414,7 +414,7 @@ namespace Level4
                 {
                     tool.RemoveCurrentCollider(() => { }, true);
                 }));
-            }, 0.2f, default(Vector3));
+            }, 0.2f);
         }
 
         private void OnFinishPaintTouchEvennt()
@@ -457,7 +457,7 @@ namespace Level4
                     ShowTool(HammerTool);
 
                 }, true);
-            }, 0.2f, default(Vector3));
+            }, 0.2f);
         }
 
         /// <summary>
@@ -512,7 +512,7 @@ namespace Level4
                         LevelPageManager.Instance.uiController.ShowHandClickTip(NailTouch.transform.position);
                     }, true);
                 });
-            }, 0.2f, default(Vector3));
+            }, 0.2f);
         }
 
         private void OnNailTouchEvennt()
