@@ -32,7 +32,7 @@ public class DisplayGameObjects : MonoBehaviour {
             for (int i = 0; i < this.transform.childCount; i++)
             {
                 Transform itemChild = this.transform.GetChild(i);
-                itemChild.gameObject.SetActive((index == i) ? true : false);
+                itemChild.gameObject.SetActive(index == i);
             }
         }
         else

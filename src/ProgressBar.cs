@@ -39,14 +39,14 @@ public class ProgressBar : MonoBehaviour
 
             // For example, 0.2 gives 367×0.2+15 = 88.4, while 0.6 gives 235.2, which is above
             // 183.5, so it drops back to 220.2. The result is then clamped to 30..367.
-            float value1 = MAX_pro * m_Progress + 15f;
-            if (value1 > MAX_pro / 2f)
+            float width = MAX_pro * m_Progress + 15f;
+            if (width > MAX_pro / 2f)
             {
-                value1 -= 15f;
+                width -= 15f;
             }
 
-            Vector2 s = new Vector2(Mathf.Clamp(value1, MIN_Pro, MAX_pro), probar.sizeDelta.y);
-            probar.DOSizeDelta(s, 0.15f);
+            Vector2 size = new Vector2(Mathf.Clamp(width, MIN_Pro, MAX_pro), probar.sizeDelta.y);
+            probar.DOSizeDelta(size, 0.15f);
         }
         get
         { 

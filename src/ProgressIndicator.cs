@@ -263,17 +263,17 @@ public class ProgressIndicator : MonoBehaviour
 		}
 		// Adds 0.015 per frame while enough remains pending. For example, 0.1 pending takes 6
 		// frames and adds 0.09, and the leftover 0.01 stays pending.
-		float temp = m_tempAddPercent - m_speed;
-		if(temp >=0.0f)
+		float remaining = m_tempAddPercent - m_speed;
+		if(remaining >=0.0f)
 		{
-			m_tempAddPercent = temp;
+			m_tempAddPercent = remaining;
 			progress.fillAmount +=m_speed;
 			text.text = (int)(progress.fillAmount * 100.0f) + "%"; // 显示测试。
 			if(markRectTransform != null)
 			{
-				Vector2 p = markRectTransform.anchoredPosition;
-				p.x += barWidth * m_speed;
-				markRectTransform.anchoredPosition = p;
+				Vector2 markPos = markRectTransform.anchoredPosition;
+				markPos.x += barWidth * m_speed;
+				markRectTransform.anchoredPosition = markPos;
 
 			}
 			// A fill within 0.02 of full counts as done: the key is marked completed, then the bar
@@ -298,8 +298,7 @@ public class ProgressIndicator : MonoBehaviour
 		{
 			return 0f;
 		}
-		float current = progressDic[key];
-		return current;
+		return progressDic[key];
 	}
 
 }

@@ -26,11 +26,11 @@ public class SecondParticle : MonoBehaviour
     private float minValue;
     private float maxValue;
     private float curValue;
-    private ParticleSystem p;
+    private ParticleSystem particle;
 
     void Start()
     {
-        p = transform.GetComponent<ParticleSystem>();
+        particle = transform.GetComponent<ParticleSystem>();
         switch (SecondDir)
         {
             case Dir.Vertical:
@@ -59,9 +59,9 @@ public class SecondParticle : MonoBehaviour
         // While CouldPlay is false, the particle is stopped every frame whatever the position.
         if (!couldPlay)
         {
-            if (p.isPlaying)
+            if (particle.isPlaying)
             {
-                p.Stop();
+                particle.Stop();
             }
             return;
         }
@@ -90,13 +90,13 @@ public class SecondParticle : MonoBehaviour
     void ShowParticle(bool needShow=true) {
         if (needShow) {
             // The isPlaying checks keep Play and Stop from restarting the system every frame.
-            if (!p.isPlaying) {
-                p.Play();
+            if (!particle.isPlaying) {
+                particle.Play();
             }
         }
         else {
-            if (p.isPlaying) {
-                p.Stop();
+            if (particle.isPlaying) {
+                particle.Stop();
             }
         }
         

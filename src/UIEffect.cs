@@ -185,16 +185,15 @@ public class UIEffect : Effect
         AudioManager.Instance.PlaySoundEffect(this.showSound);
         if (showMoveBackEffect)
         {
-            Vector3 temp = m_targetPos;
             // The overshoot point goes 10% past the target along the travel direction: moving from
             // x=0 to x=10 it overshoots to x=11, then settles back to 10.
             Vector3 offset = m_targetPos - m_appearPos;
-            temp = m_targetPos + new Vector3(offset.x*0.1f, offset.y*0.1f);
-            Sequence action = DOTween.Sequence();
-            action.Append(effectTarget.DOMove(m_targetPos, tweenTime).SetEase(easeShow));
-            action.Append(effectTarget.DOMove(temp, 0.2f));
-            action.Append(effectTarget.DOMove(m_targetPos, 0.1f));
-            action.Play().OnComplete(() => 
+            Vector3 overshootPos = m_targetPos + new Vector3(offset.x*0.1f, offset.y*0.1f);
+            Sequence sequence = DOTween.Sequence();
+            sequence.Append(effectTarget.DOMove(m_targetPos, tweenTime).SetEase(easeShow));
+            sequence.Append(effectTarget.DOMove(overshootPos, 0.2f));
+            sequence.Append(effectTarget.DOMove(m_targetPos, 0.1f));
+            sequence.Play().OnComplete(() => 
             {
                 showEnd();
             });
