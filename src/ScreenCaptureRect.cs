@@ -165,14 +165,8 @@ public class ScreenCaptureRect : MonoBehaviour
                 item.sprite = sprite;
                 // scaleOnce limits scaling to the first capture after start or
                 // ClearAllCaptureTarget, so repeated captures do not compound the scale.
-                if (this.scaleOnce)
-                    continue;
-                Vector3 scale = item.transform.localScale;
-                // The factor is Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width; e.g.
-                // 20 * 100 / 1000 multiplies the scale by 2.
-                scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
-                scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;
-                item.transform.localScale = scale;
+                if (!this.scaleOnce)
+                    ScaleToScreen(item.transform);
             }
         }
         if (outPutSprite != null)
@@ -181,13 +175,7 @@ public class ScreenCaptureRect : MonoBehaviour
             _lastCapture.Add(sprite);
             outPutSprite.sprite = sprite;
             if (!this.scaleOnce)
-            {
-                Vector3 scale = outPutSprite.transform.localScale;
-                scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
-                scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;
-                outPutSprite.transform.localScale = scale;
-               
-            }
+                ScaleToScreen(outPutSprite.transform);
         }
 
         // As with the single painter, every capture hands the painters the new texture.
@@ -196,27 +184,31 @@ public class ScreenCaptureRect : MonoBehaviour
             foreach (RenderTexturePainter item in outPutPainters)
             {
                 item.sourceTexture = tex;
-                if (this.scaleOnce)
-                    continue;
-                Vector3 scale = item.transform.localScale;
-                scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
-                scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;
-                item.transform.localScale = scale;
+                if (!this.scaleOnce)
+                    ScaleToScreen(item.transform);
             }
         }
         if (outPutPainter != null)
         {
             outPutPainter.sourceTexture = tex;
             if (!this.scaleOnce)
-            {
-                Vector3 scale = outPutPainter.transform.localScale;
-                scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
-                scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;
-                outPutPainter.transform.localScale = scale;
-            }
+                ScaleToScreen(outPutPainter.transform);
         }
         this.scaleOnce = true;
         return tex;
+    }
+
+    /// <summary>
+    /// Scales an output so one capture pixel covers one screen pixel. The factor is
+    /// Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width; e.g. 20 * 100 / 1000 multiplies
+    /// the scale by 2.
+    /// </summary>
+    void ScaleToScreen(Transform output)
+    {
+        Vector3 scale = output.localScale;
+        scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
+        scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;
+        output.localScale = scale;
     }
 
     Texture2D CaptureCamera(Camera camera, Rect rect)
